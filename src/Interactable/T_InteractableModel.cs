@@ -22,6 +22,7 @@ namespace Interactable
         STATION_SHORT    = 4,  //  короткая станция
         STOP             = 5,  //  стояние
         STATION_WATER    = 6,  //  станция для воды
+        INVISIBLE        = 7,  //  hidden branch of a switch
             
     };
 
@@ -71,6 +72,11 @@ namespace Interactable
         Load    = 0x80000,
         UnLoad  = 0x100000,
         Count   = 0x1000000,
+        // The station count starts at Danger, so one resource station divides to 1 and is
+        // stripped with the custom flags.
+        Takeable     = 0x200000,
+        Interactable = 0x1000000,
+        Danger       = 0x1000000,
     }
 
     [Serializable]

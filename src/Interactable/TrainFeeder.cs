@@ -23,7 +23,7 @@ namespace Interactable{
         /// Uses one stored resource per feed; a locked station or zero count does nothing.
         /// </summary>
         public void TryToFeedTheTrain() {
-            if (linkedStation.State == RailStation.StateType.Locked) {
+            if (linkedStation.State == E_RAIL_OBJECT_STATE.FREE) {
                 return;
             }
 

@@ -57,7 +57,7 @@ namespace game
         }
 
         public bool FillBubbleLine(ResourceList res,
-            bool isChangeColor, bool isChoice)
+            bool isChangeColor = false, bool isChoice = false)
         {
             if (res == null)
             {

@@ -144,7 +144,7 @@ namespace game
         /// A count of zero or less shows nothing. A positive bonus is appended to the text, so
         /// count 5 with bonus 2 shows "5+2".
         /// </summary>
-        public void ShowIncomeText(Sprite resSprite, int count, Vector3 pos, bool isDoorPosition, int bonus = 0)
+        public void ShowIncomeText(Sprite resSprite, int count, Vector3 pos, bool isDoorPosition = false, int bonus = 0)
         {
             if (count <= 0)
             {

@@ -1,5 +1,4 @@
 using System.Collections;
-using Common.cheats;
 using Interactable;
 using UnityEngine;
 using UnityEngine.UI;

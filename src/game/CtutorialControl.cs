@@ -1,4 +1,3 @@
-using Common.cheats;
 using Interactable;
 using UnityEngine;
 

@@ -23,6 +23,9 @@ namespace game
 		E_PEASANT,
 		E_GARDENER,
 		E_BANDIT,
-		E_TRADER_FEMALE
+		E_TRADER_FEMALE,
+		E_UNKNOWN_SAMURAI,
+		// The plain worker, counted by WorkerCountText
+		E_ADULT = E_WORKER
 	};
 }

@@ -1,4 +1,3 @@
-using shared;
 using System.Collections;
 using System.IO;
 using UnityEngine;

@@ -399,7 +399,7 @@ namespace game
 			StartCoroutineMove();
 		}
 
-		public virtual void NextDirection(Vector3 p_next_position, bool immediately = false)
+		public virtual void NextDirection(Vector3 p_next_position, bool rotate = false)
 		{
 			Vector2 vec_cur_to_position = p_next_position - transform.position;
 
@@ -413,7 +413,7 @@ namespace game
 				StopCoroutine(curentRotation);
 			}
 
-			if (immediately)
+			if (rotate)
 			{
 				rotationTransform.rotation = aimed_rot;
 			}
@@ -506,13 +506,13 @@ namespace game
 			return AllRenderer[0].enabled;
 		}
 
-		public void SetEffectByName(string _name, bool b)
+		public void SetEffectByName(string _name, bool active)
 		{
 			Transform effect = this.transform.Find(_name);
 			if (!effect)
 				return;
 
-			effect.gameObject.SetActive(b);
+			effect.gameObject.SetActive(active);
 
 			if (!IsVisible())
 			{

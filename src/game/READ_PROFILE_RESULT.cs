@@ -11,6 +11,7 @@ namespace game
         READ_SUCCESS,
         FILE_NOT_FOUND,
         HASH_NOT_FOUND,
-        HASH_DOES_NOT_MATCH
+        HASH_DOES_NOT_MATCH,
+        NO_ERROR = READ_SUCCESS
     }
 }

@@ -15,6 +15,7 @@ namespace game
     public enum ROAD_CELL_TYPE
     {
         None        = 0,
+        EMPTY       = None,
         /// <summary>
         /// Дорога
         /// </summary>

@@ -39,7 +39,7 @@ public class SceneManager : MonoBehaviour {
     { 
         MoveToScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
-    public void MoveToSceneFast(string name, float delay)
+    public void MoveToSceneFast(string name, float delay = 0)
     { 
         if (name == "")
             return;

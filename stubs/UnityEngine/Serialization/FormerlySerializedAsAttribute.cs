@@ -1,0 +1,11 @@
+// Stand-in for Unity's UnityEngine.Serialization namespace: imported by the game, no member of it is used.
+using System;
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName) { }
+    }
+}

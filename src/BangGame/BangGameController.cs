@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace BangGame
+{
+    /// <summary>
+    /// Runs a round of the shooting gallery: the round's timer starts with the scene, and when it
+    /// runs out the round ends and no more targets appear.
+    /// </summary>
+    public class BangGameController : MonoBehaviour
+    {
+        [SerializeField]
+        private CountDownTimer timer; // таймер раунда
+        [SerializeField]
+        private float roundTime = 60; // длительность раунда в секундах
+
+        void Start()
+        {
+            timer.StartTimer(roundTime, EndRound);
+        }
+
+        private void EndRound()
+        {
+            GetComponent<TargetController>().enabled = false;
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using Host;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One run of the game as the host plays it: a fresh engine with its own data folder, driven
+    /// by the host's typed commands.
+    /// </summary>
+    public sealed class Play : IDisposable
+    {
+        readonly StringWriter output = new StringWriter();
+        readonly StringWriter errors = new StringWriter();
+        public readonly Runner Runner;
+        public readonly string DataDir;
+        readonly bool ownsData;
+
+        public Play(string build = null, string dataDir = null)
+        {
+            ownsData = dataDir == null;
+            DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Runner = new Runner(output, errors);
+            Do("data " + DataDir);
+            if (build != null)
+                Do("build " + build);
+        }
+
+        /// <summary>Runs the commands and returns what they printed.</summary>
+        public string Do(params string[] commands)
+        {
+            int from = output.GetStringBuilder().Length;
+            foreach (var c in commands)
+                Runner.Exec(c);
+            return output.ToString().Substring(from).TrimEnd();
+        }
+
+        public string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+        public GameObject Find(string path) => Runner.Find(path);
+
+        public string Show(string path) => Runner.Describe(Find(path));
+
+        /// <summary>Errors and exceptions the game logged so far.</summary>
+        public string Errors => errors.ToString();
+
+        public void Dispose()
+        {
+            if (ownsData && Directory.Exists(DataDir))
+                Directory.Delete(DataDir, true);
+        }
+    }
+}

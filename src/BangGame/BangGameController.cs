@@ -9,9 +9,9 @@ namespace BangGame
     public class BangGameController : MonoBehaviour
     {
         [SerializeField]
-        private CountDownTimer timer; // таймер раунда
+        private CountDownTimer timer; // the round's timer
         [SerializeField]
-        private float roundTime = 60; // длительность раунда в секундах
+        private float roundTime = 60; // round length in seconds
 
         void Start()
         {

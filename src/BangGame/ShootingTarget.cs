@@ -9,7 +9,7 @@ namespace BangGame
     /// </summary>
     public class ShootingTarget : Target
     {
-        public UnityEvent OnShoot; // эффект выстрела
+        public UnityEvent OnShoot; // shot effect
 
         protected void Shoot()
         {

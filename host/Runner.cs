@@ -163,6 +163,13 @@ namespace Host
             var image = go.GetComponent<Image>();
             if (image)
                 sb.Append(" sprite=").Append(image.sprite ? image.sprite.name : "none").Append(" fill=").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+            var renderer = go.GetComponent<SpriteRenderer>();
+            if (renderer)
+            {
+                sb.Append(" sprite=").Append(renderer.sprite ? renderer.sprite.name : "none");
+                if (renderer.color != Color.white)
+                    sb.Append(" color=").Append(renderer.color);
+            }
             var button = go.GetComponent<Selectable>();
             if (button && !button.interactable)
                 sb.Append(" disabled");

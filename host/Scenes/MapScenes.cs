@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using game;
+using StandIn;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The story cartoons, the map of levels and placeholders for the levels the map opens, each
+    /// with only what its scripts look up.
+    /// </summary>
+    public static class MapScenes
+    {
+        [Scene("cartoon_1")]
+        [Scene("cartoon_2")]
+        public static void Cartoon(string name)
+        {
+            Kit.Camera();
+            var cartoon = Kit.Go("Cartoon").Add<CCartoonScene>();
+            cartoon.single_string_time = 6;
+            cartoon.strings = new List<string>();
+            for (int i = 0; i < 3; i++)
+            {
+                var picture = Kit.Go("picture_" + i, cartoon.transform);
+                picture.Add<SpriteRenderer>().sprite = Kit.Sprite(name + "_" + i, 1920, 1080);
+                picture.Add<BoxCollider2D>().size = new Vector2(17.8f, 10);
+                cartoon.strings.Add(name + "_" + i);
+            }
+            var canvas = Kit.Canvas("Canvas");
+            Kit.Text("Text", canvas.transform);
+            Kit.Button("Next", canvas.transform, cartoon, nameof(CCartoonScene.nextScene));
+            Kit.Button("Skip", canvas.transform, cartoon, nameof(CCartoonScene.showNextScene));
+        }
+
+        [Scene("MapScene")]
+        public static void Map()
+        {
+            Kit.Camera();
+            var canvas = Kit.Canvas("Canvas");
+            var map = canvas.Add<CMapScene>();
+            map.bubble = Kit.Image("bubble", canvas.transform).gameObject.Inactive();
+            Kit.Text("Text", map.bubble.transform);
+
+            var view = Kit.Ui("Map", canvas.transform);
+            var scroll = view.Add<ScrollRect>();
+            var arrows = view.Add<MoveImage>();
+            var move = Kit.Ui("Move", Kit.Ui("Viewport", view.transform).transform).transform;
+            scroll.content = (RectTransform)move;
+
+            var zone = ScriptableObject.CreateInstance<LevelZone>();
+            zone.achivementName = "ach_levels_suburbs";
+            Levels(map, move, "StandartLevels", 0, zone, 1, 2, 3, 4, 5);
+            Levels(map, move, "ExtraLevels", -3, null, 101, 102);
+            var collection = Levels(map, move, "ColectionsLevels", 3, null, 1001, 1002);
+            foreach (var level in collection.GetComponentsInChildren<Button>())
+                level.interactable = false;
+            Kit.Image("collection_blocker", collection);
+            Kit.Image("collection_bubble", collection);
+            move.Find("StandartLevels/level_5").GetComponent<LevelButton>().Set("CartoonName", "cartoon_2");
+
+            var info = Kit.Image("InfoPanel", canvas.transform).gameObject;
+            var panel = info.Add<ScrollPanelMap>();
+            Kit.Text("Header", info.transform);
+            Kit.Text("Text", info.transform);
+            Kit.Wire(Kit.Button("Close", info.transform).onClick, info, nameof(GameObject.SetActive), false);
+            info.Inactive();
+            Kit.Button("map_mill", move, panel, nameof(ScrollPanelMap.SetText), "map_mill");
+
+            for (int i = 1; i <= 2; i++)
+            {
+                var cartoon = Kit.Button("cartoon_" + i, canvas.transform, map, nameof(CMapScene.SetAfterCartooneScene), "MapScene");
+                Kit.Wire(cartoon.onClick, map, nameof(CMapScene.MoveToCartoon), cartoon);
+                Hover(cartoon.gameObject, map, nameof(CMapScene.ShowNamedBubble), cartoon, map, nameof(CMapScene.HideBubble));
+            }
+            Kit.Image("BonusExclamation", Kit.Image("Bonus", canvas.transform).transform);
+            Kit.Button("Play", canvas.transform, map, nameof(CMapScene.PlayLastLevel));
+            Kit.Button("Menu", canvas.transform, map, nameof(CMapScene.MoveBackToMenu));
+            Kit.Button("Quit", canvas.transform, map, nameof(CMapScene.Quit));
+            Kit.Button("Close", Kit.Image("gold_star_buble", canvas.transform).transform, map, nameof(CMapScene.HideGoldStarBubble));
+            Hover(Kit.Button("ArrowLeft", canvas.transform).gameObject, arrows, nameof(MoveImage.LeftMove), null, arrows, nameof(MoveImage.StopMove));
+            Hover(Kit.Button("ArrowRight", canvas.transform).gameObject, arrows, nameof(MoveImage.RightMove), null, arrows, nameof(MoveImage.StopMove));
+            Kit.Image("CollectorsEdition", canvas.transform).gameObject.Add<DestroyIf>().Set("NeedBuildType", BUILDS_TYPE.COLLECTION);
+
+            // The awards panel: AwardsControl four levels below it; the awards job fills it.
+            var awards = Kit.Ui("AwardsPanel", canvas.transform).transform;
+            foreach (var part in new[] { "Window", "Scroll", "Viewport", "Awards" })
+                awards = Kit.Ui(part, awards).transform;
+            awards.gameObject.Add<AwardsControl>();
+            Kit.Go("InGameAwards").Add<CInGameAwards>();
+        }
+
+        /// <summary>A group of level buttons in a row at height y, with its roads and pointer.</summary>
+        static Transform Levels(CMapScene map, Transform move, string name, float y, LevelZone zone, params int[] levels)
+        {
+            var group = Kit.Ui(name, move).transform;
+            var road = Kit.Ui("road", group).transform;
+            var locked = Kit.Sprite("level_locked");
+            var star = new AnimatorSpec("star");
+            star.Layer("Base Layer").State("Idle").State("ApearAfter_0").State("ApearAfter_1").State("ApearAfter_2");
+            float x = -6;
+            foreach (int i in levels)
+            {
+                Kit.Image($"Road ({i})", road).gameObject.Inactive();
+                Kit.Image($"NotRoad ({i})", road);
+                var button = Kit.Button("level_" + i, group);
+                button.transform.localPosition = new Vector3(x += 3, y);
+                button.gameObject.Add<LevelButton>().Set("DisabledIcon", locked).zone = zone;
+                Kit.Text("Index", button.transform);
+                Kit.Image("Open", button.transform).gameObject.Inactive();
+                for (int j = 1; j <= 3; j++)
+                {
+                    var animator = Kit.Image("Star_" + j, button.transform).gameObject.Inactive().Add<Animator>();
+                    animator.runtimeAnimatorController = star;
+                    animator.enabled = false;
+                }
+                Kit.Image("Owl", button.transform).gameObject.Inactive();
+                Hover(button.gameObject, map, nameof(CMapScene.ShowBubble), button, map, nameof(CMapScene.HideBubble));
+            }
+            Kit.Image("pointer", group);
+            return group;
+        }
+
+        /// <summary>An EventTrigger whose pointer enter and exit call the two methods, wired as in the inspector.</summary>
+        static void Hover(GameObject go, Object enterTarget, string enter, Object arg, Object exitTarget, string exit)
+        {
+            var trigger = go.Add<EventTrigger>();
+            var entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+            Kit.Wire(entry.callback, enterTarget, enter, arg);
+            var leave = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+            Kit.Wire(leave.callback, exitTarget, exit);
+            trigger.triggers.Add(entry);
+            trigger.triggers.Add(leave);
+        }
+
+        /// <summary>Empty scenes for the levels the map opens until each level is built.</summary>
+        [Scene("level_2")]
+        [Scene("level_3")]
+        [Scene("level_4")]
+        [Scene("level_5")]
+        [Scene("level_101")]
+        [Scene("level_102")]
+        [Scene("level_1001")]
+        [Scene("level_1002")]
+        public static void PlaceholderLevels(string name)
+        {
+        }
+    }
+}

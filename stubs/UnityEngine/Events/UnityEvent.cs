@@ -72,7 +72,7 @@ namespace UnityEngine.Events
         {
             var methods = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == call.methodName);
             return argCount < 0 ? methods.OrderBy(m => m.GetParameters().Length).FirstOrDefault(m => m.GetParameters().Length <= 1)
-                : methods.FirstOrDefault(m => m.GetParameters().Length == argCount);
+                : methods.FirstOrDefault(m => m.GetParameters().Length == argCount && (call.Argument == null || m.GetParameters()[0].ParameterType.IsInstanceOfType(call.Argument)));
         }
 
         protected void InvokeAll(object[] args)

@@ -36,14 +36,91 @@ namespace Host
             loading.QuoteText = Kit.Text("Quote", caption.transform);
         }
 
+        /// <summary>
+        /// The menu's buttons on the root Panel, and on a canvas of their own the player panel
+        /// (NewPlayerControl) with its create, delete and message panels, each opened over it.
+        /// </summary>
         [Scene("MainMenuScene")]
         public static void MainMenu()
         {
             Kit.Camera();
             var canvas = Kit.Canvas("Canvas");
             var menu = canvas.Add<CMainMenuScene>();
-            Kit.Button("Play", canvas.transform, menu, nameof(CMainMenuScene.MoveToMapScene));
-            Kit.Button("Quit", canvas.transform, menu, nameof(CMainMenuScene.QuitGame));
+            var menuPanel = canvas.Add<Panel>();
+            Labelled("Play", canvas.transform, "MainMenu_Play", menu, nameof(CMainMenuScene.MoveToMapScene));
+            Labelled("Quit", canvas.transform, "MainMenu_Quit", menu, nameof(CMainMenuScene.QuitGame));
+
+            var profiles = Kit.Canvas("ProfileCanvas").transform;
+            var players = Kit.Ui("Players", profiles);
+            var playersPanel = players.Add<Panel>().Set("Parent", menuPanel);
+            var control = players.Add<NewPlayerControl>();
+            var player = Labelled("Player", canvas.transform, "MainMenu_ChangePlayer", playersPanel, nameof(Panel.Open));
+            Kit.Wire(player.onClick, control, nameof(NewPlayerControl.SetActivModeButttonsCurentDifficulty));
+            control.playerNameOnButton = player.GetComponentInChildren<Text>();
+
+            Kit.Text("Title", players.transform, TextReplaceController.GetTextByKey("Profile_Title"));
+            var all = Kit.Ui("all", players.transform).transform;
+            control.textFields = new List<Text>();
+            for (int i = 0; i < 5; i++)
+            {
+                var slot = Kit.Button("Button (" + i + ")", all);
+                slot.GetComponent<Image>().enabled = false;
+                Kit.Wire(slot.onClick, control, nameof(NewPlayerControl.ButtonClick), slot);
+                control.textFields.Add(Kit.Text("Text", slot.transform));
+            }
+            Labelled("Create_button", Kit.Ui("Buttons", all).transform, "Profile_Create", control, nameof(NewPlayerControl.ActivateCreatePanel), true);
+            var buttons = Kit.Ui("Buttons", players.transform).transform;
+            Labelled("Create_button", buttons, "Profile_Create", control, nameof(NewPlayerControl.ActivateCreatePanel), true);
+            var delete = Labelled("Delete_button", buttons, "Profile_Delete");
+            Labelled("Select_button", buttons, "Ok", control, nameof(NewPlayerControl.SelectActivePlayer), true);
+            Labelled("Close_button", buttons, "Profile_Close", control, nameof(NewPlayerControl.ClosePanel));
+
+            var modes = Kit.Ui("Difficulty", players.transform);
+            var group = modes.Add<ToggleGroup>();
+            control.modeButtons = new List<Toggle>();
+            for (int i = 0; i < 3; i++)
+            {
+                var toggle = Kit.Ui(((DIFFICULTY_NAMES)i).ToString(), modes.transform).Add<Toggle>();
+                Kit.Text("Label", toggle.transform, TextReplaceController.GetTextByKey("Difficulty_" + (DIFFICULTY_NAMES)i));
+                toggle.group = group;
+                Kit.Wire(toggle.onValueChanged, control, nameof(NewPlayerControl.ReSetDifficulty), i);
+                control.modeButtons.Add(toggle);
+            }
+
+            var create = Kit.Ui("CreatePanel", profiles);
+            control.createPanel = create.Add<Panel>().Set("Parent", playersPanel);
+            Kit.Text("Title", create.transform, TextReplaceController.GetTextByKey("Profile_EnterName"));
+            var input = Kit.Ui("InputField", create.transform);
+            input.Add<Image>();
+            control.inputField = input.Add<InputField>();
+            Kit.Wire(control.inputField.onValueChanged, control, nameof(NewPlayerControl.OnTextChange));
+            control.createPanelOkButton = Labelled("OK", create.transform, "Ok", control, nameof(NewPlayerControl.CreateNewPlayer));
+            control.createPanelCanselButton = Labelled("Cancel", create.transform, "Profile_Cancel", control, nameof(NewPlayerControl.ActivateCreatePanel), false);
+            create.Inactive();
+
+            var deletion = Kit.Ui("DeletePanel", profiles);
+            control.deletePanel = deletion.Add<Panel>().Set("Parent", playersPanel);
+            Kit.Wire(delete.onClick, control.deletePanel, nameof(Panel.Open));
+            Kit.Text("Title", deletion.transform, TextReplaceController.GetTextByKey("Profile_DeleteQuestion"));
+            var yes = Labelled("Yes", deletion.transform, "Profile_Yes", control.deletePanel, nameof(Panel.Close));
+            Kit.Wire(yes.onClick, control, nameof(NewPlayerControl.DeleteActivePlayer));
+            Labelled("No", deletion.transform, "Profile_No", control.deletePanel, nameof(Panel.Close));
+            deletion.Inactive();
+
+            var message = Kit.Ui("MessagePanel", profiles);
+            control.mesagePanel = message.Add<Panel>().Set("Parent", playersPanel);
+            control.messageField = Kit.Text("Text", message.transform);
+            var ok = Labelled("OK", message.transform, "Ok", control.mesagePanel, nameof(Panel.Close));
+            Kit.Wire(ok.onClick, control, nameof(NewPlayerControl.ActivateCreatePanelIfNeeded));
+            message.Inactive();
+        }
+
+        /// <summary>A button with its caption, the text of the key, in a child "Text".</summary>
+        static Button Labelled(string name, Transform parent, string key, Object target = null, string method = null, object arg = null)
+        {
+            var button = Kit.Button(name, parent, target, method, arg);
+            Kit.Text("Text", button.transform, TextReplaceController.GetTextByKey(key));
+            return button;
         }
     }
 }

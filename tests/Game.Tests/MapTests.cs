@@ -13,9 +13,7 @@ namespace Game.Tests
         static Play Menu(string build = null, params string[] props)
         {
             var play = new Play(build);
-            play.Do("start", "wait 6");
-            ProfileManager.CreateProfile("Ann");
-            ProfileManager.LoadProfile("Ann");
+            play.Do("start", "wait 6", "type /ProfileCanvas/CreatePanel/InputField Ann", "click /ProfileCanvas/CreatePanel/OK", "key Escape");
             foreach (var p in props)
                 ProfileManager.SetProperty(p.Split('=')[0], int.Parse(p.Split('=')[1]));
             return play;

@@ -74,7 +74,10 @@ namespace Host
                 Kit.Wire(cartoon.onClick, map, nameof(CMapScene.MoveToCartoon), cartoon);
                 Hover(cartoon.gameObject, map, nameof(CMapScene.ShowNamedBubble), cartoon, map, nameof(CMapScene.HideBubble));
             }
-            Kit.Image("BonusExclamation", Kit.Image("Bonus", canvas.transform).transform);
+            // The way to the exhibition: MoveToGame loads the scene named as the button.
+            var bonus = Kit.Button("Bonus", canvas.transform);
+            Kit.Wire(bonus.onClick, map, nameof(CMapScene.MoveToGame), bonus);
+            Kit.Image("BonusExclamation", bonus.transform);
             Kit.Button("Play", canvas.transform, map, nameof(CMapScene.PlayLastLevel));
             Kit.Button("Menu", canvas.transform, map, nameof(CMapScene.MoveBackToMenu));
             Kit.Button("Quit", canvas.transform, map, nameof(CMapScene.Quit));

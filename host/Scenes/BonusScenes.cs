@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using game;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The exhibition bought with stars: two sets of upgrade slots, the buy panel and the price
+    /// bubble, the set switch and the way back to the map, each with only what its scripts look up.
+    /// </summary>
+    public static class BonusScenes
+    {
+        /// <summary>Slot keys (profile and text keys) with their prices, per set.</summary>
+        static readonly (string Key, int[] Prices)[][] Sets =
+        {
+            new[] { ("Exhibition_Carousel", new[] { 2, 3 }), ("Exhibition_Balloon", new[] { 4 }) },
+            new[] { ("Exhibition_Locomotive", new[] { 5, 5 }) },
+        };
+
+        [Scene("Bonus")]
+        public static void Bonus()
+        {
+            Kit.Camera();
+            var canvas = Kit.Canvas("Canvas");
+            var root = canvas.Add<Panel>();
+            var scene = canvas.Add<BonusScene>();
+            var switcher = canvas.Add<BonusSetSwitcher>();
+            scene.Set("_starsCountText", Kit.Text("Stars", canvas.transform));
+
+            switcher.switchedSets = new List<Transform>();
+            foreach (var set in Sets)
+            {
+                var parent = Kit.Ui("Set_" + (switcher.switchedSets.Count + 1), canvas.transform);
+                foreach (var (key, prices) in set)
+                    Slot(parent.transform, key, prices);
+                parent.SetActive(switcher.switchedSets.Count == 0);
+                switcher.switchedSets.Add(parent.transform);
+            }
+            // The switch to the next set; each set has its own face on it.
+            var collection = Kit.Button("Collection", canvas.transform, switcher, nameof(BonusSetSwitcher.ForceSwitchSet));
+            switcher.buttonsSets = switcher.switchedSets.Select(s => Kit.Image(s.name, collection.transform).transform).ToList();
+            switcher.buttonsSets[1].gameObject.SetActive(false);
+            switcher.Set("tutorialArrow", Kit.Image("Arrow", collection.transform).gameObject.Inactive().transform);
+            switcher.switchButtonBlocker = Kit.Image("Blocker", collection.transform).transform;
+            switcher.activateOnCompleteFirstSet = Kit.Image("FirstSetComplete", canvas.transform).gameObject.Inactive().transform;
+
+            var bubble = Kit.Image("Bubble", canvas.transform).gameObject.Add<BonusBuyBubble>();
+            bubble.Set("_description", Kit.Text("Description", bubble.transform));
+            bubble.Set("_starPrice", Kit.Image("Star", bubble.transform).gameObject);
+            bubble.Set("_price", Kit.Text("Price", bubble.transform));
+            bubble.transform.position = new Vector3(2000, 2000, 0);
+
+            var panel = Kit.Image("BuyPanel", canvas.transform).gameObject.Add<BonusBuyPanel>().Set("Parent", root);
+            panel.Set("_description", Kit.Text("Description", panel.transform));
+            panel.Set("_price", Kit.Text("Price", panel.transform));
+            Kit.Text("Text", Kit.Button("Buy", panel.transform, panel, nameof(BonusBuyPanel.Buy)).transform, TextReplaceController.GetTextByKey("Bonus_Buy"));
+            Kit.Text("Text", Kit.Button("Cancel", panel.transform, panel, nameof(Panel.Close)).transform, TextReplaceController.GetTextByKey("Profile_Cancel"));
+            panel.gameObject.Inactive();
+
+            Kit.Button("Return", canvas.transform, canvas.Add<BonusSceneReturn>(), nameof(BonusSceneReturn.MoveToMapScene));
+            // The award pop-up: child 0 the icon, child 2 the name.
+            var award = Kit.Ui("AchievmentPanel", canvas.transform).transform;
+            Kit.Image("Icon", award);
+            Kit.Image("Frame", award);
+            Kit.Text("Name", award);
+            Kit.Go("InGameAwards").Add<CInGameAwards>();
+        }
+
+        /// <summary>A slot (its Image takes the clicks) and beside it the stand showing one object per level bought.</summary>
+        static void Slot(Transform set, string key, int[] prices)
+        {
+            var slot = Kit.Image(key, set).gameObject.Add<MultipleBonusBuy>();
+            slot.Set("_key", key).Set("_price", prices.ToList());
+            var stand = Kit.Ui(key + "_stand", set).transform;
+            slot.Set("upgradesList", prices.Select((p, i) => Kit.Image("Upgrade_" + (i + 1), stand).transform).ToList());
+        }
+    }
+}

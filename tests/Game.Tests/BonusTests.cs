@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using game;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BonusTests
+    {
+        const string Set1 = "/Canvas/Set_1/";
+
+        /// <summary>A run at the main menu with a fresh player holding the given properties ("key=value").</summary>
+        static Play Menu(string build, params string[] props)
+        {
+            var play = new Play(build);
+            play.Do("start", "wait 6", "type /ProfileCanvas/CreatePanel/InputField Ann", "click /ProfileCanvas/CreatePanel/OK", "key Escape");
+            foreach (var p in props)
+                ProfileManager.SetProperty(p.Split('=')[0], int.Parse(p.Split('=')[1]));
+            return play;
+        }
+
+        static Play Exhibition(string build, params string[] props)
+        {
+            var play = Menu(build, props);
+            play.Do("load Bonus", "wait 2");
+            return play;
+        }
+
+        [Fact]
+        public void BuyingAnUpgradeSpendsStarsShowsItAndSavesIt()
+        {
+            using var play = Menu(null, "level1_medal=3", "level2_medal=2");
+            play.Do("load MapScene", "wait 2", "click /Canvas/Bonus", "wait 2");
+            Assert.Equal("Bonus", play.Scene);
+            Assert.Equal("Stars \"5\" active", play.Show("/Canvas/Stars"));
+            var awards = CInGameAwards.Achievments;
+            CInGameAwards.Achievments = new List<Achievment> { new Achievment("ach_exhibition", 1, null, "Collector", "ach_exhibition") };
+            try
+            {
+                play.Do("click " + Set1 + "Exhibition_Carousel");
+                Assert.Equal("Price \"2\" active", play.Show("/Canvas/BuyPanel/Price"));
+                Assert.StartsWith("Description \"Add the next piece", play.Show("/Canvas/BuyPanel/Description"));
+                Assert.False(play.Find(Set1 + "Exhibition_Carousel_stand/Upgrade_1").activeSelf);
+                play.Do("click /Canvas/BuyPanel/Buy", "wait 6");
+                Assert.Equal("Name \"Collector\" active", play.Show("/Canvas/AchievmentPanel/Name"));
+            }
+            finally
+            {
+                CInGameAwards.Achievments = awards;
+            }
+            Assert.False(play.Find("/Canvas/BuyPanel").activeSelf);
+            Assert.Equal("Stars \"3\" active", play.Show("/Canvas/Stars"));
+            Assert.True(play.Find(Set1 + "Exhibition_Carousel_stand/Upgrade_1").activeSelf);
+            Assert.False(play.Find(Set1 + "Exhibition_Carousel_stand/Upgrade_2").activeSelf);
+            Assert.Equal("Exhibition_Carousel = 1\nBonusNeedStarCount = 5\nach_exhibition = 1",
+                play.Do("prop Exhibition_Carousel", "prop BonusNeedStarCount", "prop ach_exhibition"));
+            play.Do("click /Canvas/Return", "wait 2");
+            Assert.Equal("MapScene", play.Scene);
+            Assert.Equal("", play.Errors);
+        }
+
+        /// <summary>
+        /// Stars are the medals of levels 1-45 and 1001-1015, none below zero, less the prices of
+        /// every level bought, in hidden sets too; the star count needed next adds the cheapest
+        /// price in sight to what was spent.
+        /// </summary>
+        [Theory]
+        [InlineData(8, 2, "level1_medal=3", "level45_medal=2", "level1001_medal=2", "level1015_medal=1")]
+        [InlineData(0, 2, "level46_medal=3", "level101_medal=3", "level1000_medal=3", "level1016_medal=3")]
+        [InlineData(3, 2, "level1_medal=3", "level2_medal=-1")]
+        [InlineData(2, 14, "level1_medal=3", "level2_medal=3", "level3_medal=3", "level4_medal=3", "Exhibition_Carousel=2", "Exhibition_Locomotive=1")]
+        public void StarsAreTheCountedMedalsLessWhatWasBought(int stars, int need, params string[] props)
+        {
+            using var play = Exhibition(null, props);
+            Assert.Equal($"Stars \"{stars}\" active", play.Show("/Canvas/Stars"));
+            Assert.Equal("BonusNeedStarCount = " + need, play.Do("prop BonusNeedStarCount"));
+        }
+
+        [Fact]
+        public void AnUpgradeTheStarsDoNotPayForDoesNotOpen()
+        {
+            using var play = Exhibition(null, "level1_medal=1");
+            play.Do("click " + Set1 + "Exhibition_Carousel");
+            Assert.False(play.Find("/Canvas/BuyPanel").activeSelf);
+            Assert.Equal("Exhibition_Carousel = 0", play.Do("prop Exhibition_Carousel"));
+        }
+
+        [Theory]
+        [InlineData("STANDART", false)]
+        [InlineData("STANDART COLLECTION", true)]
+        public void TheCollectionOpensTheNextSetOnceOneIsSoldOut(string build, bool opened)
+        {
+            using var play = Exhibition(build, "level1_medal=3", "level2_medal=3", "level3_medal=3", "Exhibition_Carousel=2");
+            play.Do("click " + Set1 + "Exhibition_Balloon", "click /Canvas/BuyPanel/Buy");
+            Assert.True(play.Find("/Canvas/FirstSetComplete").activeSelf);
+            play.Do("click /Canvas/Collection");
+            Assert.Equal(opened, play.Find("/Canvas/Set_2").activeSelf);
+            Assert.Equal(!opened, play.Find("/Canvas/Set_1").activeSelf);
+            play.Do("load Bonus", "wait 2");
+            Assert.Equal(opened, play.Find("/Canvas/Set_2").activeSelf);
+        }
+    }
+}

@@ -20,7 +20,7 @@ namespace game
         /// <summary>
         /// Relative path, resolved against the process working directory.
         /// </summary>
-        public string resource_path = @"assets\music";
+        public string resource_path = "assets/music";
         private string document_path;
         void Awake()
         {
@@ -98,7 +98,7 @@ namespace game
             if (!Directory.Exists(document_path)) 
                 Directory.CreateDirectory(document_path);
             
-            Process.Start(document_path);
+            Process.Start(new ProcessStartInfo(document_path) { UseShellExecute = true });
         }
 
         public void copyFile(Button button)
@@ -108,9 +108,9 @@ namespace game
             if (!Directory.Exists(document_path)) 
                 Directory.CreateDirectory(document_path);
 
-            // A leading backslash is added because the folders are joined to the file name with
+            // A leading slash is added because the folders are joined to the file name with
             // plain string concatenation.
-            string filePath = @"\" + button.name + ".mp3";
+            string filePath = "/" + button.name + ".mp3";
             // Existing copies are never overwritten, and a track with no source file is skipped
             // without an error.
             if (!File.Exists(document_path+filePath) && File.Exists(resource_path + filePath))

@@ -123,7 +123,7 @@ public class CWallpaperController : MonoBehaviour
         {
             Directory.CreateDirectory(document_path);
         }
-        System.Diagnostics.Process.Start(document_path);
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(document_path) { UseShellExecute = true });
     }
 
     private string getFullName()

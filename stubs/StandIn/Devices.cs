@@ -1,4 +1,5 @@
 // Stand-in for the player's input devices: the host holds keys and buttons and moves the mouse between frames.
+using System.Linq;
 using UnityEngine;
 
 namespace StandIn
@@ -17,5 +18,18 @@ namespace StandIn
 
         /// <summary>Mouse position in screen pixels, as Input.mousePosition reports it.</summary>
         public static void SetMousePosition(Vector3 position) => Input.mouse = position;
+
+        /// <summary>The window gains or loses focus: OnApplicationFocus to every behaviour of an active object.</summary>
+        public static void SetFocus(bool focus)
+        {
+            foreach (var go in Lifecycle.LiveObjects())
+            {
+                foreach (var c in go.components.ToArray())
+                {
+                    if (c is MonoBehaviour mb && mb.awoken && Object.Alive(mb) && go.activeInHierarchy)
+                        Messages.Send(mb, "OnApplicationFocus", focus);
+                }
+            }
+        }
     }
 }

@@ -96,6 +96,7 @@ namespace game
             AddResource(CLevelConfig.Instance.start_resorce, new Vector3(-10, -10, -10), false);
             UpdateResourceStrings();
             AddAllObjects();
+            CLevelConfig.Instance.skills.ForEach(s => CSkillController.ActivateSkill(s.type));
             if (transform.Find("fireworks"))
             {
                 fireworks = transform.Find("fireworks");

@@ -9,16 +9,12 @@ namespace game
         public string DialogKey;
         CDialog dialog;
         /// <summary>
-        /// The dialog only starts later, in Update, and only if the game was paused when this was
-        /// called.
+        /// The dialog only starts later, in Update, once the game is not paused.
         /// </summary>
         public void StartInGameDialog(CDialog _dialog)
         {
             dialog = _dialog;
-            if (Time.timeScale == 0)
-            {
-                isDelaedStart = true;
-            }
+            isDelaedStart = true;
         }
 
         private void Update()

@@ -244,6 +244,7 @@ namespace Host
                 bubble.Set(row, Row(row, b.transform, row == "NowRow" || row == "AfterRow" ? 2 : 1));
             bubble.Set("Picture", Kit.Image("Picture", b.transform));
             bubble.Set("ProgressBar", Kit.Image("ProgressBar", Kit.Ui("Back", Kit.Ui("Progress", b.transform).transform).transform));
+            bubble.BubleClickSound = Kit.Clip("bubble_click");
             bubble.PeopleTypeToSprite = new[] { "worker", "hero", "time" }.Select(n => Kit.Sprite(n + "_icon")).ToArray();
         }
 

@@ -17,10 +17,10 @@ namespace Host
             var tools = Kit.Sprite("tools");
             var (_, level) = LevelKit.Common(LevelKit.Res(10), new[] { LevelKit.Objective("castle"), LevelKit.Objective(tools, 4) }, SkillType.bonus_worker, SkillType.bonus_time);
             level.GetComponent<InGameDialog>().endLevelDialog = LevelKit.Dialog("level_1_end_", "Mayor");
-            LevelKit.Waypoints(new[] { new Vector3(-6, -3), new Vector3(-3, -3), new Vector3(0, -3), new Vector3(3, -3), new Vector3(-3, 0.5f), new Vector3(1, 1) },
+            LevelKit.Waypoints(new[] { new Vector3(-6, -3), new Vector3(-3, -3), new Vector3(0, -3), new Vector3(3, -3), new Vector3(-3, 0), new Vector3(1, 1) },
                 0, 1, 1, 2, 2, 3, 1, 4, 2, 5, 4, 5);
             LevelKit.Home(new Vector3(-6.5f, -3.5f), new Vector3(-6, -3), 2);
-            LevelKit.Building("farm", new Vector3(-3, 1.3f), 0, LevelKit.State("harvest", LevelKit.Res(), LevelKit.Res(10), 2));
+            LevelKit.Building("farm", new Vector3(-3, 0.8f), 0, LevelKit.State("harvest", LevelKit.Res(), LevelKit.Res(10), 2));
             var repair = LevelKit.State("repair", LevelKit.Res(5), LevelKit.Res(), 2);
             repair.interaction.EndInteraction = new UnityEvent();
             Kit.Wire(repair.interaction.EndInteraction, level, nameof(CLevelController.ShowScrollPanel), Kit.Sprite("Scroll_level_1"));

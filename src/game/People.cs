@@ -244,7 +244,7 @@ namespace game
 
 			// Recurses until a target differs from the current position; once arrived, Move exits
 			// through isArrived.
-			if(target == transform.position)
+			if(!isArrived && target == transform.position)
 				return GetNextTarget();
 
 			return target;

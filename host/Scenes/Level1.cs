@@ -1,6 +1,5 @@
 using game;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Host
 {
@@ -22,7 +21,6 @@ namespace Host
             LevelKit.Home(new Vector3(-6.5f, -3.5f), new Vector3(-6, -3), 2);
             LevelKit.Building("farm", new Vector3(-3, 0.8f), 0, LevelKit.State("harvest", LevelKit.Res(), LevelKit.Res(10), 2));
             var repair = LevelKit.State("repair", LevelKit.Res(5), LevelKit.Res(), 2);
-            repair.interaction.EndInteraction = new UnityEvent();
             Kit.Wire(repair.interaction.EndInteraction, level, nameof(CLevelController.ShowScrollPanel), Kit.Sprite("Scroll_level_1"));
             var work = LevelKit.State("work", LevelKit.Res(5), LevelKit.Res(0, 10) + LevelKit.Res(tools, 2), 3);
             LevelKit.Building("workshop", new Vector3(3.5f, -2.2f), 1, repair, work);

@@ -8,9 +8,11 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Interaction = Interactable.Interaction;
 using RequiredWorker = Interactable.RequiredWorker;
 using StageIncom = Interactable.StageIncom;
 using StagePrice = Interactable.StagePrice;
+using UnityEventFloat = Interactable.UnityEventFloat;
 
 namespace Host
 {
@@ -126,7 +128,7 @@ namespace Host
             level.end_level_clip = Kit.Clip("end_level", 3);
 
             var ui = Kit.Ui("InterfacePanel", t).Add<Panel>();
-            level.resource_text = Base.Select((s, i) => Kit.Text(s.name, ui.transform, "0")).ToList();
+            level.resource_text = Base.Select(s => Kit.Text(s.name, ui.transform, "0")).ToList();
             for (int i = 0; i < level.resource_text.Count; i++)
                 level.resource_text[i].transform.localPosition = new Vector3(-800 + 160 * i, 480);
             Inventory(ui.transform);
@@ -338,14 +340,15 @@ namespace Host
             return spec;
         }
 
-        /// <summary>A state: its price, income, work time and how many workers it needs.</summary>
+        /// <summary>A state: its price, income, work time and how many workers it needs; its events can be wired at once.</summary>
         public static State State(string name, ResourceList price, ResourceList income, float workTime, int workers = 1) => new State
         {
             StateName = name,
             Price = new StagePrice { Resources = price },
             Incom = new StageIncom { Resources = income },
             RequiredWorkers = Enumerable.Repeat(new RequiredWorker { workerType = E_PEOPLE_TYPE.E_WORKER, Animation = "work" }, workers).ToList(),
-            WorkTime = workTime
+            WorkTime = workTime,
+            interaction = new Interaction { StartWorkingInteraction = new UnityEvent(), StartInteraction = new UnityEventFloat(), EndInteraction = new UnityEvent() }
         };
 
         /// <summary>

@@ -4,6 +4,7 @@ using Host;
 using Interactable;
 using UnityEngine;
 using Xunit;
+using Image = UnityEngine.UI.Image;
 
 namespace Game.Tests
 {
@@ -78,7 +79,7 @@ namespace Game.Tests
             Until(play, () => worker.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(1).IsName("Work"));
             Assert.Equal(CWaypoints.Instance.points[4].position, worker.transform.position - Vector3.forward * worker.transform.position.z);
             play.Do("wait 1", "leave", "hover /farm");
-            Assert.InRange(play.Find("/LevelCanvas/Bubble/Progress/Back/ProgressBar").GetComponent<UnityEngine.UI.Image>().fillAmount, 0.1f, 0.9f);
+            Assert.InRange(play.Find("/LevelCanvas/Bubble/Progress/Back/ProgressBar").GetComponent<Image>().fillAmount, 0.1f, 0.9f);
             Until(play, () => Pile);
             play.Do("wait 1");
             var jumped = Pile.transform.position - play.Find("/farm").transform.position;
@@ -92,7 +93,7 @@ namespace Game.Tests
 
             play.Do("click /workshop", "wait 10", "click /LevelCanvas/scroll_panel/close", "click /workshop", "wait 14");
             Assert.Equal("food_res=10 wood_res=10 stone_res=0 gold_res=0 iron_res=0 tools=2", play.Do("res"));
-            Assert.Equal("tools", play.Find("/LevelCanvas/InterfacePanel/Inventory/slot1/icon").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.Equal("tools", play.Find("/LevelCanvas/InterfacePanel/Inventory/slot1/icon").GetComponent<Image>().sprite.name);
             Assert.Equal("2", Text(play, "/LevelCanvas/InterfacePanel/Inventory/slot1/count"));
         }
 
@@ -101,7 +102,7 @@ namespace Game.Tests
         {
             using var play = Playing();
             play.Do("click /castle", "wait 0.5");
-            Assert.Equal("wood_res", play.Find("/LevelCanvas/Bubble/NeedRowDeficit/icon1").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.Equal("wood_res", play.Find("/LevelCanvas/Bubble/NeedRowDeficit/icon1").GetComponent<Image>().sprite.name);
             Assert.Equal("14", Text(play, "/LevelCanvas/Bubble/NeedRowDeficit/count1"));
             Assert.False(Active(play, "/castle/CheckMark(Clone)"));
             Assert.All(CUnitController.Instance.GetWorkers(), w => Assert.True(w.IsInHome()));
@@ -239,7 +240,7 @@ namespace Game.Tests
             play.Do("click /workshop", "wait 10");
             Assert.True(Active(play, "/LevelCanvas/scroll_panel"));
             Assert.StartsWith("Under the workbench", Text(play, "/LevelCanvas/scroll_panel/Text"));
-            Assert.Equal("Scroll_level_1", play.Find("/LevelCanvas/scroll_panel/Image").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.Equal("Scroll_level_1", play.Find("/LevelCanvas/scroll_panel/Image").GetComponent<Image>().sprite.name);
             Assert.Equal(0, Time.timeScale);
             play.Do("click /LevelCanvas/scroll_panel/close");
             Assert.False(Active(play, "/LevelCanvas/scroll_panel"));

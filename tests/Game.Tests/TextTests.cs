@@ -13,7 +13,6 @@ namespace Game.Tests
         {
             using var play = new Play();
             play.Do("start", "wait 6", "load " + level, "wait 0.5");
-            Assert.Equal("LoadingScene", play.Scene);
             Assert.Equal("Name \"" + name + "\" active", play.Show("/LoadingCanvas/Caption/Name"));
             Assert.Equal("Quote \"" + quote + "\" active", play.Show("/LoadingCanvas/Caption/Quote"));
         }

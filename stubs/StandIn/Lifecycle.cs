@@ -31,7 +31,9 @@ namespace StandIn
             buildDepth = 0;
         }
 
-        internal static IEnumerable<GameObject> LiveObjects() => objects.Where(g => !g.destroyed && !g.isAsset).ToArray();
+        internal static IEnumerable<GameObject> LiveObjects() => objects.Where(g => !g.destroyed && !InAsset(g)).ToArray();
+
+        static bool InAsset(GameObject go) => go.transform.root.gameObject.isAsset;
 
         internal static void Register(GameObject go)
         {
@@ -40,7 +42,7 @@ namespace StandIn
             built?.Add(go);
         }
 
-        static bool Deferred(GameObject go) => buildDepth > 0 || go.transform.root.gameObject.isAsset;
+        static bool Deferred(GameObject go) => buildDepth > 0 || InAsset(go);
 
         /// <summary>Runs a builder with activation held back, then wakes what it made, as a scene load does.</summary>
         internal static void Build(Action builder)
@@ -63,7 +65,7 @@ namespace StandIn
             built = outer;
             foreach (var go in made)
             {
-                if (Object.Alive(go) && !go.transform.root.gameObject.isAsset)
+                if (Object.Alive(go) && !InAsset(go))
                 {
                     foreach (var c in go.components)
                         Serializer.FillDefaults(c);
@@ -71,7 +73,7 @@ namespace StandIn
             }
             foreach (var go in made)
             {
-                if (Object.Alive(go) && !go.transform.root.gameObject.isAsset && go.activeInHierarchy)
+                if (Object.Alive(go) && !InAsset(go) && go.activeInHierarchy)
                     ActivateObject(go);
             }
         }
@@ -204,7 +206,7 @@ namespace StandIn
         {
             foreach (var go in objects.ToArray())
             {
-                if (go.destroyed || go.isAsset || !go.activeInHierarchy)
+                if (go.destroyed || InAsset(go) || !go.activeInHierarchy)
                     continue;
                 foreach (var c in go.components.ToArray())
                 {
@@ -292,7 +294,7 @@ namespace StandIn
         }
 
         internal static IEnumerable<GameObject> Roots(Scene scene) =>
-            objects.Where(g => !g.destroyed && !g.isAsset && g.transform.parentValue == null && g.sceneValue == scene).ToArray();
+            objects.Where(g => !g.destroyed && !InAsset(g) && g.transform.parentValue == null && g.sceneValue == scene).ToArray();
 
         internal static bool MatchesPath(Transform t, string[] path, bool rooted)
         {

@@ -1,13 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
 using game;
+using Interactable;
 using UnityEngine;
 
 namespace Host
 {
     /// <summary>
-    /// The exhibition bought with stars: two sets of upgrade slots, the buy panel and the price
-    /// bubble, the set switch and the way back to the map, each with only what its scripts look up.
+    /// What the stars buy. The exhibition: two sets of upgrade slots, the buy panel and the price
+    /// bubble, the set switch and the way back to the map. The Town: level 0, run as a level,
+    /// whose buildings are upgraded with the stars earned.
     /// </summary>
     public static class BonusScenes
     {
@@ -65,6 +67,27 @@ namespace Host
             Kit.Image("Frame", award);
             Kit.Text("Name", award);
             Kit.Go("InGameAwards").Add<CInGameAwards>();
+        }
+
+        /// <summary>
+        /// The Town: the stars earned are its one resource (StarCounter), and each building, open
+        /// once its level has a medal, takes four upgrades, the fourth only in the collection.
+        /// </summary>
+        [Scene("Town")]
+        public static void Town()
+        {
+            var star = Kit.Sprite("star");
+            // StarCounter puts the stars earned in place of the first start resource.
+            var (config, _) = LevelKit.Common(LevelKit.Res(star, 1), new CObective[0]);
+            config.gameObject.Add<StarCounter>();
+            LevelKit.Waypoints(new[] { new Vector3(-6, -3), new Vector3(-3, -3), new Vector3(0, -3), new Vector3(3, -3) }, 0, 1, 1, 2, 2, 3);
+            LevelKit.Home(new Vector3(-6.5f, -3.5f), new Vector3(-6, -3), 1);
+            foreach (var (name, level, x) in new[] { ("church", 0, -3), ("school", 1, 0), ("bank", 2, 3) })
+            {
+                var states = Enumerable.Range(1, 4).Select(i => LevelKit.State("upgrade_" + i, LevelKit.Res(star, i), LevelKit.Res(), 2)).ToArray();
+                var building = LevelKit.Building(name, new Vector3(x, -1), -1, states).gameObject.Add<TownUpgradeController>();
+                building.Set("blockLevel", level).Set("upgradeKey", "Town_" + name);
+            }
         }
 
         /// <summary>A slot (its Image takes the clicks) and beside it the stand showing one object per level bought.</summary>

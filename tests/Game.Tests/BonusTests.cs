@@ -25,6 +25,14 @@ namespace Game.Tests
             return play;
         }
 
+        /// <summary>The Town started for a player with the given properties, its start panel closed.</summary>
+        static Play Town(string build, params string[] props)
+        {
+            var play = Menu(build, props);
+            play.Do("load Town", "wait 2", "click /LevelCanvas/StartPanel/play_button");
+            return play;
+        }
+
         [Fact]
         public void BuyingAnUpgradeSpendsStarsShowsItAndSavesIt()
         {
@@ -97,6 +105,60 @@ namespace Game.Tests
             Assert.Equal(!opened, play.Find("/Canvas/Set_1").activeSelf);
             play.Do("load Bonus", "wait 2");
             Assert.Equal(opened, play.Find("/Canvas/Set_2").activeSelf);
+        }
+
+        [Fact]
+        public void AnUpgradeInTheTownPaysStarsAndIsReplayedOnTheNextVisit()
+        {
+            using var play = Town(null, "level1_medal=3", "level101_medal=2", "level1010_medal=1", "Town_church=1");
+            Assert.Equal("star=5", play.Do("res"));
+            Assert.Equal("ach_town = 1", play.Do("prop ach_town"));
+            play.Do("click /school", "wait 0.5");
+            Assert.Equal("star=4", play.Do("res"));
+            play.Do("wait 8");
+            Assert.Equal("Town_school = 1", play.Do("prop Town_school"));
+
+            play.Do("leave", "load Town", "wait 2", "click /LevelCanvas/StartPanel/play_button", "hover /school", "wait 0.5");
+            Assert.Equal("star=4", play.Do("res"));
+            Assert.Equal("ach_town = 2", play.Do("prop ach_town"));
+            Assert.Equal("count1 \"2\" active", play.Show("/LevelCanvas/Bubble/NeedRow/count1"));
+            Assert.Equal("", play.Errors);
+        }
+
+        /// <summary>The Town's stars are the medals of levels 1-50, 101-105 and 1001-1010, none below zero.</summary>
+        [Theory]
+        [InlineData("star=6", "level50_medal=2", "level105_medal=1", "level1010_medal=3")]
+        [InlineData("star=0", "level51_medal=3", "level106_medal=3", "level1011_medal=3", "level2_medal=-2")]
+        public void TheTownStartsWithTheStarsOfItsLevels(string stars, params string[] props)
+        {
+            using var play = Town(null, props);
+            Assert.Equal(stars, play.Do("res"));
+        }
+
+        /// <summary>A building opens with a medal on its level (none for the church), or with the map cheats.</summary>
+        [Theory]
+        [InlineData(null, "level1001_medal=3", "bank", false)]
+        [InlineData(null, "level2_medal=3", "bank", true)]
+        [InlineData(null, "level1001_medal=3", "church", true)]
+        [InlineData("STANDART MAP_CHEATS", "level1001_medal=3", "bank", true)]
+        public void ABuildingOpensWithAMedalOnItsLevel(string build, string medal, string building, bool open)
+        {
+            using var play = Town(build, medal);
+            play.Do("hover /" + building, "wait 0.5");
+            Assert.Equal(!open, play.Show("/LevelCanvas/Bubble/Title").Contains("\nOpens after level 2"));
+            play.Do("click /" + building, "wait 0.5");
+            Assert.Equal(open ? "star=2" : "star=3", play.Do("res"));
+        }
+
+        [Theory]
+        [InlineData("STANDART", "star=9", 3)]
+        [InlineData("STANDART COLLECTION", "star=5", 4)]
+        public void OnlyTheCollectionTakesAFourthUpgrade(string build, string stars, int upgrades)
+        {
+            using var play = Town(build, "level1_medal=3", "level2_medal=3", "level3_medal=3", "level4_medal=3", "level5_medal=3", "Town_church=3");
+            play.Do("click /church", "wait 8");
+            Assert.Equal(stars, play.Do("res"));
+            Assert.Equal("Town_church = " + upgrades, play.Do("prop Town_church"));
         }
     }
 }

@@ -78,6 +78,8 @@ namespace Host
             var bonus = Kit.Button("Bonus", canvas.transform);
             Kit.Wire(bonus.onClick, map, nameof(CMapScene.MoveToGame), bonus);
             Kit.Image("BonusExclamation", bonus.transform);
+            var town = Kit.Button("Town", canvas.transform);
+            Kit.Wire(town.onClick, map, nameof(CMapScene.MoveToGame), town);
             Kit.Button("Play", canvas.transform, map, nameof(CMapScene.PlayLastLevel));
             Kit.Button("Menu", canvas.transform, map, nameof(CMapScene.MoveBackToMenu));
             Kit.Button("Quit", canvas.transform, map, nameof(CMapScene.Quit));

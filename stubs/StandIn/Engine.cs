@@ -77,6 +77,7 @@ namespace StandIn
             FrameCount++;
             Time.Advance(FixedStep);
             Input.BeginFrame();
+            Lifecycle.RunStarts();
             BeforeUpdate?.Invoke();
             Lifecycle.RunStarts();
             Lifecycle.Broadcast("Update");

@@ -83,12 +83,7 @@ namespace Host
             Hover(Kit.Button("ArrowRight", canvas.transform).gameObject, arrows, nameof(MoveImage.RightMove), null, arrows, nameof(MoveImage.StopMove));
             Kit.Image("CollectorsEdition", canvas.transform).gameObject.Add<DestroyIf>().Set("NeedBuildType", BUILDS_TYPE.COLLECTION);
 
-            // The awards panel: AwardsControl four levels below it; the awards job fills it.
-            var awards = Kit.Ui("AwardsPanel", canvas.transform).transform;
-            foreach (var part in new[] { "Window", "Scroll", "Viewport", "Awards" })
-                awards = Kit.Ui(part, awards).transform;
-            awards.gameObject.Add<AwardsControl>();
-            Kit.Go("InGameAwards").Add<CInGameAwards>();
+            AwardScenes.Map(map, canvas.transform);
         }
 
         /// <summary>A group of level buttons in a row at height y, with its roads and pointer.</summary>

@@ -118,7 +118,7 @@ namespace game
         {
             // Only scenes whose names contain these words supply a popup panel; other scenes keep
             // the old reference.
-            if (scene.name.Contains("Level") || scene.name.Contains("Bonus"))
+            if (scene.name.Contains("evel") || scene.name.Contains("Bonus"))
             {
                 GameObject GO = GameObject.Find("AchievmentPanel");
                 if (!GO) return;
@@ -197,7 +197,7 @@ namespace game
             // first waits 2 s with showTime 3.
             float curTime = lastStartTime + showTime - Time.unscaledTime;
             StartCoroutine(MovePanel(achiev, curTime, panel));
-            lastStartTime = Time.unscaledTime + showTime;
+            lastStartTime = Time.unscaledTime + Mathf.Max(curTime, 0f);
         }
 
         IEnumerator MovePanel(Achievment achiev, float waitTime, RectTransform panel)

@@ -25,17 +25,26 @@ namespace Game.Tests
         static Color Tint(Play play, string award) => play.Find(Awards + award + "/medal").GetComponent<Image>().color;
 
         /// <summary>The names the popup shows, one a frame while it is up, over the seconds.</summary>
-        static List<string> Popups(Play play, float seconds)
+        static List<string> Popups(Play play, float seconds, string path = "/Canvas/AchievmentPanel")
         {
-            var panel = play.Find("/Canvas/AchievmentPanel").transform;
+            var panel = play.Find(path).transform;
+            float down = panel.localPosition.y;
             var shown = new List<string>();
             for (int i = 0; i < seconds * 30; i++)
             {
                 play.Do("frames 1");
-                if (panel.localPosition.y > -5.9f)
+                if (panel.localPosition.y > down + 0.1f)
                     shown.Add(panel.GetChild(2).GetComponent<Text>().text);
             }
             return shown;
+        }
+
+        /// <summary>level_1 past its briefing, for a player who has seen the map with the given properties.</summary>
+        static Play Level(params string[] props)
+        {
+            var play = Map(props);
+            play.Do("load level_1", "wait 2", "click /LevelCanvas/DialogPanel/skip", "click /LevelCanvas/StartPanel/play_button");
+            return play;
         }
 
         [Fact]
@@ -86,6 +95,44 @@ namespace Game.Tests
             Assert.Equal(new[] { "A Perfect Start", "Owl Watcher" }, shown.Distinct());
             Assert.InRange(shown.Count(s => s == "A Perfect Start"), 80, 90);
             Assert.InRange(shown.Count(s => s == "Owl Watcher"), 80, 90);
+        }
+
+        [Fact]
+        public void IncomeInALevelPopsUpAReachedAwardAndTheResultAddsTheRest()
+        {
+            using var play = Level("ach_food=45");
+            play.Do("click /farm");
+            Assert.Contains("Harvest Home", Popups(play, 16, "/TopBar/AchievmentPanel"));
+            Assert.Equal("ach_food = 55", play.Do("prop ach_food"));
+            play.Do("click /farm", "wait 14");
+            CLevelController.Instance.SetLevelComplete();
+            play.Do("wait 1", "click /LevelCanvas/DialogPanel/next", "click /LevelCanvas/StartPanel/play_button", "wait 3.5");
+            ProfileManager.LoadProfile("Ann");
+            Assert.Equal("ach_food = 65", play.Do("prop ach_food"));
+            Assert.Equal("", play.Errors);
+        }
+
+        /// <summary>
+        /// Which award an income counts for: a shown resource by its name less "_res", a hidden one
+        /// (1x1 sprite) by its own name, the workers' strokes and train loads by theirs; unlisted awards none.
+        /// </summary>
+        [Theory]
+        [InlineData("wood_res", false, "ach_wood")]
+        [InlineData("farmer_stroke", true, "ach_people")]
+        [InlineData("indian_stroke", true, "ach_people")]
+        [InlineData("train_load_objective", true, "ach_road_1")]
+        [InlineData("ach_wigwam", true, "ach_wigwam")]
+        [InlineData("iron_res", false, "ach_iron")]
+        public void AnIncomeCountsForItsAward(string resource, bool hidden, string award)
+        {
+            using var play = Level();
+            var res = new ResourceList();
+            res.AddResource(Host.Kit.Sprite(resource, hidden ? 1 : 64, hidden ? 1 : 64), 3);
+            // Each pass counts only its own kind, so the income counts once.
+            CLevelController.Instance.AddResource(res);
+            CLevelController.Instance.AddHiddenResources(res);
+            CInGameAwards.Instance.SaveResults();
+            Assert.Equal(award == "ach_iron" ? 0 : 3, ProfileManager.GetProperty(award));
         }
 
         [Fact]

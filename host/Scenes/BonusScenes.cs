@@ -61,12 +61,7 @@ namespace Host
             panel.gameObject.Inactive();
 
             Kit.Button("Return", canvas.transform, canvas.Add<BonusSceneReturn>(), nameof(BonusSceneReturn.MoveToMapScene));
-            // The award pop-up: child 0 the icon, child 2 the name.
-            var award = Kit.Ui("AchievmentPanel", canvas.transform).transform;
-            Kit.Image("Icon", award);
-            Kit.Image("Frame", award);
-            Kit.Text("Name", award);
-            Kit.Go("InGameAwards").Add<CInGameAwards>();
+            AwardScenes.Popup(canvas.transform);
         }
 
         /// <summary>

@@ -106,11 +106,7 @@ namespace Host
             timer.medalAnimator = new Animator[3];
             timer.whistleAnimator = Kit.Ui("whistle", timing.transform).Add<Animator>();
             timer.Timeout = Kit.Clip("timeout");
-            Kit.Go("Awards").Add<CInGameAwards>();
-            var panel = Kit.Ui("AchievmentPanel", top.transform);
-            Kit.Image("icon", panel.transform);
-            Kit.Image("back", panel.transform);
-            Kit.Text("name", panel.transform);
+            AwardScenes.Popup(top.transform);
             Kit.Text("WorkerCountText", Kit.Canvas("WorkerCount").transform);
         }
 

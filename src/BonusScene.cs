@@ -41,6 +41,8 @@ public class BonusScene : MonoBehaviour
                 achCount++;
             _starsCount -= price;
         }
+        foreach (BonusBuy bonusBuy in GetComponentsInChildren<BonusBuy>(true))
+            _starsCount -= bonusBuy.Inityalyze(this);
         
         // Runs before OnChange so the achievement count is already raised when OnChange
         // recalculates.
@@ -79,6 +81,8 @@ public class BonusScene : MonoBehaviour
         {
             bonusBuy.SetBuyImage(_starsCount);
         }
+        foreach (BonusBuy bonusBuy in GetComponentsInChildren<BonusBuy>(true))
+            bonusBuy.SetBuyImage(_starsCount);
     }
 
     private void SubStars(int count)

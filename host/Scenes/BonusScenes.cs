@@ -36,6 +36,12 @@ namespace Host
                 var parent = Kit.Ui("Set_" + (switcher.switchedSets.Count + 1), canvas.transform);
                 foreach (var (key, prices) in set)
                     Slot(parent.transform, key, prices);
+                if (switcher.switchedSets.Count == 0)
+                {
+                    // The single item: its own image (owned or not) and a second one, dimmed while unaffordable.
+                    var single = Kit.Image("Exhibition_Fountain", parent.transform).gameObject.Add<BonusBuy>().Set("_key", "Exhibition_Fountain").Set("_price", 3);
+                    Kit.Image("Price", single.transform);
+                }
                 parent.SetActive(switcher.switchedSets.Count == 0);
                 switcher.switchedSets.Add(parent.transform);
             }

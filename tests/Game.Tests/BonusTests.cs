@@ -84,6 +84,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSingleItemIsBoughtOnce()
+        {
+            using var play = Exhibition(null, "level1_medal=3", "level2_medal=2");
+            var price = play.Find(Set1 + "Exhibition_Fountain/Price").GetComponent<UnityEngine.UI.Image>();
+            Assert.Equal(UnityEngine.Color.white, price.color);
+            play.Do("click " + Set1 + "Exhibition_Fountain", "click /Canvas/BuyPanel/Buy", "wait 1");
+            Assert.Equal("Stars \"2\" active", play.Show("/Canvas/Stars"));
+            Assert.Equal("Exhibition_Fountain = 1", play.Do("prop Exhibition_Fountain"));
+            Assert.False(price.enabled);
+            play.Do("click " + Set1 + "Exhibition_Fountain");
+            Assert.False(play.Find("/Canvas/BuyPanel").activeSelf);
+        }
+
+        [Fact]
         public void AnUpgradeTheStarsDoNotPayForDoesNotOpen()
         {
             using var play = Exhibition(null, "level1_medal=1");

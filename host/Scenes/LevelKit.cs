@@ -79,6 +79,7 @@ namespace Host
         public static (CLevelConfig config, CLevelController level) Common(ResourceList start, CObective[] objectives, params SkillType[] skills)
         {
             Kit.Camera();
+            Kit.Go("BG Camera").Add<Camera>();
             var config = Kit.Go("LevelConfig").Add<CLevelConfig>();
             config.start_resorce = start;
             config.objectives = objectives.ToList();
@@ -125,6 +126,7 @@ namespace Host
             var bubble = canvas.Add<CBubble>();
             var dialog = canvas.Add<CDialog>();
             canvas.Add<InGameDialog>();
+            canvas.Add<CLevelCheats>().cheatsResources = Base;
             level.end_level_clip = Kit.Clip("end_level", 3);
 
             var ui = Kit.Ui("InterfacePanel", t).Add<Panel>();

@@ -56,12 +56,6 @@ namespace game
                 {
                     parent.ArowDeactiv();
                 }
-                else
-                {
-                    // Together with the listener added below, a button found by name is registered
-                    // twice, so each click counts down twice.
-                    tipButton.onClick.AddListener(() => DecreaseStopCount());
-                }
             }
             if (tipButton)
                 tipButton.onClick.AddListener(() => DecreaseStopCount());

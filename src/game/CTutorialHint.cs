@@ -193,6 +193,7 @@ namespace game
 
         void chainOff()
         {
+            isChainEnd = true;
             HintOff();
             if(nextHint)
             {

@@ -3,6 +3,7 @@ using game;
 using Interactable;
 using StandIn;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -54,7 +55,7 @@ namespace Host
             Kit.Button("off", first.transform.GetChild(0), control, nameof(CTutorialControl.OffTutorial));
             var hint = first.nextHint = Hint(2, LevelKit.Res(),
                 new TutorialArrowConfig { tipObjectName = "menu_button", stopCount = 1 },
-                new TutorialArrowConfig { tipButton = menu.Find("continue").GetComponent<UnityEngine.UI.Button>(), stopCount = 1 });
+                new TutorialArrowConfig { tipButton = menu.Find("continue").GetComponent<Button>(), stopCount = 1 });
             hint.isPanelTutorial = true;
             hint = hint.nextHint = Hint(3, LevelKit.Res(5), At(workshop, 2));
             hint = hint.nextHint = Hint(4, LevelKit.Res(), new TutorialArrowConfig[0]);

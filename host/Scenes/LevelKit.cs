@@ -175,7 +175,7 @@ namespace Host
             Kit.Text("Text", scroll.transform);
             Kit.Image("Image", scroll.transform);
             Kit.Button("close", scroll.transform, level, nameof(CLevelController.ShowScrollPanel), Kit.Sprite("scroll_close"));
-            Kit.Text("first_text", SubPanel("new_puzzle_panel", t, ui).transform);
+            Kit.Text("first_text", SubPanel("new_puzzle_panel", t, ui).transform).gameObject.SetActive(false);
             Kit.Text("level_number_text", t);
             Kit.Go("fireworks", t);
 
@@ -266,7 +266,7 @@ namespace Host
         /// <summary>The income pile a building drops: it jumps aside, then flies to its counter.</summary>
         static InteractableObject Pile()
         {
-            var pile = LevelObject("pile", Vector3.zero, State("", Res(), Res(), 1, 0));
+            var pile = LevelObject<WorkerController>("pile", Vector3.zero, State("", Res(), Res(), 1, 0));
             pile.gameObject.Add<GetIncomController>();
             pile.gameObject.Add<Moover>();
             return Engine.MakeAsset(pile);
@@ -357,7 +357,7 @@ namespace Host
         /// </summary>
         public static InteractableObject Building(string name, Vector3 position, int cycleIndex, params State[] states)
         {
-            var building = LevelObject(name, position, states);
+            var building = LevelObject<WorkerController>(name, position, states);
             building.GetComponent<StateController>().CycleIndex = cycleIndex;
             var interaction = building.GetComponent<InteractionController>();
             void On(string evt, Object target, string method) => Kit.Wire((UnityEventBase)Kit.Get(interaction, evt), target, method);
@@ -370,14 +370,14 @@ namespace Host
             return building;
         }
 
-        /// <summary>The parts every level object has; a dangerWeight of 0 keeps its road point free.</summary>
-        static InteractableObject LevelObject(string name, Vector3 position, params State[] states)
+        /// <summary>The parts every level object has, with T as its worker controller; a dangerWeight of 0 keeps its road point free.</summary>
+        public static InteractableObject LevelObject<T>(string name, Vector3 position, params State[] states) where T : WorkerController
         {
             var go = Kit.Go(name, position);
             var obj = go.Add<InteractableObject>().Set("nameTitle", name + "_title").Set("dangerWeight", 0);
             obj.Name = name;
             go.Add<StateController>().Set("states", states.ToList());
-            go.Add<WorkerController>();
+            go.Add<T>();
             go.Add<InteractionController>();
             go.Add<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
             var image = Kit.Go("image", go.transform);

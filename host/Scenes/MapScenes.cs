@@ -135,7 +135,6 @@ namespace Host
         }
 
         /// <summary>Empty scenes for the levels the map opens until each level is built.</summary>
-        [Scene("level_2")]
         [Scene("level_3")]
         [Scene("level_4")]
         [Scene("level_5")]

@@ -85,7 +85,7 @@ namespace Interactable
             // keeps the interaction allowed.
             var result = IsNextWorkerCanCame();
             info.isAllTrue &= result;
-            if (result)
+            if (!result)
             {
                 OnObjectUnreachable();
             }

@@ -16,7 +16,7 @@ namespace Interactable
         
         protected override void ResetArrivedWorkers()
         {
-            ConsumeWorkers(ConsumeCount);
+            if (IsWorkInProgress) ConsumeWorkers(ConsumeCount);
             base.ResetArrivedWorkers();
         }
         

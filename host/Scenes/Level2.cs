@@ -59,8 +59,8 @@ namespace Host
             Click(sawmill, crew, nameof(BuildingWorkerController.Click));
             On(crew, "OnWorkEnd", crew, nameof(WorkerController.StartWork));
             sawmill.gameObject.Add<BuildIncomController>().Set("BuidingImage", sawmill.GetComponentInChildren<HitImage>());
-            // The first slot's icon; each Upgrade clones it 0.5 to the right, and a click on one calls its slot.
-            var slot = Kit.Go("WorkerIcon", new Vector3(-0.5f, -0.5f), sawmill.transform.Find("image"));
+            // The first slot's icon, below the left end; each Upgrade clones it 0.5 to the right, and a click on one calls its slot.
+            var slot = Kit.Go("WorkerIcon", new Vector3(-0.5f, -1), sawmill.transform.Find("image"));
             slot.Add<SpriteRenderer>().sprite = Kit.Sprite("worker_slot");
             slot.Add<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
             On(slot.Add<OnMouseEventHolder>(), "OnMouseUpEvent", crew, nameof(BuildingWorkerController.Click));

@@ -66,7 +66,6 @@ namespace Game.Tests
         [Fact]
         public void HoverShowsTheBubbleColouredByWhatThePlayerHoldsAndLeavingHidesIt()
         {
-            var grey = new Color(1, 1, 1, 0.5f);
             using var play = Playing();
             play.Do("hover /bridge", "wait 0.3");
             Assert.Equal("Bridge", Text(play, B + "Title"));
@@ -77,7 +76,7 @@ namespace Game.Tests
             var icon = Get<SpriteRenderer>(play, "/house/icon");
             CLevelController.Instance.PayPrice(LevelKit.Res(0, 25));
             Assert.Equal("20 red", Row(play, "NeedRow")[0]);
-            Assert.Equal(grey, icon.color);
+            Assert.Equal(new Color(1, 1, 1, 0.5f), icon.color);
             CLevelController.Instance.AddResource(LevelKit.Res(0, 25));
             Assert.Equal("20", Row(play, "NeedRow")[0]);
             Assert.Equal(Color.white, icon.color);

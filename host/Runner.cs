@@ -162,7 +162,11 @@ namespace Host
             sb.Append(go.activeInHierarchy ? " active" : " inactive");
             var image = go.GetComponent<Image>();
             if (image)
+            {
                 sb.Append(" sprite=").Append(image.sprite ? image.sprite.name : "none").Append(" fill=").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+                if (!image.enabled)
+                    sb.Append(" hidden");
+            }
             var renderer = go.GetComponent<SpriteRenderer>();
             if (renderer)
             {

@@ -319,7 +319,7 @@ namespace Host
         /// Layer 0 walks and rests at home, layer 1 follows the task (a worker is free in GoBack or
         /// InHome), layer 2 plays the work animation the building names.
         /// </summary>
-        static AnimatorSpec WorkerAnimator()
+        public static AnimatorSpec WorkerAnimator()
         {
             var spec = new AnimatorSpec("worker")
                 .Trigger("GoToWork", "ResetTask", "FinishWork", "EnemyHit", "EnemyMagick", "Arived", "ArivedHome", "Kill", "EnemyFree", "Win", "SadWin", "Fight")
@@ -371,7 +371,7 @@ namespace Host
         }
 
         /// <summary>The parts every level object has; a dangerWeight of 0 keeps its road point free.</summary>
-        static InteractableObject LevelObject(string name, Vector3 position, params State[] states)
+        public static InteractableObject LevelObject(string name, Vector3 position, params State[] states)
         {
             var go = Kit.Go(name, position);
             var obj = go.Add<InteractableObject>().Set("nameTitle", name + "_title").Set("dangerWeight", 0);

@@ -136,8 +136,6 @@ namespace Host
 
         /// <summary>Empty scenes for the levels the map opens until each level is built.</summary>
         [Scene("level_2")]
-        [Scene("level_3")]
-        [Scene("level_4")]
         [Scene("level_5")]
         [Scene("level_102")]
         [Scene("level_1002")]

@@ -41,15 +41,16 @@ namespace Interactable
             }
         }
         /// <summary>
-        /// Keeps the interactable object's place in step with the road point the enemy last stood
-        /// on.
+        /// Keeps the interactable object's place, and the danger it puts there, in step with the
+        /// road point the enemy last stood on.
         /// </summary>
         public override Point lastRoadPoint
         {
             protected set
             {
                 base.lastRoadPoint = value;
-                Self.PlacePos = value;
+                Self.PlacePos.RemoveObject(Self);
+                Self.PlacePos = value.AddObject(Self);
             }
         }
 

@@ -22,7 +22,7 @@ namespace Interactable
         STATION_SHORT    = 4,  //  короткая станция
         STOP             = 5,  //  стояние
         STATION_WATER    = 6,  //  станция для воды
-        INVISIBLE        = 7,  //  hidden branch of a switch
+        INVISIBLE        = BLOCK,  //  hidden branch of a switch: no train routes through it
             
     };
 

@@ -42,7 +42,7 @@ namespace Host
             var load = Work("load", LevelKit.Res(10), LevelKit.Res());
             var farmStation = Station("farm_station", new Vector3(-4, -1.1f), E_RAIL_OBJECT_STATE.STATION, load, ResourseType.Food, ResourseType.Load);
             Kit.Wire(load.interaction.EndInteraction, farmStation, nameof(RailStation.FreeTrain));
-            OnTrack("sand", new Vector3(-2, -1.1f), E_RAIL_OBJECT_STATE.SPEED_DOWN, -1, Work("sweep", LevelKit.Res(0, 5), LevelKit.Res()));
+            OnTrack("sand", new Vector3(-2, -1.1f), E_RAIL_OBJECT_STATE.SPEED_DOWN, -1, Work("sweep", LevelKit.Res(LevelKit.Base[1], 5), LevelKit.Res()));
             var cows = LevelKit.Building("cows", new Vector3(0, -1.1f), 0, Work("shoo", LevelKit.Res(), LevelKit.Res()));
             cows.gameObject.Add<RailStopObject>().ConnectedRailPartConut = 2;
             var unload = Work("unload", LevelKit.Res(), LevelKit.Res(0, 0, 0, 10));
@@ -68,7 +68,7 @@ namespace Host
             for (int k = 0; k < 6; k++)
                 Part(subParts, new Vector3(-2.6f + k, -4), Direction.E_RIGHT, Direction.E_RIGHT, Vector3.right);
             LevelKit.Building("switch", new Vector3(-6, -0.8f), 0, Work("switch", LevelKit.Res(), LevelKit.Res())).gameObject.Add<RailroadSwitch>();
-            OnTrack("rubble", new Vector3(-1.6f, -4.9f), E_RAIL_OBJECT_STATE.BLOCK, -1, Work("clear", LevelKit.Res(0, 10, 5), LevelKit.Res()));
+            OnTrack("rubble", new Vector3(-1.6f, -4.9f), E_RAIL_OBJECT_STATE.BLOCK, -1, Work("clear", LevelKit.Res(LevelKit.Base[1], 10) + LevelKit.Res(LevelKit.Base[2], 5), LevelKit.Res()));
 
             // The water tower slows the mill while it is empty; the branch's train or the pump fills it.
             var pump = Work("pump", LevelKit.Res(), LevelKit.Res());
@@ -118,7 +118,10 @@ namespace Host
         /// <summary>A one-worker state that the level cycles through.</summary>
         static State Work(string name, ResourceList price, ResourceList income) => LevelKit.State(name, price, income, 2);
 
-        /// <summary>A level object lying on two parts of the track, which it holds in the given state until done.</summary>
+        /// <summary>
+        /// A level object lying on two parts of the track, which it holds in the given state until
+        /// done; the track shows its price (wood: rails, stone: sleepers), so the price names only those.
+        /// </summary>
         static RailObject OnTrack(string name, Vector3 position, E_RAIL_OBJECT_STATE state, int cycleIndex, State work)
         {
             var obj = LevelKit.Building(name, position, cycleIndex, work);

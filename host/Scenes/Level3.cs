@@ -5,7 +5,6 @@ using Interactable;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using RequiredWorker = Interactable.RequiredWorker;
 
@@ -55,6 +54,7 @@ namespace Host
             camp.gameObject.Add<EnemyGenerator>().Set("affectedBuildings", new List<InteractableObject> { sawmill }).Set("enemyPrefab", Bandit())
                 .Set("generatePosition", Kit.Go("gate", Vector3.zero, camp.transform).transform).Set("timeBetweenEnemies", 10f);
 
+            // Ice covers the farm at the start and every 30 s; a click breaks it.
             var ice = Kit.Go("Ice");
             ice.Add<SpriteRenderer>().sprite = Kit.Sprite("ice");
             ice.Add<BoxCollider2D>().size = new Vector2(2, 2);
@@ -78,7 +78,8 @@ namespace Host
             Kit.Wire(states[1].interaction.EndInteraction, regrow, nameof(TreeRegenerator.ActivateAllTree));
             Kit.Wire(states[1].interaction.EndInteraction, woods, nameof(Forest.ActivateAllTree));
             Kit.Wire((UnityEventBase)Kit.Get(rain, "StartupInteraction"), rain.GetComponent<WorkerController>(), nameof(WorkerController.StartWork));
-            Kit.Canvas("RainTimer").Add<LevelRainTiming>().Set("_fillImage", Kit.Image("fill", GameObject.Find("RainTimer").transform, Kit.Sprite("rain_fill")));
+            var timer = Kit.Canvas("RainTimer");
+            timer.Add<LevelRainTiming>().Set("_fillImage", Kit.Image("fill", timer.transform, Kit.Sprite("rain_fill")));
 
             // The fog's mists lie over the storehouse until the fog is cleared.
             var mist = LevelKit.LevelObject("mist", Vector3.zero);

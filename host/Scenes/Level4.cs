@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using game;
 using Interactable;
@@ -7,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using Direction = Interactable.RailroadBuilder.Direction;
-using RequiredWorker = Interactable.RequiredWorker;
 
 namespace Host
 {
@@ -26,7 +24,7 @@ namespace Host
         [Scene("level_4")]
         public static void Build()
         {
-            var (config, level) = LevelKit.Common(LevelKit.Res(40, 20, 10), new[] { LevelKit.Objective(LevelKit.Base[3], 30), LevelKit.Objective("rubble") });
+            var (config, _) = LevelKit.Common(LevelKit.Res(40, 20, 10), new[] { LevelKit.Objective(LevelKit.Base[3], 30), LevelKit.Objective("rubble") });
             LevelKit.Waypoints(new[] { new Vector3(-8, 0.5f), new Vector3(-6, 0.5f), new Vector3(-4, 0.5f), new Vector3(-2, 0.5f), new Vector3(0, 0.5f), new Vector3(2, 0.5f),
                 new Vector3(4, 0.5f), new Vector3(6, 0.5f), new Vector3(6, 3), new Vector3(-2, 3) },
                 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 6, 6, 7, 7, 8, 3, 9);
@@ -42,9 +40,10 @@ namespace Host
             var load = Work("load", LevelKit.Res(10), LevelKit.Res());
             var farmStation = Station("farm_station", new Vector3(-4, -1.1f), E_RAIL_OBJECT_STATE.STATION, load, ResourseType.Food, ResourseType.Load);
             Kit.Wire(load.interaction.EndInteraction, farmStation, nameof(RailStation.FreeTrain));
-            OnTrack("sand", new Vector3(-2, -1.1f), E_RAIL_OBJECT_STATE.SPEED_DOWN, -1, Work("sweep", LevelKit.Res(LevelKit.Base[1], 5), LevelKit.Res()));
+            OnTrack("sand", new Vector3(-2, -1.1f), E_RAIL_OBJECT_STATE.SPEED_DOWN, Work("sweep", LevelKit.Res(LevelKit.Base[1], 5), LevelKit.Res()));
             var cows = LevelKit.Building("cows", new Vector3(0, -1.1f), 0, Work("shoo", LevelKit.Res(), LevelKit.Res()));
             cows.gameObject.Add<RailStopObject>().ConnectedRailPartConut = 2;
+            // Each harvest of the farm leaves a crate at the town station; a train fed one unloads by itself.
             var unload = Work("unload", LevelKit.Res(), LevelKit.Res(0, 0, 0, 10));
             var town = Station("town_station", new Vector3(2, -1.1f), E_RAIL_OBJECT_STATE.STATION, unload, ResourseType.Empty, ResourseType.Empty);
             Kit.Wire(unload.interaction.EndInteraction, town, nameof(RailStation.FreeTrain));
@@ -68,7 +67,7 @@ namespace Host
             for (int k = 0; k < 6; k++)
                 Part(subParts, new Vector3(-2.6f + k, -4), Direction.E_RIGHT, Direction.E_RIGHT, Vector3.right);
             LevelKit.Building("switch", new Vector3(-6, -0.8f), 0, Work("switch", LevelKit.Res(), LevelKit.Res())).gameObject.Add<RailroadSwitch>();
-            OnTrack("rubble", new Vector3(-1.6f, -4.9f), E_RAIL_OBJECT_STATE.BLOCK, -1, Work("clear", LevelKit.Res(LevelKit.Base[1], 10) + LevelKit.Res(LevelKit.Base[2], 5), LevelKit.Res()));
+            OnTrack("rubble", new Vector3(-1.6f, -4.9f), E_RAIL_OBJECT_STATE.BLOCK, Work("clear", LevelKit.Res(LevelKit.Base[1], 10) + LevelKit.Res(LevelKit.Base[2], 5), LevelKit.Res()));
 
             // The water tower slows the mill while it is empty; the branch's train or the pump fills it.
             var pump = Work("pump", LevelKit.Res(), LevelKit.Res());
@@ -93,8 +92,9 @@ namespace Host
             wagon = Car<Wagon>("wagon1", rail.transform, wagon, curve);
             Car<Train>("train", rail.transform, wagon, curve);
             Car<Train>("branch_train", sub.transform, null, curve);
-            Car<TrainEnd>("last_train", rail.transform, null, curve).transform.position = new Vector3(-9.5f, -2);
-            Kit.Wire(config.EndLevelEvent, rail.transform.Find("last_train").GetComponent<TrainEnd>(), nameof(TrainEnd.LevelEnd));
+            var last = Car<TrainEnd>("last_train", rail.transform, null, curve);
+            last.transform.position = new Vector3(-9.5f, -2);
+            Kit.Wire(config.EndLevelEvent, last, nameof(TrainEnd.LevelEnd));
         }
 
         /// <summary>A piece of track: its directions, its far end "next" and the images that show how it is built.</summary>
@@ -122,13 +122,11 @@ namespace Host
         /// A level object lying on two parts of the track, which it holds in the given state until
         /// done; the track shows its price (wood: rails, stone: sleepers), so the price names only those.
         /// </summary>
-        static RailObject OnTrack(string name, Vector3 position, E_RAIL_OBJECT_STATE state, int cycleIndex, State work)
+        static void OnTrack(string name, Vector3 position, E_RAIL_OBJECT_STATE state, State work)
         {
-            var obj = LevelKit.Building(name, position, cycleIndex, work);
+            var obj = LevelKit.Building(name, position, -1, work);
             Kit.Go("img_0", obj.transform.Find("image"));
-            var rail = obj.gameObject.Add<RailObject>().Set("state", state);
-            rail.ConnectedRailPartConut = 2;
-            return rail;
+            obj.gameObject.Add<RailObject>().Set("state", state).ConnectedRailPartConut = 2;
         }
 
         /// <summary>A station of the given kind, stopping the train on its parts while it is active.</summary>

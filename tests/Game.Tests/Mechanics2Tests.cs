@@ -51,14 +51,18 @@ namespace Game.Tests
         public void ABanditFromTheCampBlocksTheSawmillUntilTheSheriffDrivesItOff()
         {
             using var play = Level(3);
-            play.Do("click /sheriff_yard/sheriff_house");
-            Until(play, () => play.Find("/mill_yard/sawmill/image").transform.Find("BLOCK"));
+            var sawmill = Get<InteractableObject>(play, "/mill_yard/sawmill");
+            play.Do("click /sheriff_yard/sheriff_house", "wait 11", "click /mill_yard/sawmill");
+            Until(play, () => sawmill.IsWorkInProgress);
+            Until(play, () => play.Find("/mill_yard/sawmill/image").transform.Find("BLOCK"), 5);
             var bandit = Object.FindObjectOfType<Enemy>();
-            // It stands by the sawmill; its danger is on the road point it came by, and the road there is closed.
+            // It stands by the sawmill and stops its work; its danger is on the road point it came
+            // by, so the road there is closed.
+            Assert.False(sawmill.IsWorkInProgress);
             Assert.Equal((Vector2)Points[4].position, At(bandit));
             Assert.True(Points[3].IsDangerous && !Points[7].IsDangerous);
             play.Do("click /mill_yard/sawmill", "wait 12");
-            Assert.False(Busy(Get<InteractableObject>(play, "/mill_yard/sawmill")));
+            Assert.False(Busy(sawmill));
             Assert.Single(Object.FindObjectsOfType<Enemy>());
             Assert.Single(play.Find("/mill_yard/sawmill/image").GetComponentsInChildren<SpriteRenderer>(), r => r.name == "BLOCK");
 
@@ -69,7 +73,7 @@ namespace Game.Tests
             Assert.Null(play.Find("/mill_yard/sawmill/image").transform.Find("BLOCK"));
             Assert.False(Points[3].IsDangerous);
             play.Do("click /mill_yard/sawmill");
-            Assert.True(Busy(Get<InteractableObject>(play, "/mill_yard/sawmill")));
+            Assert.True(Busy(sawmill));
             Assert.Equal("", play.Errors);
         }
 

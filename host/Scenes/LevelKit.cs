@@ -317,7 +317,7 @@ namespace Host
         /// Layer 0 walks and rests at home, layer 1 follows the task (a worker is free in GoBack or
         /// InHome), layer 2 plays the work animation the building names.
         /// </summary>
-        static AnimatorSpec WorkerAnimator()
+        public static AnimatorSpec WorkerAnimator()
         {
             var spec = new AnimatorSpec("worker")
                 .Trigger("GoToWork", "ResetTask", "FinishWork", "EnemyHit", "EnemyMagick", "Arived", "ArivedHome", "Kill", "EnemyFree", "Win", "SadWin", "Fight")

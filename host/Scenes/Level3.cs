@@ -27,7 +27,6 @@ namespace Host
         {
             var wood = LevelKit.Base[1];
             var (config, level) = LevelKit.Common(LevelKit.Res(30), new[] { LevelKit.Objective("storehouse"), LevelKit.Objective("sheriff_house"), LevelKit.Objective(wood, 30) });
-            level.GetComponent<CBubble>().PeopleTypeToSprite = new[] { "worker", "hero", "time", "heroine", "click", "sheriff" }.Select(n => Kit.Sprite(n + "_icon")).ToArray();
             LevelKit.Waypoints(new[] { new Vector3(-7, -3), new Vector3(-4, -3), new Vector3(-1, -3), new Vector3(2, -3), new Vector3(5, -3), new Vector3(-4, 0),
                 new Vector3(-6.5f, 1.5f), new Vector3(2, 0), new Vector3(-3, 2.5f), new Vector3(-1, 1.5f), new Vector3(6.5f, -1.5f) },
                 0, 1, 1, 2, 2, 3, 3, 4, 1, 5, 5, 6, 3, 7, 5, 8, 2, 9, 4, 10);

@@ -245,7 +245,7 @@ namespace Host
             bubble.Set("Picture", Kit.Image("Picture", b.transform));
             bubble.Set("ProgressBar", Kit.Image("ProgressBar", Kit.Ui("Back", Kit.Ui("Progress", b.transform).transform).transform));
             bubble.BubleClickSound = Kit.Clip("bubble_click");
-            bubble.PeopleTypeToSprite = new[] { "worker", "hero", "time" }.Select(n => Kit.Sprite(n + "_icon")).ToArray();
+            bubble.PeopleTypeToSprite = Enumerable.Range(0, (int)E_PEOPLE_TYPE.E_UNKNOWN_SAMURAI + 1).Select(i => Kit.Sprite((E_PEOPLE_TYPE)i + "_icon")).ToArray();
         }
 
         /// <summary>A bubble line: its label Text, then icon and count pairs.</summary>

@@ -83,7 +83,7 @@ namespace Game.Tests
         {
             play.Do("load WalkthroughScene", "wait 1.5");
             Assert.StartsWith("1. The First Road\n", Text("/Canvas/Display/Text"));
-            Assert.EndsWith("\nWalkthrough:\n1. Send a worker to the berry bushes.\n2. Clear the stones on the road.\n", Text("/Canvas/Display/Text"));
+            Assert.EndsWith("\nWalkthrough:\n1. Send a worker to the farm.\n2. Repair the workshop, then build the castle.\n", Text("/Canvas/Display/Text"));
 
             var buttons = play.Find("/Canvas/Levels").transform;
             Pointer.Click(buttons.GetChild(1).gameObject);

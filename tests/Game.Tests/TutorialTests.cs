@@ -163,7 +163,7 @@ namespace Game.Tests
             play.Do("click " + Menu, "click /LevelCanvas/InGameMenu/guide", "wait 0.5");
             Assert.Equal("CurentLevel \"Level 1\" active", play.Show("/GuideCanvas/GuidePanel/CurentLevel"));
             Assert.Equal("ScreenImage active sprite=1 fill=1.00", play.Show("/GuideCanvas/GuidePanel/ScreenImage"));
-            Assert.Equal("task_body \"Clear the road to the village and gather food.\" active", play.Show("/GuideCanvas/GuidePanel/Scroll/Strings/task_body"));
+            Assert.Equal("task_body \"Build the castle and gather tools.\" active", play.Show("/GuideCanvas/GuidePanel/Scroll/Strings/task_body"));
             Assert.False(play.Find("/GuideCanvas/GuidePanel/Levels").activeSelf);
             play.Do("key Escape");
             Assert.False(play.Find("/GuideCanvas/GuidePanel").activeSelf);

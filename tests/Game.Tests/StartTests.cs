@@ -14,6 +14,8 @@ namespace Game.Tests
             Assert.NotEqual("Logo active sprite=none fill=1.00", play.Show("/Canvas/Logo"));
             play.Do("wait 2");
             Assert.Equal("MainMenuScene", play.Scene);
+            Assert.Equal("FullScreen = 1", play.Do("string FullScreen"));
+            Assert.True(UnityEngine.Screen.fullScreen);
             Assert.Equal("", play.Errors);
         }
 

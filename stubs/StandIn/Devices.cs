@@ -1,5 +1,4 @@
 // Stand-in for the player's input devices: the host holds keys and buttons and moves the mouse between frames.
-using System.Linq;
 using UnityEngine;
 
 namespace StandIn
@@ -24,11 +23,8 @@ namespace StandIn
         {
             foreach (var go in Lifecycle.LiveObjects())
             {
-                foreach (var c in go.components.ToArray())
-                {
-                    if (c is MonoBehaviour mb && mb.awoken && Object.Alive(mb) && go.activeInHierarchy)
-                        Messages.Send(mb, "OnApplicationFocus", focus);
-                }
+                if (go.activeInHierarchy)
+                    Messages.SendTo(go, "OnApplicationFocus", focus);
             }
         }
     }

@@ -347,6 +347,16 @@ namespace StandIn
                 Scheduler.Start(mb, routine);
         }
 
+        /// <summary>The message to every MonoBehaviour of the object, as Unity sends OnMouse* and OnApplicationFocus.</summary>
+        internal static void SendTo(GameObject go, string name, params object[] args)
+        {
+            foreach (var c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour mb && Object.Alive(mb))
+                    Send(mb, name, args);
+            }
+        }
+
         static MethodInfo FindWithArgs(Type type, string name, int count)
         {
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Object); t = t.BaseType)

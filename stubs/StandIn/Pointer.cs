@@ -167,13 +167,8 @@ namespace StandIn
 
         static void Send(GameObject go, string message)
         {
-            if (!Object.Alive(go))
-                return;
-            foreach (var c in go.components.ToArray())
-            {
-                if (c is MonoBehaviour mb && Object.Alive(mb))
-                    Messages.Send(mb, message);
-            }
+            if (Object.Alive(go))
+                Messages.SendTo(go, message);
         }
 
         /// <summary>

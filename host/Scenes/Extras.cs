@@ -167,13 +167,13 @@ namespace Host
             var use = panel.Add<СUseArtefactsController>();
             Kit.Text("Header", panel.transform);
             var artefacts = Kit.Ui("Artefacts", panel.transform);
-            Trigger(artefacts, EventTriggerType.PointerExit, use, nameof(СUseArtefactsController.MouseRealyExit));
+            Kit.Trigger(artefacts, EventTriggerType.PointerExit, use, nameof(СUseArtefactsController.MouseRealyExit));
             var checks = Kit.Ui("Checks", panel.transform).transform;
             for (int i = 0; i < 5; i++)
             {
                 var artefact = Kit.Button("artef" + (i + 1), artefacts.transform, use, nameof(СUseArtefactsController.ButtonPresed), i);
-                Trigger(artefact.gameObject, EventTriggerType.PointerEnter, use, nameof(ItemsPanel.OnMouseOverImage), artefact.GetComponent<Image>());
-                Trigger(artefact.gameObject, EventTriggerType.PointerExit, use, nameof(ItemsPanel.OnMouseExitImage));
+                Kit.Trigger(artefact.gameObject, EventTriggerType.PointerEnter, use, nameof(ItemsPanel.OnMouseOverImage), artefact.GetComponent<Image>());
+                Kit.Trigger(artefact.gameObject, EventTriggerType.PointerExit, use, nameof(ItemsPanel.OnMouseExitImage));
                 Kit.Image("check" + (i + 1), checks);
             }
             var tip = Kit.Ui("Tip", panel.transform).transform;
@@ -181,13 +181,6 @@ namespace Host
             Kit.Text("Text", tip);
             Kit.Ui("artef_tutor", panel.transform).Inactive();
             Kit.Button("Close", panel.transform, panel, nameof(GameObject.SetActive), false);
-        }
-
-        static void Trigger(GameObject go, EventTriggerType type, Object target, string method, object arg = null)
-        {
-            var entry = new EventTrigger.Entry { eventID = type };
-            Kit.Wire(entry.callback, target, method, arg);
-            (go.GetComponent<EventTrigger>() ?? go.Add<EventTrigger>()).triggers.Add(entry);
         }
 
         [Scene("Model3DScene")]

@@ -125,13 +125,8 @@ namespace Host
         /// <summary>An EventTrigger whose pointer enter and exit call the two methods, wired as in the inspector.</summary>
         static void Hover(GameObject go, Object enterTarget, string enter, Object arg, Object exitTarget, string exit)
         {
-            var trigger = go.Add<EventTrigger>();
-            var entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
-            Kit.Wire(entry.callback, enterTarget, enter, arg);
-            var leave = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
-            Kit.Wire(leave.callback, exitTarget, exit);
-            trigger.triggers.Add(entry);
-            trigger.triggers.Add(leave);
+            Kit.Trigger(go, EventTriggerType.PointerEnter, enterTarget, enter, arg);
+            Kit.Trigger(go, EventTriggerType.PointerExit, exitTarget, exit);
         }
 
         /// <summary>Empty scenes for the levels the map opens until each level is built.</summary>

@@ -14,10 +14,7 @@ namespace Game.Tests
         /// <summary>A run on the map with a fresh profile holding the given properties ("key=value").</summary>
         static Play Map(params string[] props)
         {
-            var play = new Play();
-            play.Do("start", "wait 6", "type /ProfileCanvas/CreatePanel/InputField Ann", "click /ProfileCanvas/CreatePanel/OK", "key Escape");
-            foreach (var p in props)
-                ProfileManager.SetProperty(p.Split('=')[0], int.Parse(p.Split('=')[1]));
+            var play = new Play().AtMenu(props);
             play.Do("load MapScene", "wait 2");
             return play;
         }

@@ -15,10 +15,7 @@ namespace Game.Tests
         /// <summary>level_1 loaded for a new profile, its briefing on screen.</summary>
         static Play Level(DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL, int medal = 0)
         {
-            var play = new Play();
-            play.Do("start");
-            ProfileManager.CreateProfile("Tester");
-            ProfileManager.LoadProfile("Tester");
+            var play = new Play().WithPlayer();
             ProfileManager.CurrentProfileDifficulty = difficulty;
             ProfileManager.SetProperty("level1_medal", medal);
             play.Do("load level_1", "wait 2");

@@ -15,10 +15,7 @@ namespace Game.Tests
     {
         static Play Level()
         {
-            var play = new Play();
-            play.Do("start");
-            ProfileManager.CreateProfile("Ann");
-            ProfileManager.LoadProfile("Ann");
+            var play = new Play().WithPlayer("Ann");
             play.Do("load level_1001", "wait 3");
             return play;
         }

@@ -12,11 +12,7 @@ namespace Game.Tests
         /// <summary>A run at the main menu with a fresh profile holding the given properties ("key=value").</summary>
         static Play Menu(string build = null, params string[] props)
         {
-            var play = new Play(build);
-            play.Do("start", "wait 6", "type /ProfileCanvas/CreatePanel/InputField Ann", "click /ProfileCanvas/CreatePanel/OK", "key Escape");
-            foreach (var p in props)
-                ProfileManager.SetProperty(p.Split('=')[0], int.Parse(p.Split('=')[1]));
-            return play;
+            return new Play(build).AtMenu(props);
         }
 
         static Play Map(string build = null, params string[] props)

@@ -16,10 +16,7 @@ namespace Game.Tests
         /// <summary>The level loaded for a new profile and started from its start panel.</summary>
         static Play Level(int number)
         {
-            var play = new Play();
-            play.Do("start");
-            ProfileManager.CreateProfile("Tester");
-            ProfileManager.LoadProfile("Tester");
+            var play = new Play().WithPlayer();
             play.Do("load level_" + number, "wait 2", "click /LevelCanvas/StartPanel/play_button");
             return play;
         }

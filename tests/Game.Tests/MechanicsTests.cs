@@ -19,10 +19,7 @@ namespace Game.Tests
         /// <summary>level_2 running for a new profile, past its briefing.</summary>
         static Play Playing(int firstPuzzle = 0)
         {
-            var play = new Play();
-            play.Do("start");
-            ProfileManager.CreateProfile("Tester");
-            ProfileManager.LoadProfile("Tester");
+            var play = new Play().WithPlayer();
             ProfileManager.SetProperty("first_puzzle", firstPuzzle);
             play.Do("load level_2", "wait 2", "click /LevelCanvas/DialogPanel/skip", "click /LevelCanvas/StartPanel/play_button");
             return play;

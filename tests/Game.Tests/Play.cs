@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using game;
 using Host;
 using StandIn;
 using UnityEngine;
@@ -38,6 +39,24 @@ namespace Game.Tests
             foreach (var c in commands)
                 Runner.Exec(c);
             return output.ToString().Substring(from).TrimEnd();
+        }
+
+        /// <summary>Starts the game and makes the player Ann through the main menu's profile panel, holding the given properties ("key=value").</summary>
+        public Play AtMenu(params string[] props)
+        {
+            Do("start", "wait 6", "type /ProfileCanvas/CreatePanel/InputField Ann", "click /ProfileCanvas/CreatePanel/OK", "key Escape");
+            foreach (var p in props)
+                ProfileManager.SetProperty(p.Split('=')[0], int.Parse(p.Split('=')[1]));
+            return this;
+        }
+
+        /// <summary>Starts the game with a current player made through the game's own profile API.</summary>
+        public Play WithPlayer(string name = "Tester")
+        {
+            Do("start");
+            ProfileManager.CreateProfile(name);
+            ProfileManager.LoadProfile(name);
+            return this;
         }
 
         public string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

@@ -14,10 +14,7 @@ namespace Game.Tests
         /// <summary>level_1 for a new profile, past its briefing.</summary>
         static Play Playing(string build = null, DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL, string dataDir = null)
         {
-            var play = new Play(build, dataDir);
-            play.Do("start");
-            ProfileManager.CreateProfile("Tester");
-            ProfileManager.LoadProfile("Tester");
+            var play = new Play(build, dataDir).WithPlayer();
             ProfileManager.CurrentProfileDifficulty = difficulty;
             play.Do("load level_1", "wait 2", "click /LevelCanvas/DialogPanel/skip", "click /LevelCanvas/StartPanel/play_button");
             return play;

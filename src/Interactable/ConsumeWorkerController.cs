@@ -4,7 +4,8 @@ using System.Collections.Generic;
 namespace Interactable
 {
     /// <summary>
-    /// Removes the last ConsumeCount arrived workers from the game before the normal reset.
+    /// Removes the last ConsumeCount arrived workers from the game before the normal reset,
+    /// once their work is in progress; a job cancelled before that releases them.
     /// </summary>
     public class ConsumeWorkerController : WorkerController
     {

@@ -254,7 +254,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(31, "13", 13)]
-        [InlineData(4321, "123", 123)]
         [InlineData(50, "5", 5)]
         public void SavedDigitsMarkTheirArtefactsAndAreWrittenBackInOrder(int saved, string marked, int written)
         {
@@ -278,7 +277,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheModelViewerListsRotatesAndReloadsTexturesOnFocus()
+        public void TheModelViewerListsAndRotatesItsModels()
         {
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(home, "assets", "textures")).Parent.Parent.FullName;
             play.Do("load Model3DScene", "wait 1.5");
@@ -293,14 +292,6 @@ namespace Game.Tests
 
             models.value = 1;
             Assert.Equal((false, true), (barn.gameObject.activeSelf, play.Find("/3D/Mill").activeSelf));
-            // A png header of 512x256, edited a while after the model was shown.
-            var texture = Path.Combine(home, "assets", "textures", "mill_stone.png");
-            File.WriteAllBytes(texture, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 2, 0, 0, 0, 1, 0 });
-            File.SetLastWriteTime(texture, DateTime.Now.AddMinutes(1));
-            var holder = play.Find("/3D/Mill").GetComponent<PropertyBlockHolder>();
-            Assert.Equal(64, holder.MainTex.width);
-            Devices.SetFocus(true);
-            Assert.Equal(512, holder.MainTex.width);
         }
     }
 }

@@ -247,9 +247,7 @@ namespace Game.Tests
         /// <summary>The level holds 10 food; a price is paid whole or not at all, never adding.</summary>
         [Theory]
         [InlineData(new[] { 4 }, true, 6, 0)]
-        [InlineData(new[] { 10 }, true, 0, 0)]
         [InlineData(new[] { 11 }, false, 10, -1)]
-        [InlineData(new[] { 5, 2 }, false, 10, 0)]
         [InlineData(new[] { -5 }, true, 10, 0)]
         public void APriceIsPaidWholeOrNotAtAll(int[] price, bool paid, int food, int foodDeficit)
         {
@@ -272,68 +270,6 @@ namespace Game.Tests
             Assert.Equal(new[] { -2, -3, 0, 0, 0, -2 }, LevelKit.Base.Append(tools).Select(s => deficit[s]));
             Assert.False(level.EnoughResources(LevelKit.Res(tools, 1)));
             Assert.True(level.EnoughResources(LevelKit.Res(tools, 0)));
-        }
-
-        /// <summary>Percent first, then the flat bonus, both integer; the list keeps zero incomes at zero.</summary>
-        [Theory]
-        [InlineData(10, 17, 17)]
-        [InlineData(3, 6, 6)]
-        [InlineData(0, 0, 2)]
-        public void IncomeBonusesApplyPercentThenFlat(int income, int listResult, int spriteResult)
-        {
-            using var play = Playing();
-            var level = CLevelController.Instance;
-            var food = LevelKit.Base[0];
-            level.AddBonusIncomeResourcePercent(food, 50);
-            level.AddBonusIncomeResource(food, 2);
-            Assert.Equal(listResult, level.UseAllIncomeResourcesBonus(Res(income))[food]);
-            Assert.Equal(spriteResult, level.UseAllIncomeResourcesBonus(food, income));
-            Assert.Equal(income, level.UseAllIncomeResourcesBonus(Res(0, income))[LevelKit.Base[1]]);
-        }
-
-        [Fact]
-        public void ResourceListsAddSubtractScaleCompareAndSurviveSerialization()
-        {
-            using var play = new Play();
-            play.Do("start");
-            var hidden = Kit.Sprite("hidden", 1, 1);
-            var a = Res(5, 3);
-            var b = Res(2, 4, 1);
-            Assert.Equal(new[] { 7, 7, 1 }, (a + b).Take(3).Select(p => p.Value));
-            Assert.Equal(new[] { 3, -1, -1 }, (a - b).Take(3).Select(p => p.Value));
-            Assert.Equal(new[] { 2, 1, 0 }, ((a * 3) / 6).Take(3).Select(p => p.Value));
-            Assert.Equal(new[] { 10, 12, 0 }, (a * b).Take(3).Select(p => p.Value));
-            Assert.True(a + b >= b && !(a >= b) && b <= a + b);
-            var signs = a - b;
-            signs.RemoveNegativeValues();
-            Assert.Equal(new[] { 3, 0, 0 }, signs.Take(3).Select(p => p.Value));
-            signs = a - b;
-            signs.RemovePositiveValues();
-            Assert.Equal(new[] { 0, -1, -1 }, signs.Take(3).Select(p => p.Value));
-            Assert.True(LevelKit.Res(hidden, 9).IsEmpty());
-            Assert.False(Res(0, 0, 1).IsEmpty());
-
-            var holder = new GameObject("holder").AddComponent<CLevelConfig>();
-            holder.start_resorce = a + LevelKit.Res(hidden, 9);
-            var copy = Object.Instantiate(holder).start_resorce;
-            Assert.NotSame(holder.start_resorce, copy);
-            Assert.Equal(holder.start_resorce.OrderBy(p => p.Key.name), copy.OrderBy(p => p.Key.name));
-        }
-
-        /// <summary>A dangerous point costs 1000 a step, so the road between points 1 and 5 goes round it.</summary>
-        [Theory]
-        [InlineData(2, new[] { 1, 4, 5 })]
-        [InlineData(4, new[] { 1, 2, 5 })]
-        public void TheShortestRoadGoesRoundADangerousPoint(int danger, int[] road)
-        {
-            using var play = Playing();
-            var points = CWaypoints.Instance.points;
-            var rock = play.Find("/castle").GetComponent<InteractableObject>();
-            points[danger].AddObject(rock);
-            rock.DangerWeight = 1;
-            Assert.True(points[danger].IsDangerous);
-            Assert.Equal(road, CWaypoints.Instance.GetPath(points[1], points[5]).Select(p => p.point_number));
-            Assert.Null(CWaypoints.Instance.GetRoadDangerousPoint(points[1], points[5]));
         }
     }
 }

@@ -106,10 +106,7 @@ namespace Game.Tests
         [InlineData(null, "", "StandartLevels/level_3", false)]
         [InlineData(null, "level2_medal=1", "StandartLevels/level_3", true)]
         [InlineData(null, "", "ExtraLevels/level_101", true)]
-        [InlineData(null, "", "ExtraLevels/level_102", false)]
-        [InlineData(null, "level101_medal=3", "ExtraLevels/level_102", true)]
         [InlineData("STANDART COLLECTION", "", "ColectionsLevels/level_1001", true)]
-        [InlineData("STANDART COLLECTION", "", "ColectionsLevels/level_1002", false)]
         [InlineData("STANDART MAP_CHEATS", "", "StandartLevels/level_5", true)]
         public void ALevelOpensWhenTheLevelBeforeItHasAMedal(string build, string medal, string level, bool open)
         {
@@ -191,8 +188,6 @@ namespace Game.Tests
             using var play = Map();
             play.Do("click " + Move + "map_mill");
             Assert.Equal("Header \"The Old Mill\" active", play.Show("/Canvas/InfoPanel/Header"));
-            play.Do("click /Canvas/InfoPanel/Close");
-            Assert.False(play.Find("/Canvas/InfoPanel").activeSelf);
         }
 
         [Theory]

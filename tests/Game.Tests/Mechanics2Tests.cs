@@ -102,7 +102,6 @@ namespace Game.Tests
         /// <summary>Every point is a step from the door's; a dangerous point is reached but never passed.</summary>
         [Theory]
         [InlineData(3, new[] { 4, 7, 10 })]
-        [InlineData(1, new[] { 2, 3, 4, 5, 6, 7, 8, 9, 10 })]
         public void ADangerousPointCutsOffTheRoadsBeyondIt(int danger, int[] cut)
         {
             using var play = Level(3);

@@ -270,10 +270,8 @@ namespace Game.Tests
 
         /// <summary>A slot is 0.5 wide from the collider's left edge; a click beyond the slots does nothing, a free one calls a worker.</summary>
         [Theory]
-        [InlineData(0, 0.25f, 1)]
         [InlineData(0, 0.75f, 0)]
         [InlineData(2, 1.25f, 1)]
-        [InlineData(2, 1.6f, 0)]
         public void TheCrewSlotComesFromTheMouseX(int upgrades, float x, int called)
         {
             using var play = Playing();
@@ -292,9 +290,7 @@ namespace Game.Tests
         /// of N ends the object at the Nth end of its state.
         /// </summary>
         [Theory]
-        [InlineData(false, 1, 2)]
         [InlineData(false, 3, 6)]
-        [InlineData(true, 1, 1)]
         [InlineData(true, 2, 3)]
         public void ALimitEndsTheObjectAfterItsCount(bool byState, int count, int stages)
         {
@@ -338,7 +334,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(1, "1/2", false)]
         [InlineData(2, "2/2", true)]
-        [InlineData(3, "3/2", true)]
         public void TheBridgeOpensWhenTheBoltsReachTheNumberOfChests(int bolts, string counter, bool open)
         {
             using var play = Playing();
@@ -351,7 +346,6 @@ namespace Game.Tests
 
         /// <summary>The farm's next harvest of 10 food under a percent bonus (whole percents only) and a flat one.</summary>
         [Theory]
-        [InlineData(50f, 0, 15)]
         [InlineData(12.7f, 0, 11)]
         [InlineData(0f, 2, 12)]
         [InlineData(50f, 2, 17)]

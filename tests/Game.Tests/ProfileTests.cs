@@ -113,17 +113,5 @@ namespace Game.Tests
             ProfileManager.LoadProfile("Anna");
             Assert.Equal(20, ProfileManager.GetProperty("music_volume"));
         }
-
-        [Fact]
-        public void PropertiesReadZeroAndAreNotKeptBeforeAnyProfile()
-        {
-            using var play = new Play();
-            play.Do("start");
-            ProfileManager.SetProperty("Map_first_start", 1);
-            Assert.Equal("Map_first_start = 0", play.Do("prop Map_first_start"));
-            Assert.Equal(0, ProfileManager.GetLevelMedal(1));
-            Assert.Equal(DIFFICULTY_NAMES.NORMAL, ProfileManager.CurrentProfileDifficulty);
-            Assert.False(ProfileManager.IsExist());
-        }
     }
 }

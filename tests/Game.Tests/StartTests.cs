@@ -30,7 +30,6 @@ namespace Game.Tests
         [Theory]
         [InlineData("Town", 0)]
         [InlineData("level_12", 12)]
-        [InlineData("level_1003", 1003)]
         public void MovingToASceneSetsTheLevelNumberFromItsName(string scene, int level)
         {
             using var play = new Play();

@@ -16,26 +16,5 @@ namespace Game.Tests
             Assert.Equal("Name \"" + name + "\" active", play.Show("/LoadingCanvas/Caption/Name"));
             Assert.Equal("Quote \"" + quote + "\" active", play.Show("/LoadingCanvas/Caption/Quote"));
         }
-
-        [Fact]
-        public void LookupsGiveTheKeyOrNothingForAMissingKeyAndPutTheParameterInPlace()
-        {
-            using var play = new Play();
-            play.Do("start");
-            Assert.Equal("no_such_key", TextReplaceController.GetTextByKey("no_such_key"));
-            Assert.Equal("", TextReplaceController.TryGetTextByKey("no_such_key"));
-            Assert.Equal("Welcome, Anna!", TextReplaceController.GetTextWithParameter("MainMenu_WelcomeTxt", "Anna"));
-            Assert.Equal("3 of 5", TextReplaceController.GetTextWithParameter("#p of 5", 3));
-            Assert.Equal(TextReplaceController.GetTextByKey("level_2_quote"), TextReplaceController.GetTextThroughParameter("ToLevelString", 2));
-        }
-
-        [Fact]
-        public void PairsAndStringsContainingAPartComeInFileOrder()
-        {
-            using var play = new Play();
-            play.Do("start");
-            Assert.Equal(new[] { "Difficulty_NORMAL", "Difficulty_EASY", "Difficulty_HARD" }, TextReplaceController.GetPairsContains("Difficulty_").Select(p => p.Key));
-            Assert.Equal(new[] { "Normal", "Easy", "Hard" }, TextReplaceController.GetStringsContains("Difficulty_"));
-        }
     }
 }

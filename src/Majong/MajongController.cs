@@ -301,7 +301,7 @@ namespace Majong
                 result[0].SetCompleted();
                 //add new chip
 
-                MajongChip newChip = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>()).Find(c => { return !c.gameObject.activeSelf && !c.IsCompleted; });
+                MajongChip newChip = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>(true)).Find(c => { return !c.gameObject.activeSelf && !c.IsCompleted; });
                 newChip.ChangeTypeS(result[0].GetTypeS());
                 newChip.gameObject.SetActive(true);
                 allChips.Remove(result[0]);

@@ -15,11 +15,12 @@ namespace Host
         /// <summary>
         /// Chip types in row-major order per layer, 0 for an empty cell; layer 1 lies on the middle
         /// four chips of layer 0. The ends of the top row match only across it, so clearing the
-        /// rest leaves no open pair and the board is shuffled.
+        /// rest leaves no open pair and the board is shuffled. The empty cell under layer 0's
+        /// bottom row is the spare chip a shuffle switches on when a single chip is left open.
         /// </summary>
         static readonly int[][] Board =
         {
-            new[] { 1, 2, 1, 2, 3, 4, 4, 3 },
+            new[] { 1, 2, 1, 2, 3, 4, 4, 3, 0 },
             new[] { 0, 5, 6, 0, 0, 6, 5, 0 },
         };
         const int Width = 4;

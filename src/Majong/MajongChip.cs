@@ -146,7 +146,7 @@ namespace Majong
         {
             // Neighbours are notified before the collider is disabled and the chip is flagged as
             // completed.
-            notifications(this);
+            notifications?.Invoke(this);
             StartCoroutine(CompleteAnim());
             GetComponent<Collider2D>().enabled = false;
             isCompleted = true;

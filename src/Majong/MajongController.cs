@@ -302,7 +302,8 @@ namespace Majong
                 //add new chip
 
                 MajongChip newChip = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>(true)).Find(c => { return !c.gameObject.activeSelf && !c.IsCompleted; });
-                newChip.ChangeTypeS(result[0].GetTypeS());
+                newChip.GetComponent<SpriteRenderer>().sprite = result[0].GetTypeS();
+                newChip.Controller = this;
                 newChip.gameObject.SetActive(true);
                 allChips.Remove(result[0]);
                 allChips.Add(newChip);

@@ -118,6 +118,21 @@ namespace Game.Tests
             Assert.NotNull(Open(play));
         }
 
+        /// <summary>With this seed the shuffle leaves the last two chips stacked, so one chip is open.</summary>
+        [Fact]
+        public void AShuffledBoardEndingInOneOpenChipStillReachesTheResult()
+        {
+            using var play = Level();
+            UnityEngine.Random.InitState(1);
+            play.Do("click /Canvas/shuffle_button", "wait 1");
+            Clear(play);
+            play.Do("wait 3");
+            Assert.True(Chip(play, "0/Chip8").IsCompleted);
+            Assert.True(play.Find("/Canvas/LevelResult").activeSelf);
+            Assert.Equal("level1001_medal = 3", play.Do("prop level1001_medal"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void TheMenuPausesTheClockAndTheBoard()
         {

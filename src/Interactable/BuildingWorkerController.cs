@@ -326,6 +326,7 @@ namespace Interactable
                 value = 1;
                 // The count resets so the next click pays again.
                 ClickCount = 0;
+                self.OnBubbleInfoUpdate.RemoveListener(BlockBubble);
             }
             self.OnStateProgress.Invoke(new EventInfo { f = value } );
             PlayClickFX();

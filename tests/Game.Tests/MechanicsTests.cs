@@ -165,6 +165,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTreesBubbleIsHeldOffWhileItIsClickedAndShowsAgainOnceTheRoundIsDone()
+        {
+            using var play = Playing();
+            play.Do("click /apple_tree", "leave", "hover /apple_tree", "wait 0.3");
+            Assert.Equal(-100, BubbleZ(play));
+            play.Do("click /apple_tree", "click /apple_tree", "click /apple_tree", "click /apple_tree", "leave", "hover /apple_tree", "wait 0.3");
+            Assert.Equal(-25, BubbleZ(play));
+        }
+
+        [Fact]
         public void TheHouseAndTheSettlerAddWorkersAndTheDockTakesThemAway()
         {
             using var play = Playing();

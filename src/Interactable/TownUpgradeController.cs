@@ -76,9 +76,9 @@ namespace Interactable
         {
             _curentStateIndex++;
             CInGameAwards.Instance.AddProgress(AchivmentName, 1);
-            CInGameAwards.Instance.SaveResults();
             // Saved after each upgrade, so the replay at load reaches the same state.
             ProfileManager.SetProperty(upgradeKey, _curentStateIndex);
+            CInGameAwards.Instance.SaveResults();
         }
     }
 }

@@ -135,6 +135,17 @@ namespace Game.Tests
             Assert.Equal("", play.Errors);
         }
 
+        [Fact]
+        public void TheLastUpgradeInTheTownIsKeptForTheNextRun()
+        {
+            using var play = Town(null, "level1_medal=3");
+            play.Do("click /school", "wait 8");
+            using var next = new Play(dataDir: play.DataDir);
+            next.Do("start", "wait 6", "load Town", "wait 2", "click /LevelCanvas/StartPanel/play_button");
+            Assert.Equal("Town_school = 1", next.Do("prop Town_school"));
+            Assert.Equal("star=2", next.Do("res"));
+        }
+
         /// <summary>The Town's stars are the medals of levels 1-50, 101-105 and 1001-1010, none below zero.</summary>
         [Theory]
         [InlineData("star=6", "level50_medal=2", "level105_medal=1", "level1010_medal=3")]

@@ -20,13 +20,14 @@ namespace Interactable
             // STOP is set before base setup, so the base class sees the blocking state.
             State = E_RAIL_OBJECT_STATE.STOP;
             base.OnStartObject();
-            foreach (var part in ConnectedRailParts)
-            {
-                // Any train moving onto a connected part restarts the countdown. The stop
-                // therefore re-arms only after ReloadTime seconds with no traffic.
-                part.TrainMoveOn.AddListener((Train t) => { ResetTimer(); });
+        }
 
-            }
+        internal override void AttachToRail(RailPart part)
+        {
+            base.AttachToRail(part);
+            // Any train moving onto a connected part restarts the countdown. The stop
+            // therefore re-arms only after ReloadTime seconds with no traffic.
+            part.TrainMoveOn.AddListener((Train t) => { ResetTimer(); });
         }
 
         private void ResetTimer()

@@ -255,6 +255,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATrainPassingTheCowsKeepsThemAwayForAnotherReloadTime()
+        {
+            using var play = Level(4);
+            var rail = Get<Railroad>(play, "/Railroad");
+            play.Do("click /cows", "click /farm_station");
+            Until(play, () => Index(Get<Train>(play, "/Railroad/train")) == 9);
+            play.Do("wait 19.8");
+            Assert.Equal(E_RAIL_OBJECT_STATE.FREE, rail.GetPart(9).State);
+            play.Do("wait 0.4");
+            Assert.Equal(E_RAIL_OBJECT_STATE.STOP, rail.GetPart(9).State);
+        }
+
+        [Fact]
         public void TheSwitchSendsTheBranchTrainAlongItsCurveToFillTheWaterTower()
         {
             using var play = Level(4);

@@ -37,7 +37,8 @@ namespace Host
         }
 
         /// <summary>
-        /// The menu's buttons on the root Panel, and on a canvas of their own the player panel
+        /// The menu's buttons on the root Panel with the current player's name beside "Change
+        /// player", and on a canvas of their own the player panel
         /// (NewPlayerControl) with its create, delete and message panels, each opened over it.
         /// </summary>
         [Scene("MainMenuScene")]
@@ -56,7 +57,7 @@ namespace Host
             var control = players.Add<NewPlayerControl>();
             var player = Labelled("Player", canvas.transform, "MainMenu_ChangePlayer", playersPanel, nameof(Panel.Open));
             Kit.Wire(player.onClick, control, nameof(NewPlayerControl.SetActivModeButttonsCurentDifficulty));
-            control.playerNameOnButton = player.GetComponentInChildren<Text>();
+            control.playerNameOnButton = Kit.Text("PlayerName", canvas.transform);
 
             Kit.Text("Title", players.transform, TextReplaceController.GetTextByKey("Profile_Title"));
             var all = Kit.Ui("all", players.transform).transform;

@@ -102,6 +102,7 @@ namespace game
     public void ReloadPlayerName()
     {
       string curent_name = ProfileManager.GetCurrentProfileName();
+      playerNameOnButton.text = playersNames.Count > 0 ? TextReplaceController.GetTextWithParameter("MainMenu_WelcomeTxt", curent_name) : "";
     }
 
     /// <summary>

@@ -44,6 +44,19 @@ namespace Game.Tests
             Assert.True(second.Find(Players + "/all/Button (0)").GetComponent<Image>().enabled);
         }
 
+        [Fact]
+        public void TheMenuWelcomesTheCurrentPlayerAndNoOneOnceTheLastIsDeleted()
+        {
+            using var play = new Play().AtMenu();
+            Assert.Equal("PlayerName \"Welcome, Ann!\" active", play.Show("/Canvas/PlayerName"));
+            play.Do("click /Canvas/Player");
+            CreatePlayer(play, "Boris");
+            Assert.Equal("PlayerName \"Welcome, Boris!\" active", play.Show("/Canvas/PlayerName"));
+            for (int i = 1; i >= 0; i--)
+                play.Do("click " + Players + "/all/Button (" + i + ")", "click " + Players + "/Buttons/Delete_button", "click /ProfileCanvas/DeletePanel/Yes");
+            Assert.Equal("PlayerName \"\" active", play.Show("/Canvas/PlayerName"));
+        }
+
         [Theory]
         [InlineData("Li-lly_2!", "LiIIy2", true)]
         [InlineData("?!", "", false)]

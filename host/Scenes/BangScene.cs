@@ -7,7 +7,7 @@ namespace Host
 {
     /// <summary>
     /// The shooting gallery: a TargetController with its positions, pattern and target templates,
-    /// the BangGameController and the round's CountDownTimer.
+    /// the BangGameController, the round's CountDownTimer and the way back to the map.
     /// </summary>
     public static class BangScene
     {
@@ -25,6 +25,7 @@ namespace Host
             var bang = new AnimatorSpec("bang");
             bang.Layer("Base Layer").State("bang", 0.5f, false);
             Kit.Ui("Bang", timer.transform).Inactive().Add<Animator>().runtimeAnimatorController = bang;
+            Kit.Button("Back", canvas.transform, game.SceneManager.Instance, nameof(game.SceneManager.MoveToScene), "MapScene");
 
             var gallery = Kit.Go("Gallery");
             var targets = gallery.Add<TargetController>();

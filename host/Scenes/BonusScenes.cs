@@ -7,8 +7,9 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// What the stars buy. The exhibition: two sets of upgrade slots, the buy panel and the price
-    /// bubble, the set switch and the way back to the map. The Town: level 0, run as a level,
+    /// What the stars buy. The exhibition: two sets of upgrade slots, the single items (the
+    /// fountain and the artefacts), the buy panel and the price bubble, the set switch and the way
+    /// back to the map. The Town: level 0, run as a level,
     /// whose buildings are upgraded with the stars earned.
     /// </summary>
     public static class BonusScenes
@@ -18,6 +19,12 @@ namespace Host
         {
             new[] { ("Exhibition_Carousel", new[] { 2, 3 }), ("Exhibition_Balloon", new[] { 4 }) },
             new[] { ("Exhibition_Locomotive", new[] { 5, 5 }) },
+        };
+
+        /// <summary>The first set's single items (profile and text keys) with their prices; artef1.. are the artefacts the artefacts panel shows.</summary>
+        static readonly (string Key, int Price)[] Singles =
+        {
+            ("Exhibition_Fountain", 3), ("artef1", 2), ("artef2", 2), ("artef3", 3), ("artef4", 3), ("artef5", 4),
         };
 
         [Scene("Bonus")]
@@ -37,11 +44,12 @@ namespace Host
                 foreach (var (key, prices) in set)
                     Slot(parent.transform, key, prices);
                 if (switcher.switchedSets.Count == 0)
-                {
-                    // The single item: its own image (owned or not) and a second one, dimmed while unaffordable.
-                    var single = Kit.Image("Exhibition_Fountain", parent.transform).gameObject.Add<BonusBuy>().Set("_key", "Exhibition_Fountain").Set("_price", 3);
-                    Kit.Image("Price", single.transform);
-                }
+                    foreach (var (key, price) in Singles)
+                    {
+                        // A single item: its own image (owned or not) and a second one, dimmed while unaffordable.
+                        var single = Kit.Image(key, parent.transform).gameObject.Add<BonusBuy>().Set("_key", key).Set("_price", price);
+                        Kit.Image("Price", single.transform);
+                    }
                 parent.SetActive(switcher.switchedSets.Count == 0);
                 switcher.switchedSets.Add(parent.transform);
             }

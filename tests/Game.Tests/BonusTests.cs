@@ -94,6 +94,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnArtefactBoughtInTheExhibitionReachesTheArtefactsPanel()
+        {
+            using var play = Exhibition(null, "level1_medal=3");
+            play.Do("click " + Set1 + "artef2", "click /Canvas/BuyPanel/Buy", "load ArtefactsScene", "wait 1.5", "click /Canvas/ArtefactsPanel/Artefacts/artef2");
+            Assert.Equal("Header \"Choose the artefacts to use: 1/1\" active", play.Show("/Canvas/ArtefactsPanel/Header"));
+            Assert.Equal("current_artefs = 2", play.Do("click /Canvas/ArtefactsPanel/Close", "prop current_artefs"));
+        }
+
+        [Fact]
         public void AnUpgradeTheStarsDoNotPayForDoesNotOpen()
         {
             using var play = Exhibition(null, "level1_medal=1");

@@ -1,11 +1,6 @@
 // Stand-in for Spine's runtime types the game names: skeleton components that hold their data asset and draw nothing.
 using UnityEngine;
 
-namespace Spine
-{
-    public class SkeletonData { }
-}
-
 namespace Spine.Unity
 {
     public class SkeletonDataAsset : ScriptableObject { }

@@ -12,8 +12,7 @@ namespace StandIn
         IfNot,
         Greater,
         Less,
-        Equals,
-        NotEqual
+        Equals
     }
 
     /// <summary>An animator controller: parameters shared by all layers, then layers of states and transitions.</summary>
@@ -36,7 +35,6 @@ namespace StandIn
         }
 
         public AnimatorSpec Bool(string name, bool value = false) => Float(name, value ? 1f : 0f);
-        public AnimatorSpec Int(string name, int value = 0) => Float(name, value);
 
         public AnimatorSpec Float(string name, float value = 0f)
         {
@@ -78,12 +76,6 @@ namespace StandIn
             };
             states.Add(state);
             defaultState ??= state;
-            return this;
-        }
-
-        public LayerSpec Default(string state)
-        {
-            defaultState = Get(state);
             return this;
         }
 

@@ -44,8 +44,6 @@ namespace StandIn
 
         public static void RegisterScene(string name, Action builder) => Scenes.builders[name] = builder;
 
-        public static bool HasScene(string name) => Scenes.builders.ContainsKey(name);
-
         public static void RegisterResource(string path, Object asset) => Resources.assets[path] = asset;
 
         /// <summary>Runs code that makes objects with Awake and OnEnable held back until it ends, as a scene load does.</summary>
@@ -66,10 +64,6 @@ namespace StandIn
         public static void LoadScene(string name) => Scenes.Load(name);
 
         public static IEnumerable<GameObject> Roots() => Lifecycle.LiveObjects();
-
-        public static void SetStreamingAssets(string path) => Application.streamingAssetsPath = path;
-
-        public static void SetProductName(string name) => Application.productName = name;
 
         /// <summary>One frame of the player loop.</summary>
         public static void Step()

@@ -293,9 +293,6 @@ namespace StandIn
             }
         }
 
-        internal static IEnumerable<GameObject> Roots(Scene scene) =>
-            objects.Where(g => !g.destroyed && !InAsset(g) && g.transform.parentValue == null && g.sceneValue == scene).ToArray();
-
         internal static bool MatchesPath(Transform t, string[] path, bool rooted)
         {
             for (int i = path.Length - 1; i >= 0; i--)

@@ -7,9 +7,9 @@ namespace UnityEngine
 {
     public static class Application
     {
-        public static string productName { get; internal set; } = "Game";
+        public static string productName { get; } = "Game";
         public static string persistentDataPath { get; internal set; } = Path.Combine(Environment.CurrentDirectory, "data");
-        public static string streamingAssetsPath { get; internal set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string streamingAssetsPath { get; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static bool runInBackground { get; set; }
         public static bool isEditor => false;
         /// <summary>Set when the game asks to quit; the host ends its run.</summary>
@@ -22,7 +22,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
 
         public override string ToString() => width + " x " + height;
     }
@@ -35,14 +34,14 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static Resolution desktop = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        internal static Resolution desktop = new Resolution { width = 1920, height = 1080 };
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
         /// <summary>The desktop's resolution in a window, or the chosen one in full screen.</summary>
-        public static Resolution currentResolution => fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : desktop;
+        public static Resolution currentResolution => fullScreen ? new Resolution { width = width, height = height } : desktop;
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
@@ -53,7 +52,7 @@ namespace UnityEngine
 
         internal static void Reset(int desktopWidth, int desktopHeight)
         {
-            desktop = new Resolution { width = desktopWidth, height = desktopHeight, refreshRate = 60 };
+            desktop = new Resolution { width = desktopWidth, height = desktopHeight };
             width = desktopWidth;
             height = desktopHeight;
             fullScreen = true;
@@ -78,7 +77,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public static void SetInt(string key, int value) => values[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
     }
 
     public static class Debug
@@ -86,6 +84,5 @@ namespace UnityEngine
         public static void Log(object message) => StandIn.Engine.Write("log", message);
         public static void LogWarning(object message) => StandIn.Engine.Write("warning", message);
         public static void LogError(object message) => StandIn.Engine.Write("error", message);
-        public static void LogException(Exception exception) => StandIn.Engine.Report(exception);
     }
 }

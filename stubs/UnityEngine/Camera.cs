@@ -19,9 +19,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Half the height of the view in world units.</summary>
-        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-
         /// <summary>Only makes a camera current for rendering, and nothing is rendered.</summary>
         public static void SetupCurrent(Camera cam) { }
 

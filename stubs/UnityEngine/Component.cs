@@ -30,7 +30,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) => gameObject.tag == tag;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
@@ -73,7 +72,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) => Scheduler.Stop(routine);
-        public void StopCoroutine(IEnumerator routine) => Scheduler.Stop(this, routine);
 
         /// <summary>Only coroutines started by name stop here; none are, so this does nothing.</summary>
         public void StopCoroutine(string methodName) { }

@@ -13,7 +13,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool finished;
         internal object waiting;
@@ -48,7 +47,7 @@ namespace StandIn
         {
             if (routine == null)
                 throw new NullReferenceException("routine is null");
-            var co = new Coroutine { owner = owner, root = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             running.Add(co);
             Step(co);
@@ -59,15 +58,6 @@ namespace StandIn
         {
             if (co != null)
                 co.finished = true;
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in running)
-            {
-                if (co.owner == (object)owner && co.root == routine)
-                    co.finished = true;
-            }
         }
 
         internal static void StopAll(MonoBehaviour owner)

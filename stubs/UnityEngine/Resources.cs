@@ -23,8 +23,6 @@ namespace UnityEngine
             return go.GetComponent<T>();
         }
 
-        public static Object Load(string path) => Load<Object>(path);
-
         public static void UnloadAsset(Object assetToUnload) { }
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float fixedUnscaledDeltaTime => unscaledDeltaTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static int frameCount => StandIn.Engine.FrameCount;
         public static float timeScale { get; set; } = 1f;
 
         internal static void Reset()

@@ -47,18 +47,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentValue == null ? m_LocalScale : Vector3.Scale(parentValue.lossyScale, m_LocalScale);
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get => m_LocalRotation.eulerAngles;
-            set => m_LocalRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             var local = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
@@ -73,8 +61,6 @@ namespace UnityEngine
         }
 
         static float Divide(float a, float b) => b == 0 ? 0 : a / b;
-
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 
         /// <summary>Turns the forward axis (z) toward the point, keeping worldUp as near to up as it can.</summary>
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -139,8 +125,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
-        public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (parentValue == null)
@@ -150,7 +134,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         /// <summary>A child's name, or a path of names separated by '/'; inactive children are found too.</summary>
         public Transform Find(string n)

@@ -23,13 +23,12 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         int m_Name, m_FullPath;
-        float m_NormalizedTime, m_Length, m_Speed, m_SpeedMultiplier;
+        float m_Length, m_Speed, m_SpeedMultiplier;
 
-        internal AnimatorStateInfo(StateSpec state, float time, float multiplier)
+        internal AnimatorStateInfo(StateSpec state, float multiplier)
         {
             m_Name = state.shortHash;
             m_FullPath = state.fullHash;
-            m_NormalizedTime = state.Normalized(time);
             m_Length = state.length;
             m_Speed = state.speed;
             m_SpeedMultiplier = multiplier;
@@ -37,7 +36,6 @@ namespace UnityEngine
 
         public int shortNameHash => m_Name;
         public int fullPathHash => m_FullPath;
-        public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => m_Speed;
         public float speedMultiplier => m_SpeedMultiplier;
@@ -220,7 +218,7 @@ namespace UnityEngine
             }
 
             internal AnimatorStateInfo Info(Animator animator) =>
-                state == null ? default : new AnimatorStateInfo(state, time, Multiplier(animator));
+                state == null ? default : new AnimatorStateInfo(state, Multiplier(animator));
 
             float Multiplier(Animator animator) => state.speedParameter is int p ? animator.Get(p) : 1f;
 
@@ -281,8 +279,7 @@ namespace UnityEngine
                         ConditionMode.IfNot => v == 0f,
                         ConditionMode.Greater => v > threshold,
                         ConditionMode.Less => v < threshold,
-                        ConditionMode.Equals => v == threshold,
-                        _ => v != threshold
+                        _ => v == threshold
                     };
                     if (!holds)
                         return false;

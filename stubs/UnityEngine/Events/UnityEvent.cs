@@ -35,8 +35,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => runtime.Clear();
 
-        public int GetPersistentEventCount() => persistentCalls.Count;
-
         internal void CopyPersistentFrom(UnityEventBase other, IDictionary<Object, Object> map)
         {
             persistentCalls = other.persistentCalls.Select(c =>

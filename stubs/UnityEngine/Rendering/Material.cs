@@ -17,8 +17,6 @@ namespace UnityEngine
         }
 
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
-
-        public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out var value) ? value : Vector2.zero;
     }
 
     public sealed class MaterialPropertyBlock
@@ -27,9 +25,6 @@ namespace UnityEngine
 
         public void SetTexture(int nameID, Texture value) => values[nameID] = value;
         public void SetColor(int nameID, Color value) => values[nameID] = value;
-
-        public Texture GetTexture(int nameID) => values.TryGetValue(nameID, out var value) ? value as Texture : null;
-        public Color GetColor(int nameID) => values.TryGetValue(nameID, out var value) && value is Color c ? c : default;
 
         internal void CopyTo(MaterialPropertyBlock dest)
         {

@@ -36,12 +36,6 @@ namespace UnityEngine
 
             public MinMaxGradient(Color color) => m_Color = color;
 
-            public Color color
-            {
-                get => m_Color;
-                set => m_Color = value;
-            }
-
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }

@@ -1,14 +1,12 @@
 // Stand-in for Unity's scene management: a registry from scene name to a builder the host supplies.
 using System;
-using System.Collections.Generic;
 using StandIn;
 
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
     public struct Scene
@@ -17,8 +15,6 @@ namespace UnityEngine.SceneManagement
         internal string sceneName;
 
         public string name => sceneName;
-        public bool IsValid() => handle != 0;
-        public GameObject[] GetRootGameObjects() => new List<GameObject>(Lifecycle.Roots(this)).ToArray();
 
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;

@@ -5,16 +5,6 @@ using UnityEngine;
 
 namespace StandIn
 {
-    /// <summary>Unity's condition modes; If and IfNot test a trigger or bool, the others compare a number with the threshold.</summary>
-    public enum ConditionMode
-    {
-        If,
-        IfNot,
-        Greater,
-        Less,
-        Equals
-    }
-
     /// <summary>An animator controller: parameters shared by all layers, then layers of states and transitions.</summary>
     public class AnimatorSpec : RuntimeAnimatorController
     {
@@ -105,18 +95,18 @@ namespace StandIn
         internal float Normalized(float time) => length > 0 ? time / length : 1f;
     }
 
-    /// <summary>Taken when every condition holds and, with an exit time, once the state has played that share of its length.</summary>
+    /// <summary>Taken when every condition (a trigger or bool that is set) holds and, with an exit time, once the state has played that share of its length.</summary>
     public class TransitionSpec
     {
         internal StateSpec to;
         internal float exitTime = -1f;
-        internal readonly List<(int parameter, ConditionMode mode, float threshold)> conditions = new List<(int, ConditionMode, float)>();
+        internal readonly List<int> conditions = new List<int>();
 
         internal TransitionSpec() { }
 
-        public TransitionSpec When(string parameter, ConditionMode mode = ConditionMode.If, float threshold = 0f)
+        public TransitionSpec When(string parameter)
         {
-            conditions.Add((Animator.StringToHash(parameter), mode, threshold));
+            conditions.Add(Animator.StringToHash(parameter));
             return this;
         }
 

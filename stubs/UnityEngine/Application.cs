@@ -22,8 +22,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-
-        public override string ToString() => width + " x " + height;
     }
 
     public static class SleepTimeout

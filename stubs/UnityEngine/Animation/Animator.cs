@@ -249,7 +249,7 @@ namespace UnityEngine
                 var transition = spec.any.Concat(state.transitions).FirstOrDefault(t => Holds(animator, t, before));
                 if (transition != null)
                 {
-                    used.AddRange(transition.conditions.Select(c => c.parameter).Where(triggers.Contains));
+                    used.AddRange(transition.conditions.Where(triggers.Contains));
                     Enter(animator, index, transition.to, 0f);
                 }
                 else if (!changed)
@@ -270,21 +270,7 @@ namespace UnityEngine
                     if (!passed)
                         return false;
                 }
-                foreach (var (parameter, mode, threshold) in t.conditions)
-                {
-                    float v = animator.Get(parameter);
-                    bool holds = mode switch
-                    {
-                        ConditionMode.If => v != 0f,
-                        ConditionMode.IfNot => v == 0f,
-                        ConditionMode.Greater => v > threshold,
-                        ConditionMode.Less => v < threshold,
-                        _ => v == threshold
-                    };
-                    if (!holds)
-                        return false;
-                }
-                return true;
+                return t.conditions.All(parameter => animator.Get(parameter) != 0f);
             }
 
             void Enter(Animator animator, int index, StateSpec target, float seconds)

@@ -59,8 +59,8 @@ namespace Host
         public static void Map(CMapScene map, Transform canvas)
         {
             var panel = Kit.Ui("AwardsPanel", canvas).transform;
-            Kit.Wire(Kit.Button("Awards", canvas).onClick, panel.gameObject, nameof(GameObject.SetActive), true);
-            Kit.Wire(Kit.Button("Close", panel).onClick, panel.gameObject, nameof(GameObject.SetActive), false);
+            Kit.Wire(Kit.Button("Awards", canvas).At(-850, 300).onClick, panel.gameObject, nameof(GameObject.SetActive), true);
+            Kit.Wire(Kit.Button("Close", panel).At(400, 300).onClick, panel.gameObject, nameof(GameObject.SetActive), false);
             var awards = panel;
             foreach (var part in new[] { "Window", "Scroll", "Viewport", "Awards" })
                 awards = Kit.Ui(part, awards).transform;
@@ -80,7 +80,7 @@ namespace Host
             bubble.Set("header", Kit.Text("header", bubble.transform)).Set("content", Kit.Text("content", bubble.transform)).Set("result", Kit.Text("result", bubble.transform));
             Popup(canvas);
 
-            var puzzle = Kit.Button("PuzzleScene", canvas);
+            var puzzle = Kit.Button("PuzzleScene", canvas).At(-700, 300);
             Kit.Wire(puzzle.onClick, map, nameof(CMapScene.MoveToGame), puzzle);
             var mark = Kit.Image("PuzzleExclamation", puzzle.transform).gameObject.Inactive();
             var activator = puzzle.gameObject.Add<MapObjectActivator>().Set("propertyString", "puzzle_attention");
@@ -88,18 +88,16 @@ namespace Host
         }
 
         /// <summary>
-        /// CInGameAwards and the popup it slides up by its height when a goal is reached (icon child
-        /// 0, name child 2), for every scene that counts award progress.
+        /// CInGameAwards and the popup it slides up by its height from below the screen when a goal is
+        /// reached (icon child 0, name child 2), for every scene that counts award progress.
         /// </summary>
         public static void Popup(Transform canvas)
         {
             Kit.Go("InGameAwards").Add<CInGameAwards>();
-            var popup = Kit.Image("AchievmentPanel", canvas);
-            popup.rectTransform.sizeDelta = new Vector2(4, 2);
-            popup.transform.localPosition = new Vector3(0, -6);
-            Kit.Image("Icon", popup.transform);
-            Kit.Text("Title", popup.transform, TextReplaceController.GetTextByKey("NewAward"));
-            Kit.Text("Name", popup.transform);
+            var popup = Kit.Image("AchievmentPanel", canvas).At(0, -590, 400, 100);
+            Kit.Image("Icon", popup.transform).At(-150, 0, 80, 80);
+            Kit.Text("Title", popup.transform, TextReplaceController.GetTextByKey("NewAward")).At(50, 25, 250, 40);
+            Kit.Text("Name", popup.transform).At(50, -25, 250, 40);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Host
             var root = canvas.Add<Panel>();
             var scene = canvas.Add<BonusScene>();
             var switcher = canvas.Add<BonusSetSwitcher>();
-            scene.Set("_starsCountText", Kit.Text("Stars", canvas.transform));
+            scene.Set("_starsCountText", Kit.Text("Stars", canvas.transform).At(800, 450));
 
             switcher.switchedSets = new List<Transform>();
             foreach (var set in Sets)
@@ -39,34 +39,36 @@ namespace Host
                 if (switcher.switchedSets.Count == 0)
                 {
                     // The single item: its own image (owned or not) and a second one, dimmed while unaffordable.
-                    var single = Kit.Image("Exhibition_Fountain", parent.transform).gameObject.Add<BonusBuy>().Set("_key", "Exhibition_Fountain").Set("_price", 3);
+                    var single = Kit.Image("Exhibition_Fountain", parent.transform).At(200, 100).gameObject.Add<BonusBuy>().Set("_key", "Exhibition_Fountain").Set("_price", 3);
                     Kit.Image("Price", single.transform);
                 }
                 parent.SetActive(switcher.switchedSets.Count == 0);
                 switcher.switchedSets.Add(parent.transform);
             }
             // The switch to the next set; each set has its own face on it.
-            var collection = Kit.Button("Collection", canvas.transform, switcher, nameof(BonusSetSwitcher.ForceSwitchSet));
+            var collection = Kit.Button("Collection", canvas.transform, switcher, nameof(BonusSetSwitcher.ForceSwitchSet)).At(800, -300);
             switcher.buttonsSets = switcher.switchedSets.Select(s => Kit.Image(s.name, collection.transform).transform).ToList();
             switcher.buttonsSets[1].gameObject.SetActive(false);
             switcher.Set("tutorialArrow", Kit.Image("Arrow", collection.transform).gameObject.Inactive().transform);
             switcher.switchButtonBlocker = Kit.Image("Blocker", collection.transform).transform;
-            switcher.activateOnCompleteFirstSet = Kit.Image("FirstSetComplete", canvas.transform).gameObject.Inactive().transform;
+            switcher.activateOnCompleteFirstSet = Kit.Image("FirstSetComplete", canvas.transform).At(0, 400).gameObject.Inactive().transform;
 
+            // The bubble shows above the item it is put on.
             var bubble = Kit.Image("Bubble", canvas.transform).gameObject.Add<BonusBuyBubble>();
-            bubble.Set("_description", Kit.Text("Description", bubble.transform));
-            bubble.Set("_starPrice", Kit.Image("Star", bubble.transform).gameObject);
-            bubble.Set("_price", Kit.Text("Price", bubble.transform));
+            ((RectTransform)bubble.transform).pivot = new Vector2(0.5f, -0.6f);
+            bubble.Set("_description", Kit.Text("Description", bubble.transform).At(0, 130));
+            bubble.Set("_starPrice", Kit.Image("Star", bubble.transform).At(-60, 90).gameObject);
+            bubble.Set("_price", Kit.Text("Price", bubble.transform).At(60, 90));
             bubble.transform.position = new Vector3(2000, 2000, 0);
 
-            var panel = Kit.Image("BuyPanel", canvas.transform).gameObject.Add<BonusBuyPanel>().Set("Parent", root);
-            panel.Set("_description", Kit.Text("Description", panel.transform));
+            var panel = Kit.Image("BuyPanel", canvas.transform).At(0, 0, 600, 400).gameObject.Add<BonusBuyPanel>().Set("Parent", root);
+            panel.Set("_description", Kit.Text("Description", panel.transform).At(0, 100));
             panel.Set("_price", Kit.Text("Price", panel.transform));
-            Kit.Text("Text", Kit.Button("Buy", panel.transform, panel, nameof(BonusBuyPanel.Buy)).transform, TextReplaceController.GetTextByKey("Bonus_Buy"));
-            Kit.Text("Text", Kit.Button("Cancel", panel.transform, panel, nameof(Panel.Close)).transform, TextReplaceController.GetTextByKey("Profile_Cancel"));
+            Kit.Text("Text", Kit.Button("Buy", panel.transform, panel, nameof(BonusBuyPanel.Buy)).At(-150, -130).transform, TextReplaceController.GetTextByKey("Bonus_Buy"));
+            Kit.Text("Text", Kit.Button("Cancel", panel.transform, panel, nameof(Panel.Close)).At(150, -130).transform, TextReplaceController.GetTextByKey("Profile_Cancel"));
             panel.gameObject.Inactive();
 
-            Kit.Button("Return", canvas.transform, canvas.Add<BonusSceneReturn>(), nameof(BonusSceneReturn.MoveToMapScene));
+            Kit.Button("Return", canvas.transform, canvas.Add<BonusSceneReturn>(), nameof(BonusSceneReturn.MoveToMapScene)).At(-850, 450);
             AwardScenes.Popup(canvas.transform);
         }
 
@@ -91,12 +93,13 @@ namespace Host
             }
         }
 
-        /// <summary>A slot (its Image takes the clicks) and beside it the stand showing one object per level bought.</summary>
+        /// <summary>A slot (its Image takes the clicks) and below it the stand showing one object per level bought, in the set's next place.</summary>
         static void Slot(Transform set, string key, int[] prices)
         {
-            var slot = Kit.Image(key, set).gameObject.Add<MultipleBonusBuy>();
+            float x = -600 + 200 * set.childCount;
+            var slot = Kit.Image(key, set).At(x, 100).gameObject.Add<MultipleBonusBuy>();
             slot.Set("_key", key).Set("_price", prices.ToList());
-            var stand = Kit.Ui(key + "_stand", set).transform;
+            var stand = Kit.Ui(key + "_stand", set).At(x, -100).transform;
             slot.Set("upgradesList", prices.Select((p, i) => Kit.Image("Upgrade_" + (i + 1), stand).transform).ToList());
         }
     }

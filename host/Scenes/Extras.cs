@@ -52,19 +52,19 @@ namespace Host
             var panel = Kit.Ui("GuidePanel", Kit.Canvas("Canvas").transform);
             var guide = panel.Add<GuidePanelController>();
             guide.BookClip = Kit.Clip("book", 1);
-            Kit.Text("CurentLevel", panel.transform);
+            Kit.Text("CurentLevel", panel.transform).At(0, 450);
             Kit.Image("ScreenImage", panel.transform);
-            var levels = Kit.Ui("Levels", panel.transform).transform;
+            var levels = Kit.Ui("Levels", panel.transform).At(-500, 200).transform;
             for (int i = 0; i < 9; i++)
             {
                 var slot = Kit.Text("Slot" + i, levels);
-                slot.rectTransform.anchoredPosition = new Vector2(0, -50 * i);
+                slot.At(0, -50 * i, 400, 40);
                 Kit.Wire(slot.gameObject.Add<Button>().onClick, guide, nameof(GuidePanelController.SetActivIndexByCurentGroup), i);
             }
             Kit.Ui("Pointer", levels);
-            Kit.Button("ButtonUP", levels, guide, nameof(GuidePanelController.moveGroup), -1).interactable = false;
-            Kit.Button("ButtonDown", levels, guide, nameof(GuidePanelController.moveGroup), 1);
-            var scroll = Kit.Ui("Scroll", panel.transform).Add<ScrollRect>();
+            Kit.Button("ButtonUP", levels, guide, nameof(GuidePanelController.moveGroup), -1).At(0, 60).interactable = false;
+            Kit.Button("ButtonDown", levels, guide, nameof(GuidePanelController.moveGroup), 1).At(0, -450);
+            var scroll = Kit.Ui("Scroll", panel.transform).At(400, -250).Add<ScrollRect>();
             scroll.verticalScrollbar = Kit.Ui("Scrollbar", scroll.transform).Add<Scrollbar>();
             guide.Strings = Kit.Ui("Strings", scroll.transform).transform;
             Kit.Text("task_body", guide.Strings);
@@ -85,6 +85,7 @@ namespace Host
             var prefab = Engine.MakeAsset(button.Add<GuideButton>());
             var list = Kit.Ui("Levels", canvas);
             list.Add<ToggleGroup>();
+            list.Add<VerticalLayoutGroup>();
             list.Add<GuideController>().Set("WalkthroughItems", walkthroughs.ToList()).Set("GuideButtonPrefab", prefab);
         }
 
@@ -108,16 +109,16 @@ namespace Host
             music.playSprite = Kit.Sprite("play");
             music.stopSprite = Kit.Sprite("stop");
             music.AudioClips = tracks.Select(t => t.MusicTrack).ToArray();
-            music.SaveText = Kit.Text("SaveText", panel.transform).gameObject;
+            music.SaveText = Kit.Text("SaveText", panel.transform).At(0, -300).gameObject;
             for (int i = 0; i < tracks.Count; i++)
             {
-                var row = Kit.Ui("Track" + i, panel.transform).transform;
-                var play = Kit.Image("track_" + i, row, music.playSprite);
+                var row = Kit.Ui("Track" + i, panel.transform).At(0, 200 - 150 * i).transform;
+                var play = Kit.Image("track_" + i, row, music.playSprite).At(-200, 0);
                 Kit.Wire(play.gameObject.Add<Button>().onClick, music, nameof(CMusicPanelController.playBottonClick), play);
-                var save = Kit.Button(tracks[i].Filename, row);
+                var save = Kit.Button(tracks[i].Filename, row).At(200, 0);
                 Kit.Wire(save.onClick, music, nameof(CMusicPanelController.copyFile), save);
             }
-            Kit.Button("Folder", panel.transform, music, nameof(CMusicPanelController.goToFolder));
+            Kit.Button("Folder", panel.transform, music, nameof(CMusicPanelController.goToFolder)).At(0, -450);
         }
 
         [Scene("MusicCeScene")]
@@ -125,10 +126,12 @@ namespace Host
         {
             var canvas = Kit.Canvas("Canvas").transform;
             var row = Kit.Ui("MusicTrack");
-            Kit.Text("Name", row.transform);
-            Kit.Ui("Play", row.transform).Add<Toggle>();
-            Kit.Button("Download", row.transform);
-            var music = Kit.Ui("MusicList", canvas).Add<MusicListCe>();
+            Kit.Text("Name", row.transform).At(-300, 0);
+            Kit.Image("Play", row.transform).gameObject.Add<Toggle>();
+            Kit.Button("Download", row.transform).At(300, 0);
+            var list = Kit.Ui("MusicList", canvas);
+            list.Add<VerticalLayoutGroup>();
+            var music = list.Add<MusicListCe>();
             music.MusicTracks = tracks.ToList();
             music.MusicTrackPrefab = Engine.MakeAsset(row);
             music.SaveText = Kit.Text("SaveText", canvas);
@@ -145,19 +148,20 @@ namespace Host
             wallpapers.small_images = new List<Image>();
             foreach (var name in new[] { "meadow", "river" })
             {
-                var thumb = Kit.Button(name + "(320x180)", wallpapers.SmallePicturesPanel.transform).GetComponent<Image>();
+                var thumb = Kit.Button(name + "(320x180)", wallpapers.SmallePicturesPanel.transform).At(-300 + 600 * wallpapers.small_images.Count, 100).GetComponent<Image>();
                 Kit.Wire(thumb.GetComponent<Button>().onClick, wallpapers, nameof(CWallpaperController.showBigImage), thumb);
                 wallpapers.small_images.Add(thumb);
             }
             var big = Kit.Ui("Big", panel.transform).Inactive();
             wallpapers.BigPicturePanel = big.Add<Panel>().Set("Parent", root);
             wallpapers.BigPicturePanel.IsIgnoreEsc = true;
-            wallpapers.BigPicture = Kit.Image("BigPicture", big.transform);
+            wallpapers.BigPicture = Kit.Image("BigPicture", big.transform).At(0, 100, 1280, 720);
+            float x = -500;
             foreach (var resolution in new[] { "1920x1080", "1280x1024" })
-                Kit.Button(resolution, big.transform, wallpapers, nameof(CWallpaperController.setPictureResolution), "(" + resolution + ")");
-            wallpapers.setWallPapersButton = Kit.Button("Folder", big.transform, wallpapers, nameof(CWallpaperController.goToFolder));
-            wallpapers.text = Kit.Text("SaveText", big.transform);
-            Kit.Button("Back", panel.transform, wallpapers, nameof(CWallpaperController.onBackButtonPress));
+                Kit.Button(resolution, big.transform, wallpapers, nameof(CWallpaperController.setPictureResolution), "(" + resolution + ")").At(x += 200, -400);
+            wallpapers.setWallPapersButton = Kit.Button("Folder", big.transform, wallpapers, nameof(CWallpaperController.goToFolder)).At(x += 200, -400);
+            wallpapers.text = Kit.Text("SaveText", big.transform).At(x += 300, -400);
+            Kit.Button("Back", panel.transform, wallpapers, nameof(CWallpaperController.onBackButtonPress)).At(-850, 450);
         }
 
         [Scene("ArtefactsScene")]
@@ -165,22 +169,23 @@ namespace Host
         {
             var panel = Kit.Ui("ArtefactsPanel", Kit.Canvas("Canvas").transform);
             var use = panel.Add<СUseArtefactsController>();
-            Kit.Text("Header", panel.transform);
+            Kit.Text("Header", panel.transform).At(0, 450);
             var artefacts = Kit.Ui("Artefacts", panel.transform);
             Kit.Trigger(artefacts, EventTriggerType.PointerExit, use, nameof(СUseArtefactsController.MouseRealyExit));
             var checks = Kit.Ui("Checks", panel.transform).transform;
             for (int i = 0; i < 5; i++)
             {
-                var artefact = Kit.Button("artef" + (i + 1), artefacts.transform, use, nameof(СUseArtefactsController.ButtonPresed), i);
+                var artefact = Kit.Button("artef" + (i + 1), artefacts.transform, use, nameof(СUseArtefactsController.ButtonPresed), i).At(-400 + 200 * i, 100);
                 Kit.Trigger(artefact.gameObject, EventTriggerType.PointerEnter, use, nameof(ItemsPanel.OnMouseOverImage), artefact.GetComponent<Image>());
                 Kit.Trigger(artefact.gameObject, EventTriggerType.PointerExit, use, nameof(ItemsPanel.OnMouseExitImage));
-                Kit.Image("check" + (i + 1), checks);
+                Kit.Image("check" + (i + 1), checks).At(-400 + 200 * i, -50);
             }
-            var tip = Kit.Ui("Tip", panel.transform).transform;
-            Kit.Text("Name", tip);
-            Kit.Text("Text", tip);
+            // The tip shows above the artefact it is put on.
+            var tip = Kit.Ui("Tip", panel.transform).At(0, -250).transform;
+            Kit.Text("Name", tip).At(0, 160);
+            Kit.Text("Text", tip).At(0, 100);
             Kit.Ui("artef_tutor", panel.transform).Inactive();
-            Kit.Button("Close", panel.transform, panel, nameof(GameObject.SetActive), false);
+            Kit.Button("Close", panel.transform, panel, nameof(GameObject.SetActive), false).At(850, 450);
         }
 
         [Scene("Model3DScene")]

@@ -37,7 +37,8 @@ namespace Host
             canvas.transform.localScale = Vector3.one * (10f / 1080);
             var control = canvas.Add<CTutorialControl>();
             var arrow = Kit.Ui("TutorialArrow");
-            Kit.Image("arrow", arrow.transform);
+            // The arrow bobs over what it points at and lets the clicks through to it.
+            Kit.Image("arrow", arrow.transform).raycastTarget = false;
             var arrowPrefab = Engine.MakeAsset(arrow.Add<CTutorialArrow>());
             CTutorialHint Hint(int n, ResourceList needToStart, params TutorialArrowConfig[] arrows)
             {
@@ -45,14 +46,14 @@ namespace Host
                 h.needToStart = needToStart;
                 h.TutorialArrowConfigs = arrows;
                 h.TutorialArrowPrefrab = arrowPrefab;
-                Kit.Text("text", Kit.Image("image", h.transform).transform, TextReplaceController.GetTextByKey("level_1_hint_" + n));
+                Kit.Text("text", Kit.Image("image", h.transform).At(0, 300, 800, 200).transform, TextReplaceController.GetTextByKey("level_1_hint_" + n));
                 return h;
             }
             TutorialArrowConfig At(InteractableObject target, int stopCount) => new TutorialArrowConfig { universalObject = target, stopCount = stopCount };
 
             var first = Hint(1, LevelKit.Res(), At(farm, 1));
-            Kit.Button("skip", first.transform.GetChild(0), first, nameof(CTutorialHint.SkipTutorial));
-            Kit.Button("off", first.transform.GetChild(0), control, nameof(CTutorialControl.OffTutorial));
+            Kit.Button("skip", first.transform.GetChild(0), first, nameof(CTutorialHint.SkipTutorial)).At(230, -50);
+            Kit.Button("off", first.transform.GetChild(0), control, nameof(CTutorialControl.OffTutorial)).At(350, -50);
             var hint = first.nextHint = Hint(2, LevelKit.Res(),
                 new TutorialArrowConfig { tipObjectName = "menu_button", stopCount = 1 },
                 new TutorialArrowConfig { tipButton = menu.Find("continue").GetComponent<Button>(), stopCount = 1 });
@@ -62,7 +63,7 @@ namespace Host
             hint.timeToEnd = 4;
             hint.needToEnd = LevelKit.Res(tools, 4);
             hint.SkipOnEasi = true;
-            Kit.Button("close", hint.transform.GetChild(0), hint, nameof(CTutorialHint.hideHint));
+            Kit.Button("close", hint.transform.GetChild(0), hint, nameof(CTutorialHint.hideHint)).At(350, -50);
             hint.nextHint = Hint(5, LevelKit.Res(7, 14), At(castle, 1));
 
             Extras.Guide();
@@ -70,7 +71,7 @@ namespace Host
             guide.transform.parent.name = "GuideCanvas";
             var guidePanel = guide.Add<Panel>().Set("Parent", menu.GetComponent<Panel>());
             Kit.Button("close", guide.transform, guidePanel, nameof(Panel.Close));
-            Kit.Button("guide", menu, guidePanel, nameof(Panel.Open));
+            Kit.Button("guide", menu, guidePanel, nameof(Panel.Open)).At(0, -300);
             guide.SetActive(false);
         }
     }

@@ -78,7 +78,7 @@ namespace Host
             Kit.Wire(states[1].interaction.EndInteraction, woods, nameof(Forest.ActivateAllTree));
             Kit.Wire((UnityEventBase)Kit.Get(rain, "StartupInteraction"), rain.GetComponent<WorkerController>(), nameof(WorkerController.StartWork));
             var timer = Kit.Canvas("RainTimer");
-            timer.Add<LevelRainTiming>().Set("_fillImage", Kit.Image("fill", timer.transform, Kit.Sprite("rain_fill")));
+            timer.Add<LevelRainTiming>().Set("_fillImage", Kit.Image("fill", timer.transform, Kit.Sprite("rain_fill")).At(0, 4.7f, 2, 0.3f));
 
             // The fog's mists lie over the storehouse until the fog is cleared.
             var mist = LevelKit.LevelObject<WorkerController>("mist", Vector3.zero);

@@ -133,18 +133,19 @@ namespace Host
 
             var menu = SubPanel("InGameMenu", t, ui);
             var inGameMenu = menu.gameObject.Add<InGameMenu>();
-            Kit.Button("menu_button", ui.transform, menu, nameof(Panel.Open));
-            Kit.Button("continue", menu.transform, menu, nameof(Panel.Close));
+            Kit.Button("menu_button", ui.transform, menu, nameof(Panel.Open)).At(850, 480);
+            Kit.Button("continue", menu.transform, menu, nameof(Panel.Close)).At(0, 150);
+            int place = 0;
             foreach (var scene in new[] { "Restart", "MapScene", "MainMenuScene" })
-                Kit.Button(scene, menu.transform, inGameMenu, nameof(InGameMenu.ShowSimplePanel), scene);
+                Kit.Button(scene, menu.transform, inGameMenu, nameof(InGameMenu.ShowSimplePanel), scene).At(-300 + 300 * place++, -150);
             Confirmation(Kit.Ui("all", menu.transform).transform, menu);
 
             var dialogPanel = SubPanel("DialogPanel", t, ui);
             var replicas = dialogPanel.gameObject.Add<ActiveReplicaController>();
             replicas.LeftReplica = Replica("LeftReplica", dialogPanel.transform);
             replicas.RightReplica = Replica("RightReplica", dialogPanel.transform);
-            Kit.Button("next", dialogPanel.transform, dialog, nameof(CDialog.Next));
-            Kit.Button("skip", dialogPanel.transform, dialog, nameof(CDialog.HidePanel));
+            Kit.Button("next", dialogPanel.transform, dialog, nameof(CDialog.Next)).At(650, -450);
+            Kit.Button("skip", dialogPanel.transform, dialog, nameof(CDialog.HidePanel)).At(850, -450);
             dialog.DialogPanel = dialogPanel;
 
             var start = Kit.Ui("StartPanel", t).Inactive().Add<StartPanel>().Set("Parent", ui);
@@ -153,7 +154,7 @@ namespace Host
             var goalTexts = Kit.Ui("Goals", content).transform;
             for (int i = 0; i < goals; i++)
                 Kit.Text("goal" + (i + 1), goalTexts);
-            Kit.Button("play_button", start.transform, start, nameof(Panel.Close));
+            Kit.Button("play_button", start.transform, start, nameof(Panel.Close)).At(0, -400);
 
             var result = SubPanel("ResultPanel", t, ui);
             var levelResult = result.gameObject.Add<CLevelResult>();
@@ -164,15 +165,15 @@ namespace Host
                 Kit.Image("medal_" + (i + 1), medals).gameObject.SetActive(false);
             levelResult.title = Kit.Text("title", content);
             levelResult.time_text = Kit.Text("time_text", content);
-            Kit.Button("continue_button", result.transform, level, nameof(CLevelController.MoveToScene), "continue_button");
-            Kit.Button("Restart", result.transform, level, nameof(CLevelController.MoveToScene), "Restart");
-            Kit.Button("MapScene", result.transform, level, nameof(CLevelController.ShowSimplePanel), "MapScene");
+            Kit.Button("continue_button", result.transform, level, nameof(CLevelController.MoveToScene), "continue_button").At(-300, -400);
+            Kit.Button("Restart", result.transform, level, nameof(CLevelController.MoveToScene), "Restart").At(0, -400);
+            Kit.Button("MapScene", result.transform, level, nameof(CLevelController.ShowSimplePanel), "MapScene").At(300, -400);
             Confirmation(t, result);
 
             var scroll = SubPanel("scroll_panel", t, ui);
             Kit.Text("Text", scroll.transform);
             Kit.Image("Image", scroll.transform);
-            Kit.Button("close", scroll.transform, level, nameof(CLevelController.ShowScrollPanel), Kit.Sprite("scroll_close"));
+            Kit.Button("close", scroll.transform, level, nameof(CLevelController.ShowScrollPanel), Kit.Sprite("scroll_close")).At(400, 300);
             Kit.Text("first_text", SubPanel("new_puzzle_panel", t, ui).transform).gameObject.SetActive(false);
             Kit.Text("level_number_text", t);
             Kit.Go("fireworks", t);
@@ -188,9 +189,10 @@ namespace Host
             }
 
             Bubble(bubble, t);
+            // The income texts fly over the level and let the clicks through.
             var income = Kit.Ui("IncomeText");
-            income.Add<Text>();
-            Kit.Image("icon", income.transform);
+            income.Add<Text>().raycastTarget = false;
+            Kit.Image("icon", income.transform).raycastTarget = false;
             level.IncomeTextPrefrab = Engine.MakeAsset(income.Add<CIncomeText>());
             level.incomParent = Kit.Ui("Incomes", t).transform;
             var check = Kit.Go("CheckMark");
@@ -206,9 +208,9 @@ namespace Host
         static void Confirmation(Transform parent, Panel owner)
         {
             var panel = SubPanel("simple_panel", parent, owner);
-            Kit.Text("title", panel.transform);
-            Kit.Button("yes_button", panel.transform);
-            Kit.Button("no_button", panel.transform, panel, nameof(Panel.Close));
+            Kit.Text("title", panel.transform).At(0, 100);
+            Kit.Button("yes_button", panel.transform).At(-150, -100);
+            Kit.Button("no_button", panel.transform, panel, nameof(Panel.Close)).At(150, -100);
         }
 
         static Replica Replica(string name, Transform parent)

@@ -58,33 +58,33 @@ namespace Host
                 }
             }
 
-            var clock = Kit.Ui("Timer", canvas.transform);
+            var clock = Kit.Ui("Timer", canvas.transform).At(-800, 450);
             timer.TimerImage = Kit.Image("TimerImage", clock.transform);
             timer.Stars = new List<GameObject>();
             for (int i = 1; i <= 3; i++)
                 timer.Stars.Add(Kit.Image("star_" + i, clock.transform).gameObject);
 
-            Kit.Button("menu_button", canvas.transform, controller, nameof(MajongController.ShowInGameMenu), true);
-            Kit.Button("shuffle_button", canvas.transform, controller, nameof(MajongController.RearrangeTest));
+            Kit.Button("menu_button", canvas.transform, controller, nameof(MajongController.ShowInGameMenu), true).At(850, 450);
+            Kit.Button("shuffle_button", canvas.transform, controller, nameof(MajongController.RearrangeTest)).At(700, 450);
 
             var menu = Kit.Ui("InGameMenu", canvas.transform).Inactive();
             controller.InGameMenuPanel = menu;
-            Kit.Button("resume_button", menu.transform, controller, nameof(MajongController.ShowInGameMenu), false);
+            Kit.Button("resume_button", menu.transform, controller, nameof(MajongController.ShowInGameMenu), false).At(0, 150);
             Kit.Button("restart_button", menu.transform, controller, nameof(MajongController.moveToScene), "Restart");
-            Kit.Button("map_button", menu.transform, controller, nameof(MajongController.moveToScene), "MapScene");
+            Kit.Button("map_button", menu.transform, controller, nameof(MajongController.moveToScene), "MapScene").At(0, -150);
 
             var result = Kit.Ui("LevelResult", canvas.transform).Inactive();
             result.Add<Panel>();
             controller.LevelResultPanel = result.Add<CLevelResult>();
             var content = Kit.Ui("Content", Kit.Ui("all", result.transform).transform);
-            controller.LevelResultPanel.title = Kit.Text("title", content.transform);
-            controller.LevelResultPanel.time_text = Kit.Text("time", content.transform);
-            var medals = Kit.Ui("medals", content.transform);
+            controller.LevelResultPanel.title = Kit.Text("title", content.transform).At(0, 300);
+            controller.LevelResultPanel.time_text = Kit.Text("time", content.transform).At(0, 200);
+            var medals = Kit.Ui("medals", content.transform).At(0, 100);
             for (int i = 1; i <= 3; i++)
                 Kit.Image("medal_" + i, medals.transform).gameObject.Inactive();
             Kit.Image("Owl", Kit.Ui("OwlPaper", content.transform).transform).gameObject.Add<OwlHolder>();
-            Kit.Button("continue_button", content.transform, controller, nameof(MajongController.moveToScene), "continue_button");
-            Kit.Button("restart_button", content.transform, controller, nameof(MajongController.moveToScene), "Restart");
+            Kit.Button("continue_button", content.transform, controller, nameof(MajongController.moveToScene), "continue_button").At(-150, -350);
+            Kit.Button("restart_button", content.transform, controller, nameof(MajongController.moveToScene), "Restart").At(150, -350);
         }
 
         /// <summary>A chip of the type: its sprite "chip_N", a collider a little smaller than its cell, a hidden selection frame.</summary>

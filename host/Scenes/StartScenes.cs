@@ -47,8 +47,8 @@ namespace Host
             var canvas = Kit.Canvas("Canvas");
             var menu = canvas.Add<CMainMenuScene>();
             var menuPanel = canvas.Add<Panel>();
-            Labelled("Play", canvas.transform, "MainMenu_Play", menu, nameof(CMainMenuScene.MoveToMapScene));
-            Labelled("Quit", canvas.transform, "MainMenu_Quit", menu, nameof(CMainMenuScene.QuitGame));
+            Labelled("Play", canvas.transform, "MainMenu_Play", menu, nameof(CMainMenuScene.MoveToMapScene)).At(0, 150);
+            Labelled("Quit", canvas.transform, "MainMenu_Quit", menu, nameof(CMainMenuScene.QuitGame)).At(0, -150);
 
             var profiles = Kit.Canvas("ProfileCanvas").transform;
             var players = Kit.Ui("Players", profiles);
@@ -58,29 +58,29 @@ namespace Host
             Kit.Wire(player.onClick, control, nameof(NewPlayerControl.SetActivModeButttonsCurentDifficulty));
             control.playerNameOnButton = player.GetComponentInChildren<Text>();
 
-            Kit.Text("Title", players.transform, TextReplaceController.GetTextByKey("Profile_Title"));
+            Kit.Text("Title", players.transform, TextReplaceController.GetTextByKey("Profile_Title")).At(0, 400);
             var all = Kit.Ui("all", players.transform).transform;
             control.textFields = new List<Text>();
             for (int i = 0; i < 5; i++)
             {
-                var slot = Kit.Button("Button (" + i + ")", all);
+                var slot = Kit.Button("Button (" + i + ")", all).At(0, 300 - 80 * i);
                 slot.GetComponent<Image>().enabled = false;
                 Kit.Wire(slot.onClick, control, nameof(NewPlayerControl.ButtonClick), slot);
                 control.textFields.Add(Kit.Text("Text", slot.transform));
             }
-            Labelled("Create_button", Kit.Ui("Buttons", all).transform, "Profile_Create", control, nameof(NewPlayerControl.ActivateCreatePanel), true);
-            var buttons = Kit.Ui("Buttons", players.transform).transform;
-            Labelled("Create_button", buttons, "Profile_Create", control, nameof(NewPlayerControl.ActivateCreatePanel), true);
-            var delete = Labelled("Delete_button", buttons, "Profile_Delete");
-            Labelled("Select_button", buttons, "Ok", control, nameof(NewPlayerControl.SelectActivePlayer), true);
-            Labelled("Close_button", buttons, "Profile_Close", control, nameof(NewPlayerControl.ClosePanel));
+            Labelled("Create_button", Kit.Ui("Buttons", all).At(0, -120).transform, "Profile_Create", control, nameof(NewPlayerControl.ActivateCreatePanel), true);
+            var buttons = Kit.Ui("Buttons", players.transform).At(0, -420).transform;
+            Labelled("Create_button", buttons, "Profile_Create", control, nameof(NewPlayerControl.ActivateCreatePanel), true).At(-450, 0);
+            var delete = Labelled("Delete_button", buttons, "Profile_Delete").At(-150, 0);
+            Labelled("Select_button", buttons, "Ok", control, nameof(NewPlayerControl.SelectActivePlayer), true).At(150, 0);
+            Labelled("Close_button", buttons, "Profile_Close", control, nameof(NewPlayerControl.ClosePanel)).At(450, 0);
 
-            var modes = Kit.Ui("Difficulty", players.transform);
+            var modes = Kit.Ui("Difficulty", players.transform).At(0, -270);
             var group = modes.Add<ToggleGroup>();
             control.modeButtons = new List<Toggle>();
             for (int i = 0; i < 3; i++)
             {
-                var toggle = Kit.Ui(((DIFFICULTY_NAMES)i).ToString(), modes.transform).Add<Toggle>();
+                var toggle = Kit.Ui(((DIFFICULTY_NAMES)i).ToString(), modes.transform).At(-300 + 300 * i, 0).Add<Toggle>();
                 Kit.Text("Label", toggle.transform, TextReplaceController.GetTextByKey("Difficulty_" + (DIFFICULTY_NAMES)i));
                 toggle.group = group;
                 Kit.Wire(toggle.onValueChanged, control, nameof(NewPlayerControl.ReSetDifficulty), i);
@@ -89,28 +89,28 @@ namespace Host
 
             var create = Kit.Ui("CreatePanel", profiles);
             control.createPanel = create.Add<Panel>().Set("Parent", playersPanel);
-            Kit.Text("Title", create.transform, TextReplaceController.GetTextByKey("Profile_EnterName"));
+            Kit.Text("Title", create.transform, TextReplaceController.GetTextByKey("Profile_EnterName")).At(0, 100);
             var input = Kit.Ui("InputField", create.transform);
             input.Add<Image>();
             control.inputField = input.Add<InputField>();
             Kit.Wire(control.inputField.onValueChanged, control, nameof(NewPlayerControl.OnTextChange));
-            control.createPanelOkButton = Labelled("OK", create.transform, "Ok", control, nameof(NewPlayerControl.CreateNewPlayer));
-            control.createPanelCanselButton = Labelled("Cancel", create.transform, "Profile_Cancel", control, nameof(NewPlayerControl.ActivateCreatePanel), false);
+            control.createPanelOkButton = Labelled("OK", create.transform, "Ok", control, nameof(NewPlayerControl.CreateNewPlayer)).At(-150, -150);
+            control.createPanelCanselButton = Labelled("Cancel", create.transform, "Profile_Cancel", control, nameof(NewPlayerControl.ActivateCreatePanel), false).At(150, -150);
             create.Inactive();
 
             var deletion = Kit.Ui("DeletePanel", profiles);
             control.deletePanel = deletion.Add<Panel>().Set("Parent", playersPanel);
             Kit.Wire(delete.onClick, control.deletePanel, nameof(Panel.Open));
-            Kit.Text("Title", deletion.transform, TextReplaceController.GetTextByKey("Profile_DeleteQuestion"));
-            var yes = Labelled("Yes", deletion.transform, "Profile_Yes", control.deletePanel, nameof(Panel.Close));
+            Kit.Text("Title", deletion.transform, TextReplaceController.GetTextByKey("Profile_DeleteQuestion")).At(0, 100);
+            var yes = Labelled("Yes", deletion.transform, "Profile_Yes", control.deletePanel, nameof(Panel.Close)).At(-150, -150);
             Kit.Wire(yes.onClick, control, nameof(NewPlayerControl.DeleteActivePlayer));
-            Labelled("No", deletion.transform, "Profile_No", control.deletePanel, nameof(Panel.Close));
+            Labelled("No", deletion.transform, "Profile_No", control.deletePanel, nameof(Panel.Close)).At(150, -150);
             deletion.Inactive();
 
             var message = Kit.Ui("MessagePanel", profiles);
             control.mesagePanel = message.Add<Panel>().Set("Parent", playersPanel);
-            control.messageField = Kit.Text("Text", message.transform);
-            var ok = Labelled("OK", message.transform, "Ok", control.mesagePanel, nameof(Panel.Close));
+            control.messageField = Kit.Text("Text", message.transform).At(0, 100);
+            var ok = Labelled("OK", message.transform, "Ok", control.mesagePanel, nameof(Panel.Close)).At(0, -150);
             Kit.Wire(ok.onClick, control, nameof(NewPlayerControl.ActivateCreatePanelIfNeeded));
             message.Inactive();
         }

@@ -12,7 +12,8 @@ namespace StandIn
     /// <summary>
     /// The host's hand on the mouse. A world object (one with a Collider2D) is reached by moving the mouse
     /// onto it, so the OnMouse* pass and Input do the rest; a UI object gets the pointer events Unity's
-    /// EventSystem would send to it. UI clicks leave Input's mouse position and buttons alone.
+    /// EventSystem would send to what is front-most at its centre. UI clicks leave Input's mouse position
+    /// and buttons alone.
     /// </summary>
     public static class Pointer
     {
@@ -37,7 +38,8 @@ namespace StandIn
 
         /// <summary>
         /// Presses and releases a mouse button on the object over two frames. Returns whether the click
-        /// reached it (its collider was front-most under the mouse, or the UI object could be hit).
+        /// reached it (its collider was front-most under the mouse, or at the UI object's centre the front-most
+        /// graphic was in it).
         /// </summary>
         public static bool Click(GameObject target, int button = 0)
         {
@@ -51,23 +53,24 @@ namespace StandIn
                 Engine.Step();
                 return hit;
             }
-            bool reached = MoveOntoUi(target);
+            var chain = MoveOntoUi(target);
             Engine.Step();
-            if (reached && target.activeInHierarchy)
+            var over = chain.FirstOrDefault();
+            if (over != null && over.activeInHierarchy)
             {
-                var handler = HandlerOf<IPointerClickHandler>(target);
+                var handler = HandlerOf<IPointerClickHandler>(over);
                 if (handler != null)
                     Execute<IPointerClickHandler>(handler, h => h.OnPointerClick(Data(button)));
             }
             Engine.Step();
-            return reached;
+            return chain.Contains(target);
         }
 
         /// <summary>Moves the mouse onto the object and steps a frame.</summary>
         public static bool Hover(GameObject target)
         {
             var collider = WorldCollider(target);
-            bool hit = collider != null ? MoveOnto(collider) : MoveOntoUi(target);
+            bool hit = collider != null ? MoveOnto(collider) : MoveOntoUi(target).Contains(target);
             Engine.Step();
             return hit;
         }
@@ -172,26 +175,31 @@ namespace StandIn
         }
 
         /// <summary>
-        /// A UI object (RectTransform) can be hit when it is active and, if it or its children draw anything,
-        /// some of it is a raycast target. Moving there sends exit and enter along the two parent chains.
+        /// Unity's EventSystem raycast at the centre of a UI object (RectTransform): the pointer is over the
+        /// front-most graphic there, and its events go to the handlers from that graphic upward. Moving there
+        /// sends exit and enter along the two parent chains; returns the new chain, the hit object first.
         /// </summary>
-        static bool MoveOntoUi(GameObject target)
+        static List<GameObject> MoveOntoUi(GameObject target)
         {
-            var graphics = target.GetComponentsInChildren<Graphic>();
-            bool reached = target.transform is RectTransform && target.activeInHierarchy
-                && (graphics.Length == 0 || graphics.Any(g => g.enabled && g.raycastTarget));
             var chain = new List<GameObject>();
-            if (reached)
+            if (target.transform is RectTransform rect && target.activeInHierarchy)
             {
-                for (var t = target.transform; t != null; t = t.parent)
+                for (var t = Raycast(rect.TransformPoint(rect.rect.center))?.transform; t != null; t = t.parent)
                     chain.Add(t.gameObject);
             }
             var before = hoveredUi;
             ExitUi(chain);
             foreach (var go in chain.Where(g => !before.Contains(g)))
                 Execute<IPointerEnterHandler>(go, h => h.OnPointerEnter(Data(0)));
-            return reached;
+            return chain;
         }
+
+        /// <summary>The last drawn (in hierarchy order) enabled raycast-target graphic on a canvas whose rect holds the world point.</summary>
+        static Graphic Raycast(Vector3 point) =>
+            Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)
+                .SelectMany(g => g.GetComponentsInChildren<Graphic>())
+                .LastOrDefault(g => g.enabled && g.raycastTarget && g.GetComponentInParent<Canvas>() != null
+                    && g.rectTransform.rect.Contains(g.transform.InverseTransformPoint(point)));
 
         /// <summary>Sends exit to the hovered objects not in the new chain, which becomes the hovered one.</summary>
         static void ExitUi(List<GameObject> chain)

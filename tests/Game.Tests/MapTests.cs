@@ -118,6 +118,17 @@ namespace Game.Tests
             Assert.Equal(open, play.Find(Move + level + "/Open").activeSelf);
         }
 
+        [Fact]
+        public void TheCollectionBlockerCatchesTheClicksUntilLevel13HasAMedal()
+        {
+            using var play = Map("STANDART COLLECTION");
+            play.Do("click " + Move + "ColectionsLevels/level_1001", "wait 2");
+            Assert.Equal("MapScene", play.Scene);
+            ProfileManager.SetProperty("level13_medal", 1);
+            play.Do("load MapScene", "wait 2", "click " + Move + "ColectionsLevels/level_1001", "wait 2");
+            Assert.Equal("level_1001", play.Scene);
+        }
+
         [Theory]
         [InlineData(null, "", "/Canvas/cartoon_1", true)]
         [InlineData(null, "", "/Canvas/cartoon_2", false)]

@@ -106,6 +106,17 @@ namespace Host
                     var field = Find(parts[1]).GetComponent<InputField>() ?? throw new HostError("no InputField at " + parts[1]);
                     Pointer.Type(field, parts[2]);
                     break;
+                case "pick":
+                    if (parts.Length < 3)
+                        throw new HostError("pick PATH TEXT");
+                    var dropdown = Find(parts[1]).GetComponent<Dropdown>() ?? throw new HostError("no Dropdown at " + parts[1]);
+                    if (!Pointer.Pick(dropdown, parts[2]))
+                        throw new HostError("cannot pick " + parts[2] + " at " + parts[1]);
+                    break;
+                case "focus":
+                    Devices.SetFocus(arg == "on" ? true : arg == "off" ? false : throw new HostError("focus on|off"));
+                    Engine.Step();
+                    break;
                 case "show":
                     output.WriteLine(Describe(Find(arg)));
                     break;
@@ -152,7 +163,7 @@ namespace Host
             throw new HostError("no object at " + path);
         }
 
-        /// <summary>The object's text, active state and, for an Image, its sprite and fill.</summary>
+        /// <summary>The object's text, active state, for an Image its sprite and fill, and a control's state, a model's rotation and texture.</summary>
         public static string Describe(GameObject go)
         {
             var sb = new StringBuilder(go.name);
@@ -180,6 +191,15 @@ namespace Host
             var toggle = go.GetComponent<Toggle>();
             if (toggle)
                 sb.Append(toggle.isOn ? " on" : " off");
+            var dropdown = go.GetComponent<Dropdown>();
+            if (dropdown && dropdown.options.Count > 0)
+                sb.Append(" option=\"").Append(dropdown.options[dropdown.value].text).Append('"');
+            var rotation = go.transform.localRotation.eulerAngles;
+            if (rotation != Vector3.zero)
+                sb.Append(" rotation=").Append(rotation);
+            var holder = go.GetComponent<PropertyBlockHolder>();
+            if (holder && holder.MainTex)
+                sb.Append(" texture=").Append(holder.MainTex.name).Append(' ').Append(holder.MainTex.width).Append('x').Append(holder.MainTex.height);
             return sb.ToString();
         }
 

@@ -197,7 +197,7 @@ namespace Host
             Model("Mill", "mill_stone", models);
             var canvas = Kit.Canvas("Canvas");
             canvas.Add<Helper3D>();
-            Kit.Ui("Models", canvas.transform).Add<Dropdown>();
+            Kit.Image("Models", canvas.transform).At(0, 400).gameObject.Add<Dropdown>();
             Kit.Text("Text", Kit.Ui("UsingTextures", canvas.transform).transform);
         }
 

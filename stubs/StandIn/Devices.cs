@@ -17,5 +17,15 @@ namespace StandIn
 
         /// <summary>Mouse position in screen pixels, as Input.mousePosition reports it.</summary>
         public static void SetMousePosition(Vector3 position) => Input.mouse = position;
+
+        /// <summary>The window gains or loses focus: OnApplicationFocus to every behaviour of an active object.</summary>
+        public static void SetFocus(bool focus)
+        {
+            foreach (var go in Lifecycle.LiveObjects())
+            {
+                if (go.activeInHierarchy)
+                    Messages.SendTo(go, "OnApplicationFocus", focus);
+            }
+        }
     }
 }

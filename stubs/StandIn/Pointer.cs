@@ -97,6 +97,20 @@ namespace StandIn
             return typed;
         }
 
+        /// <summary>
+        /// Clicks the dropdown open and then its option with the text, which becomes the chosen one, then steps a
+        /// frame. Returns whether the option was there and the click reached an interactable dropdown.
+        /// </summary>
+        public static bool Pick(Dropdown dropdown, string text)
+        {
+            int index = dropdown.options.FindIndex(o => o.text == text);
+            bool picked = index >= 0 && Click(dropdown.gameObject) && dropdown.IsInteractable();
+            if (picked)
+                dropdown.value = index;
+            Engine.Step();
+            return picked;
+        }
+
         /// <summary>A world object's own collider, or for one without a RectTransform the first in its children.</summary>
         static Collider2D WorldCollider(GameObject target) =>
             target.GetComponent<Collider2D>() ?? (target.transform is RectTransform ? null : target.GetComponentInChildren<Collider2D>());

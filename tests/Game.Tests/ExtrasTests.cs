@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Versioning;
 using System.Threading;
 using game;
+using Host;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -277,9 +278,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheModelViewerListsAndRotatesItsModels()
+        public void TheModelViewerListsAndRotatesItsModelsAndRereadsTheirTexturesOnFocus()
         {
-            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(home, "assets", "textures")).Parent.Parent.FullName;
+            var textures = Directory.CreateDirectory(Path.Combine(home, "assets", "textures"));
+            Environment.CurrentDirectory = textures.Parent.Parent.FullName;
             play.Do("load Model3DScene", "wait 1.5");
             var models = play.Find("/Canvas/Models").GetComponent<Dropdown>();
             Assert.Equal(new[] { "Barn", "Mill" }, models.options.Select(o => o.text));
@@ -290,8 +292,32 @@ namespace Game.Tests
             play.Do("key RightArrow");
             Assert.Equal(0, barn.localRotation.y, 5);
 
-            models.value = 1;
+            play.Do("pick /Canvas/Models Mill");
             Assert.Equal((false, true), (barn.gameObject.activeSelf, play.Find("/3D/Mill").activeSelf));
+            play.Do("pick /Canvas/Models Barn");
+            // A png edited outside the program: its header alone gives the size. The file system's clock is
+            // coarser than DateTime.Now, so the write time is set to a moment after the viewer's last check.
+            var png = Path.Combine(textures.FullName, "barn_wood.png");
+            File.WriteAllBytes(png, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 128, 0, 0, 0, 32 });
+            File.SetLastWriteTime(png, DateTime.Now);
+            play.Do("focus off");
+            Assert.EndsWith("texture=barn_wood 64x64", play.Show("/3D/Barn"));
+            play.Do("focus on");
+            Assert.EndsWith("texture=barn_wood 128x32", play.Show("/3D/Barn"));
+        }
+
+        [Fact]
+        public void AFocusChangeRaisesItsEvents()
+        {
+            var holder = Kit.Go("Focus").Add<OnFocusChangeEventHolder>();
+            var lost = Kit.Go("Lost");
+            Kit.Wire((UnityEngine.Events.UnityEventBase)Kit.Get(holder, "OnLoseFocus"), lost, nameof(GameObject.SetActive), false);
+            var set = Kit.Go("Set").Inactive();
+            Kit.Wire((UnityEngine.Events.UnityEventBase)Kit.Get(holder, "OnSetFocus"), set, nameof(GameObject.SetActive), true);
+            play.Do("focus off");
+            Assert.Equal((false, false), (lost.activeSelf, set.activeSelf));
+            play.Do("focus on");
+            Assert.True(set.activeSelf);
         }
     }
 }

@@ -295,15 +295,15 @@ namespace Game.Tests
             play.Do("pick /Canvas/Models Mill");
             Assert.Equal((false, true), (barn.gameObject.activeSelf, play.Find("/3D/Mill").activeSelf));
             play.Do("pick /Canvas/Models Barn");
-            // A png edited outside the program: its header alone gives the size. The file system's clock is
-            // coarser than DateTime.Now, so the write time is set to a moment after the viewer's last check.
+            // A png edited outside the program: the game's 64x32 logo. The file system's clock is coarser than
+            // DateTime.Now, so the write time is set to a moment after the viewer's last check.
             var png = Path.Combine(textures.FullName, "barn_wood.png");
-            File.WriteAllBytes(png, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 128, 0, 0, 0, 32 });
+            File.Copy(Path.Combine(Application.streamingAssetsPath, "Logos", "logo.png"), png);
             File.SetLastWriteTime(png, DateTime.Now);
             play.Do("focus off");
             Assert.EndsWith("texture=barn_wood 64x64", play.Show("/3D/Barn"));
             play.Do("focus on");
-            Assert.EndsWith("texture=barn_wood 128x32", play.Show("/3D/Barn"));
+            Assert.EndsWith("texture=barn_wood 64x32", play.Show("/3D/Barn"));
         }
 
         [Fact]

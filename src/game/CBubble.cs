@@ -78,7 +78,7 @@ namespace game
             {
                 return;
             }
-            bubbleInfo = _bubbleInfo;
+            bubbleInfo = _bubbleInfo.Copy();
 
             // Copied before the negative entries are stripped, so the caller's lists stay
             // unchanged.
@@ -302,6 +302,11 @@ namespace game
             deltaTime = 0.2f;
             complet = -1;
             getLoad = null;
+        }
+
+        internal BubbleInfo Copy()
+        {
+            return (BubbleInfo)MemberwiseClone();
         }
 
         public string title;

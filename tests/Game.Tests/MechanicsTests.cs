@@ -105,6 +105,13 @@ namespace Game.Tests
             var panel = play.Find("/LevelCanvas/BuildingPanel").transform;
             Assert.InRange(Vector3.Distance(panel.position, new Vector3(0, 2.4f, -10)), 0, 0.01f);
             Assert.Equal(new[] { "food_res", "gold_res", "iron_res" }, panel.GetComponentsInChildren<Button>().Select(b => b.GetComponentsInChildren<Image>()[1].sprite.name));
+            // A food bonus shows on the mill's income once, however often its button is hovered.
+            CLevelController.Instance.AddBonusIncomeResourcePercent(LevelKit.Base[0], 50);
+            for (int i = 0; i < 2; i++)
+            {
+                play.Do("leave", "hover /LevelCanvas/BuildingPanel/choice1", "frames 2");
+                Assert.Equal(new[] { "15" }, Row(play, "IncomeRow"));
+            }
             play.Do("hover /LevelCanvas/BuildingPanel/choice2", "frames 2");
             Assert.Equal("Post Office", Text(play, B + "Title"));
             Assert.Equal(-25, BubbleZ(play));

@@ -88,7 +88,7 @@ namespace game
 		{
 			current_string++;
 			// Each earlier scene is pushed back three units per step so the newest stays in front.
-			for (int i = 0; i < current_string; i++)
+			for (int i = 0; i < current_string && i < scenes.Count; i++)
 			{
 				scenes[i].transform.position += Vector3.forward * 3;
 				Animator anim = scenes[i].GetComponent<Animator>();

@@ -67,6 +67,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACartoonWithoutCaptionsGoesOnWhenItsTimeIsUp()
+        {
+            using var play = Menu();
+            play.Do("click /Canvas/Play", "wait 3.5");
+            var empty = new GameObject("Empty").AddComponent<CCartoonScene>();
+            empty.strings = new System.Collections.Generic.List<string>();
+            empty.single_string_time = 1;
+            play.Do("wait 1.5");
+            Assert.Equal("MapScene", play.Scene);
+            Assert.Equal("", play.Errors);
+        }
+
+        [Fact]
         public void ALevelWithACartoonPlaysItFirstAndSkipGoesOnToTheLevel()
         {
             using var play = Map("STANDART MAP_CHEATS");

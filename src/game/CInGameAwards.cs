@@ -217,7 +217,7 @@ namespace game
                 panel.anchoredPosition = Vector2.Lerp(minVector, maxVector, t / timePart);
                 yield return null;
                 // Real time keeps the slide moving while timeScale is 0.
-                t += Time.fixedUnscaledDeltaTime;
+                t += Time.unscaledDeltaTime;
             }
             panel.anchoredPosition = maxVector;
             yield return new WaitForSecondsRealtime(timePart);
@@ -227,7 +227,7 @@ namespace game
             {
                 panel.anchoredPosition = Vector2.Lerp(maxVector, minVector, t / timePart);
                 yield return null;
-                t += Time.fixedUnscaledDeltaTime;
+                t += Time.unscaledDeltaTime;
             }
             panel.anchoredPosition = minVector;
         }

@@ -154,13 +154,16 @@ namespace game
         }
 
         /// <summary>
-        /// The name argument is not checked; every object with a MultipleStateChoice gets the
-        /// discount.
+        /// Only objects with the given name and a MultipleStateChoice get the discount.
         /// </summary>
         private static void DiscontToStateChoice(string name, int percent)
         {
             foreach (InteractableObject interactable in CLevelController.Instance.LevelObjectsList)
             {
+                if (interactable == null || interactable.Name != name)
+                {
+                    continue;
+                }
                 MultipleStateChoice choice = interactable.GetComponent<MultipleStateChoice>();
                 if (!choice)
                 {

@@ -91,6 +91,7 @@ namespace game
         {
             do
             {
+                float passStart = Time.unscaledTime;
                 for (int i = 0; i < Interactions.Length; i++)
                 {
 
@@ -100,6 +101,10 @@ namespace game
 
                     Interactions[i].Invoke();
                 }
+                // A looping pass that waited for nothing waits a frame, so it can't spin forever
+                // inside one frame.
+                if (IsLoop && Time.unscaledTime == passStart)
+                    yield return null;
 
             } while (IsLoop);
         }

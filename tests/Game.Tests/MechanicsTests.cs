@@ -284,6 +284,18 @@ namespace Game.Tests
             Until(play, () => Res(3) == 32, 20);
         }
 
+        [Fact]
+        public void ALoopingChainWithNoTimeFiresOnceAFrame()
+        {
+            using var play = Playing();
+            var chain = Get<ChainOfInteraction>(play, "/market");
+            int fired = 0;
+            chain.Interactions[0].AddListener(() => fired++);
+            Assert.True(System.Threading.Tasks.Task.Run(() => chain.StartInteraction(0)).Wait(3000));
+            play.Do("frames 3");
+            Assert.Equal(4, fired);
+        }
+
         /// <summary>A probe object built into the running level and started as the level starts its objects.</summary>
         static InteractableObject Probe(int cycleIndex, Action<GameObject> add, params State[] states)
         {

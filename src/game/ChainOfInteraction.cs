@@ -66,11 +66,13 @@ namespace game
         {
             FullTime = fullTIme;
             Start();
+            StopInteraction();
             chain = StartCoroutine(StartChain());
         }
 
         public void StartInteraction()
         {
+            StopInteraction();
             chain = StartCoroutine(StartChain());
         }
 

@@ -70,6 +70,9 @@ namespace game
             }
 
             _config = Resources.Load<GameControllerConfig>("GameControllerConfig");
+            // Made in code, this component gets no serialized cursors; the game cursor is the
+            // config's.
+            game_cursor = _config._gameCursor;
         }
 
         private void OnEnable()

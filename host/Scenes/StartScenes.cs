@@ -71,7 +71,6 @@ namespace Host
             }
             Labelled("Create_button", Kit.Ui("Buttons", all).At(0, -120).transform, "Profile_Create", control, nameof(NewPlayerControl.ActivateCreatePanel), true);
             var buttons = Kit.Ui("Buttons", players.transform).At(0, -420).transform;
-            Labelled("Create_button", buttons, "Profile_Create", control, nameof(NewPlayerControl.ActivateCreatePanel), true).At(-450, 0);
             var delete = Labelled("Delete_button", buttons, "Profile_Delete").At(-150, 0);
             Labelled("Select_button", buttons, "Ok", control, nameof(NewPlayerControl.SelectActivePlayer), true).At(150, 0);
             Labelled("Close_button", buttons, "Profile_Close", control, nameof(NewPlayerControl.ClosePanel)).At(450, 0);

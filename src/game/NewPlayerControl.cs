@@ -47,9 +47,8 @@ namespace game
       if (playersNames != null)
       {
         FindActiveIndex(last_player_name);
-        // This path starts at "Buttons", while Start and LoadPlayersName start at "all"; the
-        // Create button stays enabled only while a free slot is left.
-        transform.Find("Buttons").Find("Create_button").GetComponent<Button>().interactable = playersNames.Count < textFields.Count;
+        // The Create button stays enabled only while a free slot is left.
+        transform.Find("all").Find("Buttons").Find("Create_button").GetComponent<Button>().interactable = playersNames.Count < textFields.Count;
       }
     }
 
@@ -323,7 +322,7 @@ namespace game
       if (playersNames.Count > 0)
       {
         SelectActivePlayer(false);
-        transform.Find("Buttons").Find("Create_button").GetComponent<Button>().interactable = playersNames.Count < textFields.Count;
+        transform.Find("all").Find("Buttons").Find("Create_button").GetComponent<Button>().interactable = playersNames.Count < textFields.Count;
       }
       else
       {

@@ -30,6 +30,12 @@ namespace game
     /// </summary>
     bool _isChildActive;
 
+    /// <summary>
+    /// When a child last closed over this panel, so the Escape that closed it doesn't close this
+    /// panel in the same frame too.
+    /// </summary>
+    float _childClosedTime = -1f;
+
     [SerializeField]
     Panel Parent;
 
@@ -53,7 +59,7 @@ namespace game
     /// </summary>
     void Update()
     {
-      if (Parent == null || !IsCurrent || IsIgnoreEsc)
+      if (Parent == null || !IsCurrent || IsIgnoreEsc || _childClosedTime == Time.unscaledTime)
         return;
 
       if (Input.GetKeyDown(KeyCode.Escape))
@@ -94,6 +100,7 @@ namespace game
       if (Parent != null)
       {
         Parent._isChildActive = false;
+        Parent._childClosedTime = Time.unscaledTime;
         Parent.SetSelfButtonInteraction(true);
         Parent.gameObject.SetActive(true);
       }

@@ -1,5 +1,7 @@
 using System.IO;
 using game;
+using Host;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -55,6 +57,19 @@ namespace Game.Tests
             for (int i = 1; i >= 0; i--)
                 play.Do("click " + Players + "/all/Button (" + i + ")", "click " + Players + "/Buttons/Delete_button", "click /ProfileCanvas/DeletePanel/Yes");
             Assert.Equal("PlayerName \"\" active", play.Show("/Canvas/PlayerName"));
+        }
+
+        [Fact]
+        public void OneEscapeClosesOnlyTheTopPanelWhicheverPanelRunsFirst()
+        {
+            using var play = new Play().AtMenu();
+            var child = new GameObject("child").AddComponent<Panel>();
+            var parent = new GameObject("parent").AddComponent<Panel>().Set("Parent", play.Find("/Canvas").GetComponent<Panel>());
+            child.Set("Parent", parent);
+            parent.Open();
+            child.Open();
+            play.Do("key Escape");
+            Assert.Equal((false, true), (child.gameObject.activeSelf, parent.gameObject.activeSelf));
         }
 
         [Theory]

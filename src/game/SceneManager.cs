@@ -63,8 +63,9 @@ public class SceneManager : MonoBehaviour {
             return;
         }
 
-        // Assumes names shaped like "Level" plus a number: the first six characters are removed,
-        // so "Level12" gives 12. Anything else containing "evel" can make int.Parse throw.
+        // Assumes names shaped like "level_" plus a number, as the map's level buttons and the
+        // level scenes are named: the first six characters are removed, so "level_12" gives 12.
+        // Anything else containing "evel" can make int.Parse throw.
         if (_name.Contains("evel"))
             GameController.CurrentLevelNumber = int.Parse(_name.Remove(0, 6));
     }

@@ -49,13 +49,14 @@ namespace game
                         tipButton = button;
                     }
                 }
-                // If no button matches, tipButton is null and this line throws before the check
-                // below is reached.
-                tipObject = tipButton.gameObject;
+                // If no button matches, the arrow counts as done and is put away.
                 if (tipButton == false)
                 {
                     parent.ArowDeactiv();
+                    gameObject.SetActive(false);
+                    return;
                 }
+                tipObject = tipButton.gameObject;
             }
             if (tipButton)
                 tipButton.onClick.AddListener(() => DecreaseStopCount());

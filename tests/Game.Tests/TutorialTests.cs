@@ -71,6 +71,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnArrowWhoseButtonIsMissingCountsAsDone()
+        {
+            using var play = new Play().WithPlayer();
+            play.Do("load level_1");
+            while (play.Scene != "level_1")
+                play.Do("frames 1");
+            Hint(play, 2).GetComponent<CTutorialHint>().TutorialArrowConfigs[0].tipObjectName = "lost_button";
+            play.Do("wait 2", "click /LevelCanvas/DialogPanel/skip", "click /LevelCanvas/StartPanel/play_button", "click /farm");
+            Until(play, () => Shown(play, 2));
+            play.Do("click " + Menu, "click /LevelCanvas/InGameMenu/continue");
+            Assert.True(Shown(play, 3));
+            Assert.Equal("", play.Errors);
+        }
+
+        [Fact]
         public void ATimedHintEndsOnlyWithItsEndResourcesAndTheNextWaitsForItsStartResources()
         {
             using var play = Playing("STANDART CHEATS");

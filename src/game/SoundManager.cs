@@ -231,12 +231,14 @@ public class SoundManager : MonoBehaviour
         Instance.ambient.clip = clip;
         Instance.ambient.Play();
     }
+    // The pending stop timer of each sender's looped sound, so a new sound cancels it.
+    static readonly Dictionary<MonoBehaviour, Coroutine> stopTimers = new Dictionary<MonoBehaviour, Coroutine>();
     public static void StartSound(MonoBehaviour sender, AudioSource audioSorce, AudioClip clip,  float time = 0)
     {
         if (!clip)
             return;
-        if (sender)
-            sender.StopCoroutine("stopSoundAfter");
+        if (sender && stopTimers.TryGetValue(sender, out var stopTimer) && stopTimer != null)
+            sender.StopCoroutine(stopTimer);
         audioSorce.Stop();
         audioSorce.clip = clip; 
         audioSorce.volume = soundVolume;
@@ -254,7 +256,7 @@ public class SoundManager : MonoBehaviour
             audioSorce.loop = true;
             audioSorce.Play();
             if (sender)
-                sender.StartCoroutine( StopSoundAfter(i * clip.length,audioSorce));
+                stopTimers[sender] = sender.StartCoroutine( StopSoundAfter(i * clip.length,audioSorce));
         }
     }
     internal static void StartButtonSound(AudioClip clip)

@@ -105,8 +105,10 @@ namespace game
         if (mesagePanel.IsCurrent)
         {
           // The message panel then cannot be closed with Escape, and its button opens the create
-          // panel if no profiles are left. A listener is added on each call.
+          // panel if no profiles are left. An earlier call's listener is removed first, so it is
+          // added once.
           mesagePanel.IsIgnoreEsc = true;
+          mesagePanel.GetComponentInChildren<Button>().onClick.RemoveListener(ActivateCreatePanelIfNeeded);
           mesagePanel.GetComponentInChildren<Button>().onClick.AddListener(ActivateCreatePanelIfNeeded);
         }
       }

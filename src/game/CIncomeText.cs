@@ -25,8 +25,10 @@ namespace game
                     LastTime += 0.5f;
                     yield return new WaitForSeconds(dif);
                 }
-
-                LastTime = Time.time + 0.5f;
+                // Only a text that starts at once sets the slot, so a waking one keeps the later
+                // reservations.
+                else
+                    LastTime = Time.time + 0.5f;
             }
 
             var tr = gameObject.transform;

@@ -18,10 +18,11 @@ public class DecorParametrRandomizer : MonoBehaviour
 
 		Vector3 RoundImagePosition(Vector3 position)
 		{
-			// Floor, not rounding: 1.237 becomes 1.23 and -1.231 becomes -1.24.
+			// Floor, not rounding: 1.237 becomes 1.23 and -1.231 becomes -1.24. A hair is added
+			// first, so a value already on the grid whose float times 100 falls just short stays.
 			position *= 100;
 
-			position = new Vector3(Mathf.Floor(position.x), Mathf.Floor(position.y), 0);
+			position = new Vector3(Mathf.Floor(position.x + 0.001f), Mathf.Floor(position.y + 0.001f), 0);
 
 			position /= 100;
 

@@ -66,11 +66,13 @@ namespace game
         {
             FullTime = fullTIme;
             Start();
+            StopInteraction();
             chain = StartCoroutine(StartChain());
         }
 
         public void StartInteraction()
         {
+            StopInteraction();
             chain = StartCoroutine(StartChain());
         }
 
@@ -91,6 +93,7 @@ namespace game
         {
             do
             {
+                float passStart = Time.unscaledTime;
                 for (int i = 0; i < Interactions.Length; i++)
                 {
 
@@ -100,6 +103,10 @@ namespace game
 
                     Interactions[i].Invoke();
                 }
+                // A looping pass that waited for nothing waits a frame, so it can't spin forever
+                // inside one frame.
+                if (IsLoop && Time.unscaledTime == passStart)
+                    yield return null;
 
             } while (IsLoop);
         }

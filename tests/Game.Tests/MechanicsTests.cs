@@ -105,6 +105,13 @@ namespace Game.Tests
             var panel = play.Find("/LevelCanvas/BuildingPanel").transform;
             Assert.InRange(Vector3.Distance(panel.position, new Vector3(0, 2.4f, -10)), 0, 0.01f);
             Assert.Equal(new[] { "food_res", "gold_res", "iron_res" }, panel.GetComponentsInChildren<Button>().Select(b => b.GetComponentsInChildren<Image>()[1].sprite.name));
+            // A food bonus shows on the mill's income once, however often its button is hovered.
+            CLevelController.Instance.AddBonusIncomeResourcePercent(LevelKit.Base[0], 50);
+            for (int i = 0; i < 2; i++)
+            {
+                play.Do("leave", "hover /LevelCanvas/BuildingPanel/choice1", "frames 2");
+                Assert.Equal(new[] { "15" }, Row(play, "IncomeRow"));
+            }
             play.Do("hover /LevelCanvas/BuildingPanel/choice2", "frames 2");
             Assert.Equal("Post Office", Text(play, B + "Title"));
             Assert.Equal(-25, BubbleZ(play));
@@ -119,6 +126,18 @@ namespace Game.Tests
             play.Do("leave", "hover /house", "wait 0.3");
             Assert.Equal(new[] { "1", "1" }, Row(play, "AfterRow"));
             Assert.Equal("mail", Get<Image>(play, B + "AfterRow/icon2").sprite.name);
+        }
+
+        [Fact]
+        public void TheTradersSkillLeavesTheChoicesOfAPlotNotNamedMarket()
+        {
+            using var play = new Play().WithPlayer();
+            play.Do("load level_2");
+            while (play.Scene != "level_2")
+                play.Do("frames 1");
+            CLevelConfig.Instance.skills.Add(new Skill { type = SkillType.bonus_trader });
+            play.Do("frames 1");
+            Assert.Equal(10, Get<MultipleStateChoice>(play, "/plot").Cases[0].Price.Resources[LevelKit.Base[1]]);
         }
 
         [Fact]
@@ -263,6 +282,18 @@ namespace Game.Tests
             // Every fair adds 2 gold to each later gold income.
             play.Do("wait 6", "click /market/stall");
             Until(play, () => Res(3) == 32, 20);
+        }
+
+        [Fact]
+        public void ALoopingChainWithNoTimeFiresOnceAFrame()
+        {
+            using var play = Playing();
+            var chain = Get<ChainOfInteraction>(play, "/market");
+            int fired = 0;
+            chain.Interactions[0].AddListener(() => fired++);
+            Assert.True(System.Threading.Tasks.Task.Run(() => chain.StartInteraction(0)).Wait(3000));
+            play.Do("frames 3");
+            Assert.Equal(4, fired);
         }
 
         /// <summary>A probe object built into the running level and started as the level starts its objects.</summary>

@@ -53,10 +53,13 @@ namespace BangGame
             // Speed is read here after Move has rescaled it.
             yield return new WaitForSeconds(2 / Speed);
             // The collider is off before the exit so a leaving target no longer counts as a tap.
+            // It is off already if a tap freed the place, which another target may hold by now.
+            bool isTapped = !myColider.enabled;
             myColider.enabled = false;
             yield return Final();
-            // освобождение слота даже если не был нажат на мишень
-            controller.FreePlace(PlaceIndex);
+            // освобождение слота, если не был нажат на мишень
+            if (!isTapped)
+                FreePlace();
             Destroy(gameObject);
         }
         protected virtual IEnumerator Final()
@@ -76,9 +79,11 @@ namespace BangGame
             Destroy(gameObject, 8);
         }
         // освобождение слота
+        // Only a blocking target took it. Where a non-blocking one stands, a blocking one may hold it.
         protected void FreePlace()
         {
-            controller.FreePlace(PlaceIndex);
+            if (isBlockPlace)
+                controller.FreePlace(PlaceIndex);
         }
         // движение в сторону
         protected virtual IEnumerator Move(Vector3 to, float speed)
@@ -100,8 +105,9 @@ namespace BangGame
         // реакция на взрыв
         protected virtual void OnBlast()
         {
-            // Resistant targets stay put. All others react exactly as if tapped.
-            if (!isBlastResist)
+            // Resistant targets stay put, and so do those already tapped or not yet out (collider
+            // off). All others react exactly as if tapped.
+            if (!isBlastResist && GetComponent<Collider2D>().enabled)
             OnMouseDown(); // нажимается
         }
         // движение на конец экрана(с увеличением скорости) при ложном нажатии

@@ -22,7 +22,8 @@ namespace Game.Tests
 
         static Target Shooter(Play play)
         {
-            for (int i = 0; i < 100 && play.Find("/Gallery/Targets").transform.Find("Shooter(Clone)") == null; i++)
+            // Waits until the shooter is out of its start pause and can be hit.
+            for (int i = 0; i < 100 && play.Find("/Gallery/Targets").transform.Find("Shooter(Clone)")?.GetComponent<Collider2D>().enabled != true; i++)
                 play.Do("frames 1");
             return play.Find(Targets + "Shooter(Clone)").GetComponent<Target>();
         }
@@ -64,8 +65,11 @@ namespace Game.Tests
         public void ABlockingTargetHoldsItsPlaceUntilFreed()
         {
             using var play = Start();
+            // The shooter comes to the place the tapped Armored left, before Armored's own exit.
+            play.Do("click " + Targets + "Armored(Clone)");
             var shooter = Shooter(play);
             int place = (int)Kit.Get(shooter, "PlaceIndex");
+            play.Do("wait 1.5");
             for (int i = 0; i < 8; i++)
             {
                 play.Do("wait 1");
@@ -74,6 +78,21 @@ namespace Game.Tests
             }
             play.Do("click " + Targets + "Shooter(Clone)");
             Assert.True(IsFree(play, shooter));
+        }
+
+        [Fact]
+        public void ABlastSparesTargetsNotYetOut()
+        {
+            using var play = Start();
+            // The wave at 6 s is a Bomb, then an Armored and a Target in their start pause.
+            play.Do("wait 5.5");
+            Transform bomb;
+            while ((bomb = play.Find("/Gallery/Targets").transform.Find("Bomb(Clone)")) == null || !bomb.GetComponent<Collider2D>().enabled)
+                play.Do("frames 1");
+            var queued = play.Find("/Gallery/Targets").transform.Cast<Transform>().Last().GetComponent<Target>();
+            play.Do("click " + Targets + "Bomb(Clone)", "wait 1");
+            Assert.False(queued.transform.Find("Hit").gameObject.activeSelf);
+            Assert.False(IsFree(play, queued));
         }
 
         [Theory]

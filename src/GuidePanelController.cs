@@ -17,7 +17,7 @@ public class GuidePanelController : MonoBehaviour
     private AudioSource audioSource;
 
     private int StandartLevelCount = 45;
-    private int ColectionLevelCount;
+    private int ColectionLevelCount = 15;
 
     private Text[] Texts;
     private Text CurentLevel;

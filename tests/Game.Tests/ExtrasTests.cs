@@ -74,8 +74,11 @@ namespace Game.Tests
             Assert.Equal("Keep one worker on the sawmill all the time.", Text(Guide + "Scroll/Strings/strategy_body"));
             Assert.DoesNotContain("disabled", play.Show(Guide + "Levels/ButtonUP"));
 
-            play.Do(Enumerable.Repeat("click " + Guide + "Levels/ButtonDown", 4).ToArray());
+            play.Do(Enumerable.Repeat("click " + Guide + "Levels/ButtonDown", 3).ToArray());
             Assert.Equal("Level 45", Text(Guide + "Levels/Slot8"));
+            // The collection levels follow the standard ones.
+            play.Do("click " + Guide + "Levels/ButtonDown", "click " + Guide + "Levels/Slot0");
+            Assert.Equal("Level B1", Text(Guide + "CurentLevel"));
             Assert.EndsWith("disabled", play.Show(Guide + "Levels/ButtonDown"));
         }
 

@@ -26,7 +26,7 @@ public class Interpolation
 		if (dots == null || speeds == null)
 			return null;
 
-		// At least three waypoints are required, because a closed path reads dots[2] and
+		// At least three waypoints are required, because a closed path reads dots[1] and
 		// dots[Length-2] and the tangent loop needs an interior point.
 		if (dots.Length < 3)
 			return null;
@@ -74,7 +74,7 @@ public class Interpolation
 
 		// On an open path each end handle coincides with its endpoint. When the first and last
 		// points are equal, both end handles come from the shared direction
-		// dots[2]-dots[Length-2].
+		// dots[1]-dots[Length-2], the chord between the seam's neighbours.
 		if (dots[0] != dots[dots.Length - 1])
 		{
 			AllDots[1] = dots[0];
@@ -86,7 +86,7 @@ public class Interpolation
 			// the loop.
 			float start_dist = (dots[1] - dots[0]).magnitude;
 			float all_dist = dist1 + start_dist;
-			Vector3 vel0 = dots[2] - dots[dots.Length - 2];
+			Vector3 vel0 = dots[1] - dots[dots.Length - 2];
 			AllDots[AllDots.Length - 2] = dots[0] - dist1 / all_dist * vel0;
 			AllDots[1] = dots[0] + start_dist / all_dist * vel0;
 		}

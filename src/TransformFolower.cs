@@ -22,6 +22,8 @@ public class TransformFolower : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		this.transform.position = VirtualParent.position + VirtualLocalPosition;
+		// Destroy in Start takes effect after this frame's Update, and the parent may be destroyed later.
+		if (VirtualParent)
+			this.transform.position = VirtualParent.position + VirtualLocalPosition;
 	}
 }

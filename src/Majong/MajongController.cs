@@ -295,7 +295,9 @@ namespace Majong
 
             // A single open chip cannot form a pair. It is completed, and its type moves to a
             // not-completed inactive chip under the first layer. That chip is switched on and
-            // replaces it in allChips, and then the colours and both lists are rebuilt.
+            // replaces it in allChips, and then the colours and both lists are rebuilt without the
+            // completed chip. The new chip reads its type in its Start, next frame, so it sits out
+            // this shuffle together with the other chip of its type, which keeps every count even.
             if (result.Count == 1)
             {
                 result[0].SetCompleted();
@@ -307,6 +309,8 @@ namespace Majong
                 newChip.gameObject.SetActive(true);
                 allChips.Remove(result[0]);
                 allChips.Add(newChip);
+                activeChips.Remove(result[0]);
+                activeChips.Remove(activeChips.Find(c => c.Type == result[0].Type));
 
                 result.Clear();
                 visibleChips.Clear();

@@ -128,6 +128,8 @@ namespace Game.Tests
             Clear(play);
             play.Do("wait 3");
             Assert.True(Chip(play, "0/Chip8").IsCompleted);
+            // The open chip the spare took over leaves the board like any completed one.
+            Assert.False(play.Find("/Board/Layer1/Chip1").activeSelf);
             Assert.True(play.Find("/Canvas/LevelResult").activeSelf);
             Assert.Equal("level1001_medal = 3", play.Do("prop level1001_medal"));
             Assert.Empty(Engine.Exceptions);

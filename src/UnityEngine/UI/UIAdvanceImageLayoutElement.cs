@@ -20,9 +20,9 @@ namespace UnityEngine.UI
         private Image m_Image;
 
         [SerializeField]
-        private readonly float maximalWidth;
+        private float maximalWidth;
         [SerializeField]
-        private readonly float maximalHeght;
+        private float maximalHeght;
         private Image image
         {
             get

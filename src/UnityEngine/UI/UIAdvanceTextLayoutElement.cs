@@ -19,9 +19,9 @@ namespace UnityEngine.UI
         private Text m_Text;
 
         [SerializeField]
-        private readonly float minimalWidth;
+        private float minimalWidth;
         [SerializeField]
-        private readonly float minimalHeght;
+        private float minimalHeght;
         private Text text
         {
             get
@@ -38,8 +38,8 @@ namespace UnityEngine.UI
         public int RowCount
         {
             get { return m_rowCount; }
-            // Values above 2 are clamped to 2, and smaller values are stored as given.
-            set { m_rowCount = Math.Min(2, value); }
+            // Values below 2 are raised to 2, since the preferred width divides by RowCount - 1.
+            set { m_rowCount = Math.Max(2, value); }
         }
 
         virtual public void CalculateLayoutInputHorizontal() {}

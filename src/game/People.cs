@@ -576,7 +576,12 @@ namespace game
 				if (road[i].IsDangerous)
 				{
 					InteractableObject obj = CLevelController.Instance.GetObjectByPlacePos(road[i]);
-
+					// ProblemOnRoad runs once for each new problem object.
+					if (currentProblemObject != obj)
+					{
+						currentProblemObject = obj;
+						ProblemOnRoad(obj);
+					}
 					return;
 				}
 			}

@@ -115,6 +115,21 @@ namespace Game.Tests
             Assert.False(Busy(Get<InteractableObject>(play, "/mill_yard/sawmill")));
         }
 
+        /// <summary>The farm (point 5) turns dangerous while a worker walks 0-1-5-6 to the sheriff's house: it turns home.</summary>
+        [Fact]
+        public void AWorkerTurnsHomeFromADangerThatAppearsAheadOnItsRoad()
+        {
+            using var play = Level(3);
+            var farm = Get<InteractableObject>(play, "/farm");
+            play.Do("click /sheriff_yard/sheriff_house", "wait 0.5");
+            var worker = CUnitController.Instance.GetWorkers().Single(w => !w.IsInHome());
+            Points[5].AddObject(farm);
+            farm.DangerWeight = 1;
+            Until(play, () => worker.IsInHome(), 8);
+            Assert.Null(worker.GetTarget());
+            Assert.False(Get<InteractableObject>(play, "/sheriff_yard/sheriff_house").IsWorkInProgress);
+        }
+
         [Fact]
         public void IceCoversTheFarmUntilAClickBreaksItAndComesBackLater()
         {

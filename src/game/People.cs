@@ -204,6 +204,7 @@ namespace game
 			isMoving = true;
 			isArrived = false;
 			peopleTarget = null;
+			finalPointOffset = Vector3.zero;
 			startShift = 0;
 
 			// When the road starts where the character already is, the first point is skipped so
@@ -332,8 +333,10 @@ namespace game
 		public void MoveTo(Point to, Vector2 offset, Vector3 targetPosition)
 		{
 			MoveTo(to);
+			if (road.Count == 0)
+				return;
 
-			Vector2 forward = to.position - road[road.Count - 1].position;
+			Vector2 forward = targetPosition - road[road.Count - 1].position;
 			forward.Normalize();
 			Vector2 right = new Vector2(-forward.y, forward.x);
 			finalPointOffset = offset.x*right + offset.y*forward;

@@ -94,6 +94,19 @@ namespace Game.Tests
             Assert.Equal("2", Text(play, "/LevelCanvas/InterfacePanel/Inventory/slot1/count"));
         }
 
+        /// <summary>The farm's point 4 lies 0.8 below it, so a two-worker job stands its workers 0.25 to each side.</summary>
+        [Fact]
+        public void TheWorkersOfATwoWorkerJobStandSideBySide()
+        {
+            using var play = Playing();
+            var required = play.Find("/farm").GetComponent<StateController>().GetStates[0].RequiredWorkers;
+            required.Add(required[0]);
+            play.Do("click /farm");
+            Until(play, () => play.Find("/farm").GetComponent<InteractableObject>().IsWorkInProgress);
+            var xs = CUnitController.Instance.GetWorkers().Select(w => w.transform.position.x).OrderBy(x => x);
+            Assert.Equal(new[] { -3.25f, -2.75f }, xs.Select(x => (float)System.Math.Round(x, 3)));
+        }
+
         [Fact]
         public void TooFewResourcesShowTheDeficitAndSendNoWorkerAndARightClickCancelsAJob()
         {

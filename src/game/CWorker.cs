@@ -172,7 +172,7 @@ namespace game
 
         public bool IsWorkerInSave()
         {
-            return StateMashine.GetCurrentAnimatorStateInfo(0).fullPathHash == stateInHome;
+            return StateMashine.GetCurrentAnimatorStateInfo(0).shortNameHash == stateInHome;
         }
 
         public AnimatorStateInfo GetCurrentStateInfo()
@@ -363,11 +363,13 @@ namespace game
 
         public void StopWorking(WorkerController obj, int index = 0)
         {
-            if (!(base.gameObject.activeSelf == false) || !(obj != target))
+            // A worker that RemoveTarget already released has no target; one sent to another
+            // controller since then keeps that task.
+            if (base.gameObject.activeSelf && (target == null || obj == target))
             {
                 if (IsInactive)
                 {
-                    IsInactive = false;
+                    _isInactive = false;
                     CUnitController.Instance.OnWorkerCountChange.Invoke();
                 }
                 if (timing_slider != null)

@@ -204,6 +204,7 @@ namespace game
 			isMoving = true;
 			isArrived = false;
 			peopleTarget = null;
+			isRandomMove = false;
 			finalPointOffset = Vector3.zero;
 			startShift = 0;
 
@@ -309,8 +310,13 @@ namespace game
 					curNeighbours.Add(oldPoint.neighbours[i]);
 				}
 			}
-			// Random.Range with int bounds excludes the max; with no safe neighbour the list is
-			// empty and the index fails.
+			// Random.Range with int bounds excludes the max; with no safe neighbour the walk ends
+			// at the current point, as a road does past its end.
+			if (curNeighbours.Count == 0)
+			{
+				isRandomMove = false;
+				return NextTargetRoad();
+			}
 			Point newPoint = curNeighbours[Random.Range(0, curNeighbours.Count)];
 
 			road[0] = newPoint;
@@ -532,6 +538,13 @@ namespace game
 
 			if (isMoving)
 			{
+				// A random walker, or one resumed before its first target, has no road index to
+				// step back and turns to the point it is heading to.
+				if (isRandomMove || currentRoadIndex < 0)
+				{
+					NextDirection(nextRoadPoint.position);
+					return;
+				}
 				// Steps the index back so NextTargetRoad returns the same point it was heading to.
 				currentRoadIndex--;
 				Vector3 target = NextTargetRoad();

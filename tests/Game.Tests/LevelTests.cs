@@ -107,6 +107,22 @@ namespace Game.Tests
             Assert.Equal(new[] { -3.25f, -2.75f }, xs.Select(x => (float)System.Math.Round(x, 3)));
         }
 
+        /// <summary>A walker sent on, then paused and resumed in the same frame, and a stop from another building's job change nothing.</summary>
+        [Fact]
+        public void AWalkingWorkerKeepsItsTaskThroughAStrayStopAndAPauseBeforeItsFirstPoint()
+        {
+            using var play = Playing();
+            play.Do("click /farm", "wait 0.5");
+            var worker = CUnitController.Instance.GetWorkers().Single(w => !w.IsInHome());
+            var farm = worker.GetTarget();
+            worker.StopWorking(play.Find("/workshop").GetComponent<WorkerController>());
+            worker.MoveTo(CWaypoints.Instance.points[4]);
+            worker.PauseMove(true);
+            worker.PauseMove(false);
+            Until(play, () => farm.IsWorkInProgress);
+            Assert.Equal(farm, worker.GetTarget());
+        }
+
         [Fact]
         public void TooFewResourcesShowTheDeficitAndSendNoWorkerAndARightClickCancelsAJob()
         {

@@ -167,6 +167,7 @@ namespace game
         private List<Point> FindPath(Point start, Point goal, ROAD_CELL_TYPE need, ROAD_CELL_TYPE block)
         {
             List<Point> opened = new List<Point>(); //список рассмотренных/недорассмотренных точек
+            List<Point> closed = new List<Point>(); //список рассмотренных точек
             opened.Add(start);
 
             var cell = getCell(start);
@@ -184,6 +185,7 @@ namespace game
 
                 Point i = opened[0];
                 opened.RemoveAt(0);
+                closed.Add(i);
 
                 var currentCost = getCell(i).cost + 1;
 
@@ -200,7 +202,7 @@ namespace game
                         return getPassForNode(goal);
                     }
 
-                    if (isPassClose(neighbourPoint, need, block))
+                    if (isPassClose(neighbourPoint, need, block) || closed.Exists((Point node) => Point.Compare(node, neighbourPoint)))
                         continue;
 
                     int nearOpenedPoint = opened.FindIndex((Point node) => Point.Compare(node, neighbourPoint));

@@ -190,13 +190,13 @@ public class CWaypoints : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Keeps the queue sorted by weight. The search runs before the old entry is removed, so the
-	/// index can be off by one. The order is approximate.
+	/// Keeps the queue sorted by weight. The old entry is removed before the search, so the search
+	/// runs on a sorted list.
 	/// </summary>
 	void AddToList(List <Point> l, Point item)
 	{
-		var idx = l.BinarySearch(item, new PointComparer());
 		l.Remove (item);
+		var idx = l.BinarySearch(item, new PointComparer());
 		if (idx < 0)
 		{
 			l.Insert(~idx, item);

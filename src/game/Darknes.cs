@@ -113,8 +113,7 @@ public class Darknes : MonoBehaviour
         Vector3 v2 = t2-t1, v3 = t3-t1, v1 = p-t1;
         float w2 = (v1.x*v2.y-v2.x*v1.y) / (v3.x*v2.y-v2.x*v3.y);
         if(w2 >= 0 && w2 <= 1) {                 
-            // Divides by v2.x, which breaks down when t1 and t2 share an x.
-            float w1 = (v1.x-w2*v3.x) / v2.x; // from w3 = 1-w1-w2
+            float w1 = (v1.x*v3.y-v3.x*v1.y) / (v2.x*v3.y-v3.x*v2.y); // from w3 = 1-w1-w2
             if(w1 >= 0 && w2+w1 <= 1)
                 return true;
         }

@@ -169,7 +169,7 @@ namespace game
 
             if (triangle_t >= 0 && triangle_t <= 1)
             {
-                float triangle_r = (vectorToPoint.x - triangle_t * vector2.x) / vector1.x;
+                float triangle_r = (vectorToPoint.x * vector2.y - vector2.x * vectorToPoint.y) / (vector1.x * vector2.y - vector2.x * vector1.y);
                 if (triangle_r >= 0 && triangle_t + triangle_r <= 1)
                     return true;
             }

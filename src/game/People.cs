@@ -204,6 +204,8 @@ namespace game
 			isMoving = true;
 			isArrived = false;
 			peopleTarget = null;
+			isRandomMove = false;
+			finalPointOffset = Vector3.zero;
 			startShift = 0;
 
 			// When the road starts where the character already is, the first point is skipped so
@@ -308,8 +310,13 @@ namespace game
 					curNeighbours.Add(oldPoint.neighbours[i]);
 				}
 			}
-			// Random.Range with int bounds excludes the max; with no safe neighbour the list is
-			// empty and the index fails.
+			// Random.Range with int bounds excludes the max; with no safe neighbour the walk ends
+			// at the current point, as a road does past its end.
+			if (curNeighbours.Count == 0)
+			{
+				isRandomMove = false;
+				return NextTargetRoad();
+			}
 			Point newPoint = curNeighbours[Random.Range(0, curNeighbours.Count)];
 
 			road[0] = newPoint;
@@ -332,8 +339,10 @@ namespace game
 		public void MoveTo(Point to, Vector2 offset, Vector3 targetPosition)
 		{
 			MoveTo(to);
+			if (road.Count == 0)
+				return;
 
-			Vector2 forward = to.position - road[road.Count - 1].position;
+			Vector2 forward = targetPosition - road[road.Count - 1].position;
 			forward.Normalize();
 			Vector2 right = new Vector2(-forward.y, forward.x);
 			finalPointOffset = offset.x*right + offset.y*forward;
@@ -529,6 +538,13 @@ namespace game
 
 			if (isMoving)
 			{
+				// A random walker, or one resumed before its first target, has no road index to
+				// step back and turns to the point it is heading to.
+				if (isRandomMove || currentRoadIndex < 0)
+				{
+					NextDirection(nextRoadPoint.position);
+					return;
+				}
 				// Steps the index back so NextTargetRoad returns the same point it was heading to.
 				currentRoadIndex--;
 				Vector3 target = NextTargetRoad();
@@ -576,7 +592,12 @@ namespace game
 				if (road[i].IsDangerous)
 				{
 					InteractableObject obj = CLevelController.Instance.GetObjectByPlacePos(road[i]);
-
+					// ProblemOnRoad runs once for each new problem object.
+					if (currentProblemObject != obj)
+					{
+						currentProblemObject = obj;
+						ProblemOnRoad(obj);
+					}
 					return;
 				}
 			}

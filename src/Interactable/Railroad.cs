@@ -31,12 +31,11 @@ namespace Interactable
                 {
                     // The object covers ConnectedRailPartConut parts roughly centred on its
                     // nearest index. For example, with index 10 and count 4, it attaches parts 9
-                    // to 12. The indices are not range-checked, so objects near either end of the
-                    // path need enough room.
+                    // to 12. Near either end of the path it takes only the parts that exist.
                     int startIndex = i - obj.ConnectedRailPartConut / 2;
                     int endIndex = startIndex + obj.ConnectedRailPartConut;
 
-                    for (int q = startIndex + 1; q <= endIndex; q++)
+                    for (int q = Mathf.Max(startIndex + 1, 0); q <= Mathf.Min(endIndex, path.Count - 1); q++)
                     {
                         path[q].AttachObject(obj);    
                     }

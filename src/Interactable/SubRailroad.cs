@@ -68,7 +68,7 @@ namespace Interactable
                     int startIndex = i - obj.ConnectedRailPartConut / 2;
                     int endIndex = startIndex + obj.ConnectedRailPartConut;
 
-                    for (int q = startIndex + 1; q <= endIndex; q++)
+                    for (int q = Mathf.Max(startIndex + 1, 0); q <= Mathf.Min(endIndex, path.Count - 1); q++)
                     {
                         path[q].AttachObject(obj);
                     }

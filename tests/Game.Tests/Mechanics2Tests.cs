@@ -44,6 +44,15 @@ namespace Game.Tests
 
         static string Sprite(RailPart part, string image) => part.transform.Find("image/" + image).GetComponent<SpriteRenderer>().sprite.name;
 
+        /// <summary>level_4 with a change made to its scene as it is built, loaded for a new profile and started.</summary>
+        static Play Railway(System.Action change)
+        {
+            var play = new Play().WithPlayer();
+            StandIn.Engine.RegisterScene("level_4", () => { Level4.Build(); change(); });
+            play.Do("load level_4", "wait 2", "click /LevelCanvas/StartPanel/play_button");
+            return play;
+        }
+
         [Fact]
         public void ABanditFromTheCampBlocksTheSawmillUntilTheSheriffDrivesItOff()
         {
@@ -318,6 +327,20 @@ namespace Game.Tests
             feeder.AddCount(1);
             feeder.TryToFeedTheTrain();
             Assert.Equal("1", count.text);
+        }
+
+        [Fact]
+        public void ObjectsByTheEndsOfTheTrackTakeTheTrackThatIsThere()
+        {
+            // The sand lies by the main line's last part, the rubble by the branch's.
+            using var play = Railway(() =>
+            {
+                GameObject.Find("sand").transform.position = new Vector3(5, -1.1f);
+                GameObject.Find("rubble").transform.position = new Vector3(2.4f, -4.9f);
+            });
+            Assert.Equal(E_RAIL_OBJECT_STATE.SPEED_DOWN, Get<Railroad>(play, "/Railroad").GetPart(13).State);
+            Assert.Equal(E_RAIL_OBJECT_STATE.BLOCK, Get<SubRailroad>(play, "/Railroad/SubRailroad").GetPart(10).State);
+            Assert.Equal("", play.Errors);
         }
 
         [Fact]

@@ -25,6 +25,7 @@ namespace Interactable
             if (path[stationIndex].State == E_RAIL_OBJECT_STATE.STATION_WATER)
             {
                 path[stationIndex].GetRailObject().TrainArrived(train);
+                return;
             }
             stationIndex--;
             if (path[stationIndex].State == E_RAIL_OBJECT_STATE.STATION

@@ -344,6 +344,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWaterStationJustPastTheFarmStationLeavesTheFarmStationFree()
+        {
+            // The water station takes part 7, the one past the farm station's stop.
+            using var play = Railway(() => GameObject.Find("water_station").transform.position = new Vector3(-1.9f, -2.9f));
+            var train = Get<Train>(play, "/Railroad/train");
+            play.Do("click /farm_station");
+            Until(play, () => Index(train) == 7, 20);
+            play.Do("frames 2");
+            Assert.False(play.Find("/mill/Water").activeSelf);
+            Assert.Null(Kit.Get(Get<RailStation>(play, "/farm_station"), "ArrivedTrain"));
+        }
+
+        [Fact]
         public void TheMillWorksTwiceAsLongWhileTheWaterTowerIsEmpty()
         {
             using var play = Level(4);

@@ -13,6 +13,7 @@ namespace Interactable
         private InteractableObject self;
         private int BlockCount;
         private float WorkTime;
+        private State WorkState;
 
         public override void OnStartObject()
         {
@@ -21,8 +22,8 @@ namespace Interactable
                 .Find("Water")
                 .gameObject
                 .SetActive(true);
-            // Captures the base work time of the starting state only; later states get this value
-            // written back too.
+            // Captures the base work time of the starting state; a later state's own is taken when
+            // the speed is next set.
             WorkTime = self.CurrentState.WorkTime;
             SetObjectSpeed();
         }
@@ -53,6 +54,13 @@ namespace Interactable
                 .gameObject
                 .SetActive(isWaterNeed);
             //set worktime
+            if (self.CurrentState != WorkState)
+            {
+                // The state left behind gets its own time back.
+                if (WorkState != null) WorkState.WorkTime = WorkTime;
+                WorkState = self.CurrentState;
+                WorkTime = WorkState.WorkTime;
+            }
             self.CurrentState.WorkTime = isWaterNeed ? WorkTime * 2 : WorkTime;
         }
     }

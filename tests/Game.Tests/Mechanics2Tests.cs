@@ -371,6 +371,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheWaterTowerSetsTheWorkTimeOfTheMillsPresentState()
+        {
+            using var play = Railway(() => GameObject.Find("mill").GetComponent<StateController>().GetStates.Add(LevelKit.State("bake", LevelKit.Res(), LevelKit.Res(), 3)));
+            var mill = Get<StateController>(play, "/mill");
+            play.Do("click /mill");
+            Until(play, () => mill.CurrentState.StateName == "bake");
+            play.Do("click /water_tower");
+            Until(play, () => !play.Find("/mill/Water").activeSelf);
+            Assert.Equal(3f, mill.CurrentState.WorkTime);
+        }
+
+        [Fact]
         public void WhenTheLevelEndsTheLastTrainDrivesToTheEndOfTheLine()
         {
             using var play = Level(4);

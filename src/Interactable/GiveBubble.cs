@@ -25,9 +25,10 @@ namespace Interactable
                 Index = 0;
                 return;
             }
-            if(Index >= Texts.Length)
+            if(Index >= Texts.Length - 1)
             {
-                // Past the end it goes back to the second-last entry, e.g. length 2 gives index 0.
+                // At or past the last entry it goes back to the second-last, e.g. length 2 gives
+                // index 0.
                 Index = Texts.Length - 2;
             }
         }

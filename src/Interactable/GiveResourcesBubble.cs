@@ -31,7 +31,7 @@ namespace Interactable
                 Index = 0;
                 return;
             }
-            if (Index >= Values.Length)
+            if (Index >= Values.Length - 1)
             {
                 // Clamped to Length-2 so Index+1 stays a valid index.
                 Index = Values.Length - 2;

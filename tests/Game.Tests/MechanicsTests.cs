@@ -204,6 +204,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BubblesPastTheirLastTextsKeepShowingTheLastPair()
+        {
+            using var play = Playing();
+            Get<GiveHomeResourcesBubble>(play, "/house").Set("Values", new[] { 0, 1 });
+            Get<GiveBubble>(play, "/plot").IndexUpdate(1);
+            play.Do("click /house");
+            Until(play, () => Get<StateController>(play, "/house").currentStateIndex == 1);
+            play.Do("leave", "hover /house", "wait 0.3");
+            Assert.Equal(new[] { "1" }, Row(play, "AfterRow"));
+            play.Do("leave", "hover /plot", "wait 0.3");
+            Assert.Equal(new[] { "An empty plot by the road." }, Row(play, "NowRowText"));
+            Assert.Equal("", play.Errors);
+        }
+
+        [Fact]
         public void TheBridgeStaysLockedUntilBothChestsGiveTheirBoltsAndItsRepairPaysThem()
         {
             using var play = Playing();

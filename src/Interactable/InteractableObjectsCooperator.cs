@@ -38,8 +38,9 @@ namespace Interactable
                 var com = t.GetComponent<InteractionController>();
                 if (com != null)
                 {
+                    // The flag is read from the collider first, since OnStartObject enables it.
+                    savedObjectsStates.Add(!t.GetComponent<Collider2D>().enabled);
                     com.OnStartObject();
-                    savedObjectsStates.Add(com.IsInteractionDisabled);
                     interactionControllers.Add(com);
                 }
             }

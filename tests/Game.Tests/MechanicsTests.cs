@@ -219,6 +219,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStallShutWhenTheFairOpensIsShutAgainAfterIt()
+        {
+            using var play = Playing();
+            var stall = Get<InteractionController>(play, "/market/stall");
+            play.Do("click /market/stall");
+            stall.IsInteractionDisabled = true;
+            play.Do("wait 16", "click /market/fair");
+            Until(play, () => !Active(play, "/market/fair"));
+            Assert.True(stall.IsInteractionDisabled);
+        }
+
+        [Fact]
         public void TheBridgeStaysLockedUntilBothChestsGiveTheirBoltsAndItsRepairPaysThem()
         {
             using var play = Playing();

@@ -242,10 +242,11 @@ namespace Interactable
             if (self.CurrentState == null) return;
             var required = self.CurrentState.RequiredWorkers;
 
-            // Filled slots are assumed to be the first ArrivedWorkersCount entries of the list.
-            for (int i = 0; i < ArrivedWorkersCount; i++)
+            // Every filled slot is released; a later slot may fill before an earlier one.
+            for (int i = 0; i < required.Count; i++)
             {
                 var desc = required[i];
+                if (desc.Worker == null) continue;
 
                 desc.Worker.StopWorking(this, i);
                 desc.Worker = null;

@@ -231,6 +231,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CancellingAJobWhoseSecondSlotFilledFirstSendsItsWorkerHome()
+        {
+            using var play = Playing();
+            var dig = LevelKit.State("dig", LevelKit.Res(), LevelKit.Res(), 2, 2);
+            dig.RequiredWorkers[0] = new Interactable.RequiredWorker { workerType = E_PEOPLE_TYPE.E_CLICK };
+            Probe(-1, _ => { }, dig);
+            play.Do("click /probe");
+            Until(play, () => dig.RequiredWorkers[1].Worker != null);
+            play.Do("rclick /probe", "wait 5");
+            Assert.Null(dig.RequiredWorkers[1].Worker);
+            Assert.Equal("3/3", Workers(play));
+            Assert.Equal("", play.Errors);
+        }
+
+        [Fact]
         public void TheBridgeStaysLockedUntilBothChestsGiveTheirBoltsAndItsRepairPaysThem()
         {
             using var play = Playing();

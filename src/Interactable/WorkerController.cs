@@ -52,7 +52,7 @@ namespace Interactable
             // before any target query.
             CheckMarker = Instantiate(CLevelController.Instance.defaultCheckMark, self.transform);
             CheckMarker.transform.position = self.mainImage.transform.position + Vector3.back * 5;
-            CheckMarker.transform.localScale.Scale(new Vector3(Mathf.Sign(CheckMarker.transform.lossyScale.x), 1, 1));
+            CheckMarker.transform.localScale = Vector3.Scale(CheckMarker.transform.localScale, new Vector3(Mathf.Sign(CheckMarker.transform.lossyScale.x), 1, 1));
             CheckMarker.SetActive(false);
 
             self.OnStateChange.AddListener(OnStateChange);

@@ -228,15 +228,16 @@ namespace Interactable
                     yield return null;
                 }
 
-                // If Waypoints[1] repeats later, the walk loops from that repeat. Otherwise it
-                // goes back down to index 1 and walks forward again.
+                // If Waypoints[1] repeats later, the route is a loop and the walk goes on from
+                // index 2, the point after Waypoints[1]. Otherwise it goes back down to index 2
+                // and walks forward again from index 1.
                 if (cycleIndex > 0)
                 {
-                    moveIndex = cycleIndex;
+                    moveIndex = 2;
                 }
                 else
                 {
-                    for (moveIndex = Waypoints.Count - 2; moveIndex > 0; moveIndex--)
+                    for (moveIndex = Waypoints.Count - 2; moveIndex > 1; moveIndex--)
                     {
                         MoveToPoint(Waypoints[moveIndex]);
                         yield return null;

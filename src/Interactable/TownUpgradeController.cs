@@ -62,7 +62,7 @@ namespace Interactable
             
             for (int i = 0; i < _curentStateIndex; i++)
             {
-                if (CLevelController.Instance.PayPrice(self.stateController.CurrentState.Price.Resources))
+                if (!CLevelController.Instance.PayPrice(self.stateController.CurrentState.Price.Resources))
                 {
                     Debug.Log("Not enoth stars " + self.name);
                 }

@@ -198,7 +198,7 @@ namespace Interactable
                 }
                 // One part before the stop, the train drops to a crawl and the brake sound plays
                 // only once.
-                if (currentIndex == stopIndex - 1)
+                if (currentIndex == stopIndex - inc)
                 {
                     if(dstSpeed != 0.1f)
                     {

@@ -88,7 +88,11 @@ namespace Interactable
                         }
                         yield return new WaitForSeconds(0.2f);
                     }
-                    DropPile(p.Key, p.Value % maxResInPile, Delta);
+                    var rest = DropPile(p.Key, p.Value % maxResInPile, Delta);
+                    if (rest && isBonus && p.Key.name.Contains("gold"))
+                    {
+                        rest.GetComponentInChildren<SpriteRenderer>().sprite = rest.GetComponentsInChildren<SpriteRenderer>()[1].sprite;
+                    }
                 }
             }
         }

@@ -52,7 +52,7 @@ namespace Interactable
             // before any target query.
             CheckMarker = Instantiate(CLevelController.Instance.defaultCheckMark, self.transform);
             CheckMarker.transform.position = self.mainImage.transform.position + Vector3.back * 5;
-            CheckMarker.transform.localScale.Scale(new Vector3(Mathf.Sign(CheckMarker.transform.lossyScale.x), 1, 1));
+            CheckMarker.transform.localScale = Vector3.Scale(CheckMarker.transform.localScale, new Vector3(Mathf.Sign(CheckMarker.transform.lossyScale.x), 1, 1));
             CheckMarker.SetActive(false);
 
             self.OnStateChange.AddListener(OnStateChange);
@@ -242,10 +242,11 @@ namespace Interactable
             if (self.CurrentState == null) return;
             var required = self.CurrentState.RequiredWorkers;
 
-            // Filled slots are assumed to be the first ArrivedWorkersCount entries of the list.
-            for (int i = 0; i < ArrivedWorkersCount; i++)
+            // Every filled slot is released; a later slot may fill before an earlier one.
+            for (int i = 0; i < required.Count; i++)
             {
                 var desc = required[i];
+                if (desc.Worker == null) continue;
 
                 desc.Worker.StopWorking(this, i);
                 desc.Worker = null;

@@ -44,6 +44,15 @@ namespace Game.Tests
 
         static string Sprite(RailPart part, string image) => part.transform.Find("image/" + image).GetComponent<SpriteRenderer>().sprite.name;
 
+        /// <summary>level_4 with a change made to its scene as it is built, loaded for a new profile and started.</summary>
+        static Play Railway(System.Action change)
+        {
+            var play = new Play().WithPlayer();
+            StandIn.Engine.RegisterScene("level_4", () => { Level4.Build(); change(); });
+            play.Do("load level_4", "wait 2", "click /LevelCanvas/StartPanel/play_button");
+            return play;
+        }
+
         [Fact]
         public void ABanditFromTheCampBlocksTheSawmillUntilTheSheriffDrivesItOff()
         {
@@ -336,6 +345,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ObjectsByTheEndsOfTheTrackTakeTheTrackThatIsThere()
+        {
+            // The sand lies by the main line's last part, the rubble by the branch's.
+            using var play = Railway(() =>
+            {
+                GameObject.Find("sand").transform.position = new Vector3(5, -1.1f);
+                GameObject.Find("rubble").transform.position = new Vector3(2.4f, -4.9f);
+            });
+            Assert.Equal(E_RAIL_OBJECT_STATE.SPEED_DOWN, Get<Railroad>(play, "/Railroad").GetPart(13).State);
+            Assert.Equal(E_RAIL_OBJECT_STATE.BLOCK, Get<SubRailroad>(play, "/Railroad/SubRailroad").GetPart(10).State);
+            Assert.Equal("", play.Errors);
+        }
+
+        [Fact]
+        public void AWaterStationJustPastTheFarmStationLeavesTheFarmStationFree()
+        {
+            // The water station takes part 7, the one past the farm station's stop.
+            using var play = Railway(() => GameObject.Find("water_station").transform.position = new Vector3(-1.9f, -2.9f));
+            var train = Get<Train>(play, "/Railroad/train");
+            play.Do("click /farm_station");
+            Until(play, () => Index(train) == 7, 20);
+            play.Do("frames 2");
+            Assert.False(play.Find("/mill/Water").activeSelf);
+            Assert.Null(Kit.Get(Get<RailStation>(play, "/farm_station"), "ArrivedTrain"));
+        }
+
+        [Fact]
         public void TheMillWorksTwiceAsLongWhileTheWaterTowerIsEmpty()
         {
             using var play = Level(4);
@@ -347,6 +383,18 @@ namespace Game.Tests
             play.Do("click /mill");
             Until(play, () => mill.CurrentState.WorkTime == 4);
             Assert.True(play.Find("/mill/Water").activeSelf);
+        }
+
+        [Fact]
+        public void TheWaterTowerSetsTheWorkTimeOfTheMillsPresentState()
+        {
+            using var play = Railway(() => GameObject.Find("mill").GetComponent<StateController>().GetStates.Add(LevelKit.State("bake", LevelKit.Res(), LevelKit.Res(), 3)));
+            var mill = Get<StateController>(play, "/mill");
+            play.Do("click /mill");
+            Until(play, () => mill.CurrentState.StateName == "bake");
+            play.Do("click /water_tower");
+            Until(play, () => !play.Find("/mill/Water").activeSelf);
+            Assert.Equal(3f, mill.CurrentState.WorkTime);
         }
 
         [Fact]

@@ -223,6 +223,48 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BubblesPastTheirLastTextsKeepShowingTheLastPair()
+        {
+            using var play = Playing();
+            Get<GiveHomeResourcesBubble>(play, "/house").Set("Values", new[] { 0, 1 });
+            Get<GiveBubble>(play, "/plot").IndexUpdate(1);
+            play.Do("click /house");
+            Until(play, () => Get<StateController>(play, "/house").currentStateIndex == 1);
+            play.Do("leave", "hover /house", "wait 0.3");
+            Assert.Equal(new[] { "1" }, Row(play, "AfterRow"));
+            play.Do("leave", "hover /plot", "wait 0.3");
+            Assert.Equal(new[] { "An empty plot by the road." }, Row(play, "NowRowText"));
+            Assert.Equal("", play.Errors);
+        }
+
+        [Fact]
+        public void AStallShutWhenTheFairOpensIsShutAgainAfterIt()
+        {
+            using var play = Playing();
+            var stall = Get<InteractionController>(play, "/market/stall");
+            play.Do("click /market/stall");
+            stall.IsInteractionDisabled = true;
+            play.Do("wait 16", "click /market/fair");
+            Until(play, () => !Active(play, "/market/fair"));
+            Assert.True(stall.IsInteractionDisabled);
+        }
+
+        [Fact]
+        public void CancellingAJobWhoseSecondSlotFilledFirstSendsItsWorkerHome()
+        {
+            using var play = Playing();
+            var dig = LevelKit.State("dig", LevelKit.Res(), LevelKit.Res(), 2, 2);
+            dig.RequiredWorkers[0] = new Interactable.RequiredWorker { workerType = E_PEOPLE_TYPE.E_CLICK };
+            Probe(-1, _ => { }, dig);
+            play.Do("click /probe");
+            Until(play, () => dig.RequiredWorkers[1].Worker != null);
+            play.Do("rclick /probe", "wait 5");
+            Assert.Null(dig.RequiredWorkers[1].Worker);
+            Assert.Equal("3/3", Workers(play));
+            Assert.Equal("", play.Errors);
+        }
+
+        [Fact]
         public void TheBridgeStaysLockedUntilBothChestsGiveTheirBoltsAndItsRepairPaysThem()
         {
             using var play = Playing();

@@ -133,8 +133,7 @@ namespace Game.Tests
         {
             using var play = new Play().WithPlayer();
             play.Do("load level_2");
-            while (play.Scene != "level_2")
-                play.Do("frames 1");
+            Until(play, () => play.Scene == "level_2");
             CLevelConfig.Instance.skills.Add(new Skill { type = SkillType.bonus_trader });
             play.Do("frames 1");
             Assert.Equal(10, Get<MultipleStateChoice>(play, "/plot").Cases[0].Price.Resources[LevelKit.Base[1]]);

@@ -75,8 +75,7 @@ namespace Game.Tests
         {
             using var play = new Play().WithPlayer();
             play.Do("load level_1");
-            while (play.Scene != "level_1")
-                play.Do("frames 1");
+            Until(play, () => play.Scene == "level_1");
             Hint(play, 2).GetComponent<CTutorialHint>().TutorialArrowConfigs[0].tipObjectName = "lost_button";
             play.Do("wait 2", "click /LevelCanvas/DialogPanel/skip", "click /LevelCanvas/StartPanel/play_button", "click /farm");
             Until(play, () => Shown(play, 2));

@@ -269,6 +269,8 @@ namespace Host
             var pile = LevelObject<WorkerController>("pile", Vector3.zero, State("", Res(), Res(), 1, 0));
             pile.gameObject.Add<GetIncomController>();
             pile.gameObject.Add<Moover>();
+            // A bonus gold pile takes the sprite of the pile's second SpriteRenderer.
+            Kit.Go("bonus_image", pile.transform).Add<SpriteRenderer>().sprite = Kit.Sprite("gold_bonus");
             return Engine.MakeAsset(pile);
         }
 

@@ -326,6 +326,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABonusGoldPileBelowThePileSizeShowsTheBonusSprite()
+        {
+            using var play = Playing();
+            play.Do("click /market/stall", "wait 16", "click /market/fair");
+            Until(play, () => !Active(play, "/market/fair"));
+            // After the fair the stall's 10 gold bring 2 bonus gold, one pile below the pile size.
+            play.Do("wait 6", "click /market/stall");
+            Until(play, () => Piles().Any(p => Amount(p, LevelKit.Base[3]) == 2), 20);
+            var bonus = Piles().First(p => Amount(p, LevelKit.Base[3]) == 2);
+            Assert.Equal("gold_bonus", bonus.GetComponentInChildren<SpriteRenderer>().sprite.name);
+            Assert.Equal("", play.Errors);
+        }
+
+        [Fact]
         public void ALoopingChainWithNoTimeFiresOnceAFrame()
         {
             using var play = Playing();

@@ -101,9 +101,9 @@ namespace BangGame
                 return -1;
             // The upper bound is exclusive, so any of the remaining entries can be picked.
             int ind = UnityEngine.Random.Range(0, indexes.Count);
-            int a = indexes[ind];
+            int freeIndex = indexes[ind];
             indexes.RemoveAt(ind);
-            return a;
+            return freeIndex;
         }
     }
 }

@@ -163,7 +163,7 @@ namespace Majong
                 SelectionImage.gameObject.SetActive(false);
             }
             Quaternion fromRot = transform.rotation;
-            Quaternion toRot = Quaternion.Euler(0, 0, (float)UnityEngine.Random.Range(200, 300));
+            Quaternion toRot = Quaternion.Euler(0, 0, UnityEngine.Random.Range(200, 300));
 
             // The chip fades out over the last 30% of its flight, from 1.05 to 1.5 seconds.
             float invisibleOffset = flyTime * 0.7f;

@@ -338,18 +338,18 @@ namespace Majong
                     index1 = index2;
                     index2 = 0;
                 }
-                bool flag = false;
+                bool matchFound = false;
                 for (int i = 0; i < visibleChips.Count; i++)
                 {
                     if (visibleChips[i].Type == result[index2].Type)
                     {
                         SwapChips(visibleChips[i], result[index1], true);
-                        flag = true;
+                        matchFound = true;
                         break;
                     }
                 }
 
-                if (!flag)
+                if (!matchFound)
                 {
                     SwapChips(result[index1], result[index2]);
                 }

@@ -143,23 +143,23 @@ namespace Interactable
 
         private static void StopWorking(InteractableObject element)
         {
-            var whenker = element.GetComponent<WorkerController>();
+            var workerController = element.GetComponent<WorkerController>();
             var stateController = element.GetComponent<StateController>();
 
             // If work is under way outside the "generate" state, the state's price is refunded and
             // the object is reset. Otherwise every arrived worker is sent away.
-            if (whenker.IsWorkInProgress && stateController.CurrentState.StateName != "generate")
+            if (workerController.IsWorkInProgress && stateController.CurrentState.StateName != "generate")
             {
                 CLevelController.Instance.AddResource(stateController.CurrentState.Price.Resources, stateController.transform.position);
                 element.ResetObject();
             }
             else
             {
-                var count = whenker.arrivedWorkersCount;
+                var count = workerController.arrivedWorkersCount;
                 // The count is read first, because each cancel may lower arrivedWorkersCount.
                 for (int i = 0; i < count; i++)
                 {
-                    whenker.CancelInteraction();
+                    workerController.CancelInteraction();
                 }
             }
         }

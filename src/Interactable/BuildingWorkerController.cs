@@ -148,14 +148,14 @@ namespace Interactable
         /// </summary>
         public override void StartWorking(IUniversalWorker worker)
         {
-            var w = self.CurrentState.RequiredWorkers;
-            var i = w.FindIndex(_ => _.Worker == null && CommonIncludes.IsPeopleTypesEqual(_.workerType, worker.worker_type));
+            var required = self.CurrentState.RequiredWorkers;
+            var i = required.FindIndex(w => w.Worker == null && CommonIncludes.IsPeopleTypesEqual(w.workerType, worker.worker_type));
             if (i < 0)
                 return;
-            var info = w[i];
+            var info = required[i];
             info.Worker = worker;
             // Slot entries are read, changed and written back whole, as a value type needs.
-            w[i] = info;
+            required[i] = info;
             worker.SetWorkAnimation(info.Animation, self.CurrentState.WorkTime);
             StartWorking();
         }
@@ -164,7 +164,7 @@ namespace Interactable
         /// </summary>
         public override void CancelInteraction()
         {
-            var w = self.CurrentState.RequiredWorkers;
+            var required = self.CurrentState.RequiredWorkers;
             if (ArrivedWorkersCount <= 0)
                 return;
             ArrivedWorkersCount--;
@@ -176,14 +176,14 @@ namespace Interactable
             CallWorkerCount--;
             // Slots fill in order, so after the decrement the count points at the last filled
             // slot.
-            var info = w[ArrivedWorkersCount];
+            var info = required[ArrivedWorkersCount];
             if (info.Worker == null)
             {
                 return;
             }
             info.Worker.StopWorking(this, 0);
             info.Worker = null;
-            w[ArrivedWorkersCount] = info;
+            required[ArrivedWorkersCount] = info;
         }
 
         protected override IEnumerator WorkInProgress()

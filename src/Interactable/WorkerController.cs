@@ -125,13 +125,13 @@ namespace Interactable
 
         internal bool IsAllWorkerCanCame(bool isAlarm)
         {
-            var types = self.CurrentState.RequiredWorkers;
-            var converted_desrc = new List<E_PEOPLE_TYPE>(types.Count);
-            foreach (var desc in types){
-                converted_desrc.Add(desc.workerType);
+            var requiredWorkers = self.CurrentState.RequiredWorkers;
+            var workerTypes = new List<E_PEOPLE_TYPE>(requiredWorkers.Count);
+            foreach (var desc in requiredWorkers){
+                workerTypes.Add(desc.workerType);
             }
 
-            bool res = CUnitController.Instance.HeroesCanCame(converted_desrc, self.PlacePos, isAlarm);
+            bool res = CUnitController.Instance.HeroesCanCame(workerTypes, self.PlacePos, isAlarm);
             if (!res)
                 CLevelController.Instance.Bubble.BadClickSound();
             return res;

@@ -56,16 +56,16 @@ namespace Interactable
             PreviousWagon?.TeleportTo(roadIndex);
         }
 
-        protected void WagonStartMove(int inc, BaseRailroad railroad, int startRailroad)
+        protected void WagonStartMove(int inc, BaseRailroad railroad, int startIndex)
         {
             // A new mover is only made for an explicit start index, or when none exists yet.
             // Otherwise the wagon resumes its existing route.
-            if (startRailroad >= 0 || SelfMove == null)
+            if (startIndex >= 0 || SelfMove == null)
             {
                 DstFromStart = 0;
-                SelfMove = Move(inc, railroad, startRailroad);
+                SelfMove = Move(inc, railroad, startIndex);
             }
-            PreviousWagon?.WagonStartMove(inc, railroad, startRailroad);
+            PreviousWagon?.WagonStartMove(inc, railroad, startIndex);
         }
 
         protected bool WagonUpdate(float speed, float _deltaTime)
@@ -85,17 +85,17 @@ namespace Interactable
             return DstFromStart > (Lengh + PreviousWagon.Lengh) / 2 ? PreviousWagon.WagonUpdate(speed, _deltaTime): false;
         }
 
-        IEnumerator Move(int inc, BaseRailroad railroad, int startRailroad)
+        IEnumerator Move(int inc, BaseRailroad railroad, int startIndex)
         {
             if (inc == 0)
             {
                 yield break;
             }
 
-            if (startRailroad >= 0)
+            if (startIndex >= 0)
             {
-                transform.position = railroad.GetPart(startRailroad).transform.position;
-                currentIndex = startRailroad;
+                transform.position = railroad.GetPart(startIndex).transform.position;
+                currentIndex = startIndex;
             }
 
             Vector3 startPosition = transform.position;

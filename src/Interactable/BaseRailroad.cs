@@ -71,21 +71,21 @@ namespace Interactable
         public ResourseType GetResourseTypes()
         {
             ResourseType types = ResourseType.Empty;
-            var resType = 0;
+            var resourceStationCount = 0;
             foreach (var station in FindObjectsOfType<RailStation>())
             {
                 if (FindNiarestPointIndex(station.transform.position,path) >= 0)
                 {
                     if(station.GetResourseType() > ResourseType.Empty)
                     {
-                        resType++;
+                        resourceStationCount++;
                     }
                     types |= station.GetResourseType();
                 }
             }
             // The number of stations with a resource is stored from bit 24 upward. For example,
             // two such stations add 0x2000000.
-            types |= (ResourseType)(0x1000000 * resType);
+            types |= (ResourseType)((int)ResourseType.Count * resourceStationCount);
             return types;
         }
 

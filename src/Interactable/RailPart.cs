@@ -173,9 +173,9 @@ namespace Interactable
         /// <summary>
         /// Despite the name, this only shows or hides the whole piece.
         /// </summary>
-        public void SetState(bool isGold)
+        public void SetState(bool isVisible)
         {
-            gameObject.SetActive(isGold);
+            gameObject.SetActive(isVisible);
         }
 
         internal float GetLength()

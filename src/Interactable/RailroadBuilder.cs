@@ -83,8 +83,7 @@ namespace Interactable
         /// </summary>
         private int DirectionToRoadPieceIndex(Direction d)
         {
-            int result = (int)d * 3 + 1;
-            return result;
+            return (int)d * 3 + 1;
         }
     }
 }

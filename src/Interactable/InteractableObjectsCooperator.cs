@@ -61,9 +61,9 @@ namespace Interactable
 
         public void DeactivateSavedObjects()
         {
-            foreach (var i in interactionControllers)
+            foreach (var controller in interactionControllers)
             {
-                i.IsInteractionDisabled = true;
+                controller.IsInteractionDisabled = true;
             }
 
             Debug.Log("objects deactivated");
@@ -79,22 +79,22 @@ namespace Interactable
         {
             if (flag && generatorsWasActive.Count == 0) return;
             if (!flag) generatorsWasActive.Clear();
-            var array = GetComponentsInChildren<BuildingWorkerController>(true);
-            for (int i = 0; i < array.Length; i++)
+            var generators = GetComponentsInChildren<BuildingWorkerController>(true);
+            for (int i = 0; i < generators.Length; i++)
             {
                 if (flag)
                 {
-                    array[i].gameObject.SetActive(generatorsWasActive[i]);
-                    if (generatorsWasActive[i]) array[i].StartWork();
+                    generators[i].gameObject.SetActive(generatorsWasActive[i]);
+                    if (generatorsWasActive[i]) generators[i].StartWork();
                 }
                 else
                 {
-                    array[i].CancelInteraction();
-                    array[i].CancelInteraction();
+                    generators[i].CancelInteraction();
+                    generators[i].CancelInteraction();
                     // isActiveAndEnabled is recorded before deactivation, so restore brings back
                     // only the givers that were running.
-                    generatorsWasActive.Add(array[i].isActiveAndEnabled);
-                    array[i].gameObject.SetActive(flag);
+                    generatorsWasActive.Add(generators[i].isActiveAndEnabled);
+                    generators[i].gameObject.SetActive(flag);
                 }
             }
         }

@@ -70,12 +70,12 @@ public class GuidePanelController : MonoBehaviour
         {
             LevelsTransform.gameObject.SetActive(false);
 
-            var npoc = GameController.CurrentLevelNumber;
+            var levelIndex = GameController.CurrentLevelNumber;
             // Numbers above 1000 are collection levels placed after the standard ones. For
             // example, 1003 gives 2 + 45 = 47, and standard level 7 gives 6.
-            npoc = npoc > 1000 ? ((npoc - 1001) + StandartLevelCount) : (npoc - 1);
+            levelIndex = levelIndex > 1000 ? ((levelIndex - 1001) + StandartLevelCount) : (levelIndex - 1);
 
-            setCurentIndex(npoc);
+            setCurentIndex(levelIndex);
         }
         else
             setCurentIndex(0);
@@ -115,8 +115,8 @@ public class GuidePanelController : MonoBehaviour
     {
         // Gives the resource and text key: index 47 gives 1000 + (2 + 1) = 1003, and index 6 gives
         // 7.
-        var hm = (index / StandartLevelCount > 0 ? 1000 : 0) + (index % StandartLevelCount + 1);
-        var str = hm.ToString();
+        var levelNumber = (index / StandartLevelCount > 0 ? 1000 : 0) + (index % StandartLevelCount + 1);
+        var str = levelNumber.ToString();
 
         var spr = ScreenImage.sprite;
         ScreenImage.sprite = Resources.Load<Sprite>(str);

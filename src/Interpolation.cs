@@ -184,23 +184,20 @@ public class Interpolation
 	/// </summary>
 	static Vector3 CubeLerpSecondDerivative(Vector3[] Coeff, float t)
 	{
-		Vector3 Res = Coeff[0] * (t * 6.0f) + Coeff[1] + Coeff[1];
-		return Res;
+		return Coeff[0] * (t * 6.0f) + Coeff[1] + Coeff[1];
 	}
 	/// <summary>
 	/// Horner form of 3·a·t² + 2·b·t + c.
 	/// </summary>
 	static Vector3 CubeLerpFirstDerivative(Vector3[] Coeff, float t)
 	{
-		Vector3 Res = (Coeff[0] * (t + t + t) + Coeff[1] + Coeff[1]) * t + Coeff[2];
-		return Res;
+		return (Coeff[0] * (t + t + t) + Coeff[1] + Coeff[1]) * t + Coeff[2];
 	}
 	/// <summary>
 	/// Horner evaluation of a·t³ + b·t² + c·t + d.
 	/// </summary>
 	static Vector3 CubeLerp(Vector3[] Coeff, float t)
 	{
-		Vector3 curCoeff = ((Coeff[0] * t + Coeff[1]) * t + Coeff[2]) * t + Coeff[3];
-		return curCoeff;
+		return ((Coeff[0] * t + Coeff[1]) * t + Coeff[2]) * t + Coeff[3];
 	}
 }

@@ -36,10 +36,10 @@ public class ParallaxEffect : MonoBehaviour
         y += dy * easing;
 
         Vector3 d = new Vector3(x, y, 0);
-        Vector3 zero = new Vector3(0f, 0f, layer);
+        Vector3 layerOffset = new Vector3(0f, 0f, layer);
         // The offset is always applied to the stored start position, so it does not build up over
         // frames.
-        this.transform.position = pos - d / 500 * margin + zero;
+        this.transform.position = pos - d / 500 * margin + layerOffset;
         
     }
 }

@@ -15,19 +15,19 @@ public class StartPanel : Panel
         Time.timeScale = 0;
         var root = transform.Find("all").Find("Content");
         var LevelNumber = GameController.CurrentLevelNumber;
-        var t = root.Find("Episode").GetComponent<Text>();
+        var episodeText = root.Find("Episode").GetComponent<Text>();
 
-        t.text = TextReplaceController.GetLevelName(LevelNumber);
+        episodeText.text = TextReplaceController.GetLevelName(LevelNumber);
 
         var goals = root.Find("Goals");
-        List<CObective> objcs = CLevelConfig.Instance.objectives;
+        List<CObective> objectives = CLevelConfig.Instance.objectives;
         for (int i = 0, j = 0; i < goals.childCount; i++)
         {
             var child = goals.GetChild(i);
             if (child.name.Contains("goal"))
             {
-                if (objcs.Count > j)
-                    child.GetComponent<Text>().text = TextReplaceController.GetTextWithParameter<int>(objcs[j].dict_text, objcs[j].current_count);
+                if (objectives.Count > j)
+                    child.GetComponent<Text>().text = TextReplaceController.GetTextWithParameter<int>(objectives[j].dict_text, objectives[j].current_count);
                 else
                     child.gameObject.SetActive(false);
                 // j counts only goal children, so other children between them don't shift which

@@ -12,10 +12,10 @@ public class CountDownTimer : MonoBehaviour
 	
 	public void StartTimer(float second, doAfter func)
 	{
-		Image[] im = GetComponentsInChildren<Image>(true);
+		Image[] images = GetComponentsInChildren<Image>(true);
 		// Depends on child Image order: third Image is the main fill, second the red one.
-		timer = im[2];
-		timerRed = im[1];
+		timer = images[2];
+		timerRed = images[1];
 		
 		bang = GetComponentInChildren<Animator>(true);
 		StartCoroutine( countDown(second, GetComponentInChildren<Text>(), func));
@@ -32,12 +32,12 @@ public class CountDownTimer : MonoBehaviour
         }
     }
 
-    private IEnumerator countDown(float _time, Text text, doAfter func)
+    private IEnumerator countDown(float totalTime, Text text, doAfter func)
     {
-        time = _time;
+        time = totalTime;
         while (time > 0)
         {
-            timer.fillAmount = time / _time;
+            timer.fillAmount = time / totalTime;
             // Format is minutes and two-digit seconds, e.g. 75.4 shows 1:15.
             text.text = string.Format("{0}:{1:00}", (int)time / 60, (int)time % 60);
 			yield return null;

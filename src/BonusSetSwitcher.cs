@@ -117,8 +117,8 @@ public class BonusSetSwitcher : MonoBehaviour
         }
     }
 
-    private void SetArrowActive(bool flag)
+    private void SetArrowActive(bool active)
     {
-        if (tutorialArrow) tutorialArrow.gameObject.SetActive(flag);
+        if (tutorialArrow) tutorialArrow.gameObject.SetActive(active);
     }
 }

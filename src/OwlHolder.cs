@@ -19,19 +19,19 @@ public class OwlHolder : MonoBehaviour
         SetOwlActive(false);
     }
 
-    public void SetOwlActive(bool flag)
+    public void SetOwlActive(bool active)
     {
         // Both null checks let SetOwlActive run before any owl has been loaded.
         if (spriteRenderers != null)
             foreach (var spr in spriteRenderers)
-                spr.color = flag ? Color.white : Color.black;
+                spr.color = active ? Color.white : Color.black;
 
         if (owlAnimator != null)
-            owlAnimator.enabled = flag;
+            owlAnimator.enabled = active;
 
         // Activating also turns on the parent's Animator if it has one; deactivating leaves that
         // Animator as it is.
-        if (flag)
+        if (active)
         {
             var anim = transform.parent.GetComponent<Animator>();
             if (anim)

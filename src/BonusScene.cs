@@ -155,9 +155,9 @@ public class BonusScene : MonoBehaviour
         });
     }
     
-    public void ShowBubble(Transform position, string key, int price)
+    public void ShowBubble(Transform target, string key, int price)
     {
-        _bonusBuyBubble.Show(position, key, price);
+        _bonusBuyBubble.Show(target, key, price);
     }
 
     public void HideBubble()

@@ -72,10 +72,10 @@ public class Helper3D : MonoBehaviour
         foreach (var item in modelsProperty[curentModel])
         {
             // Only files written since this model was last checked are reloaded from disk.
-            Texture tmp = LoadNewTexture(item.MainTex.name, lastChecks[curentModel]);
-            if (tmp)
+            Texture texture = LoadNewTexture(item.MainTex.name, lastChecks[curentModel]);
+            if (texture)
             {
-                item.MainTex = tmp;
+                item.MainTex = texture;
             }
         }
         lastChecks[curentModel] = System.DateTime.Now;

@@ -15,7 +15,7 @@ public class RendererTextureCustomInspectorNew : MonoBehaviour
         Texture2D dst = new Texture2D(a.width, a.height);
         RenderTexture.active = a;
         // ReadPixels copies from RenderTexture.active, hence the swap before it.
-        dst.ReadPixels(new Rect(0f, 0f, (float)a.width, (float)a.height), 0, 0);
+        dst.ReadPixels(new Rect(0f, 0f, a.width, a.height), 0, 0);
         dst.Apply();
         File.WriteAllBytes("D:/111.png", dst.EncodeToPNG());
         RenderTexture.active = active;

@@ -20,7 +20,7 @@ public class Sequoia : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		Vector2 pos=(Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		Vector2 pos=Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		
 		// The collider stays disabled everywhere except this point test.
 		hitbox.enabled=true;

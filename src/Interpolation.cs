@@ -120,9 +120,9 @@ public class Interpolation
 
 					// The parameter rate is speed divided by the tangent length: speed 2, tangent
 					// length 8 and a 0.02 s frame advance t by 0.005.
-					float power = CurentSpeed.magnitude;
-					if (power != 0)
-						t += Time.deltaTime * speeds[speedCounter] / power;
+					float tangentLength = CurentSpeed.magnitude;
+					if (tangentLength != 0)
+						t += Time.deltaTime * speeds[speedCounter] / tangentLength;
 					else
 					{
 						// With a zero tangent, the step comes from the coefficient terms instead,

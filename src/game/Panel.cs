@@ -49,7 +49,7 @@ namespace game
       _isChildActive = false;
       // Buttons are collected once from ButtonHolder when it is set, otherwise from the panel
       // itself.
-      _selfButtons = (bool)ButtonHolder ? ButtonHolder.GetComponentsInChildren<Button>() : gameObject.GetComponentsInChildren<Button>();
+      _selfButtons = ButtonHolder ? ButtonHolder.GetComponentsInChildren<Button>() : gameObject.GetComponentsInChildren<Button>();
       if (_selfButtons == null)
         _selfButtons = new Button[0];
     }

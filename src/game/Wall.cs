@@ -25,7 +25,7 @@ namespace game
             for (int p3 = 0; p3 < polygonPoints.Length; p3++)
             {
                 Vector2 v1 = polygonPoints[p1] - polygonPoints[p2];
-                Vector2 v2 = (Vector2)polygonPoints[p3] - (Vector2)polygonPoints[p2];
+                Vector2 v2 = polygonPoints[p3] - polygonPoints[p2];
                 detectOrientation += v1.x * v2.y - v1.y * v2.x;
                 p1 = p2;
                 p2 = p3;

@@ -61,13 +61,13 @@ public class Darknes : MonoBehaviour
         while(ll.Count > 3) {
             // An ear is a convex corner whose triangle contains no other remaining point.
             if(IsConvex(ll,curr)) {
-                bool pointIn = true;
+                bool isEar = true;
                 for(LinkedListNode<Vector3> walk = ll.First; walk != null; walk = walk.Next)
                     if(walk != CyclePrevious(ll,curr) && walk != curr &&
                        walk != CycleNext(ll,curr) &&
                        IsPointInTriangle(walk.Value, CyclePrevious(ll,curr).Value, curr.Value, CycleNext(ll,curr).Value))
-                        pointIn = false;
-                if (pointIn) { // Add a triangle to our index pool and remove this point from the list
+                        isEar = false;
+                if (isEar) { // Add a triangle to our index pool and remove this point from the list
                     index[indexCount] = (ushort)CyclePrevious(ll,curr).Value.z;
                     indexCount++;
                     index[indexCount] = (ushort)curr.Value.z;

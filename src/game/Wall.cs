@@ -47,16 +47,16 @@ namespace game
             float spritePixelSize = spriteRenderer.sprite.pixelsPerUnit;
             // Vertices are converted to pixels and clamped to a 1920 by 1080 area centred on the
             // world origin.
-            Vector2 spriteCenter = new Vector2(1920, 1080);
+            Vector2 spriteSize = new Vector2(1920, 1080);
 
             for (int shifter = 0; shifter < polygonPoints.Length; shifter++)
             {
                 polygonPoints[shifter] += polygonCollider.offset;
-                polygonPoints[shifter] = (Vector2)transform.TransformPoint(polygonPoints[shifter]) * spritePixelSize + 0.5f * spriteCenter;
+                polygonPoints[shifter] = (Vector2)transform.TransformPoint(polygonPoints[shifter]) * spritePixelSize + 0.5f * spriteSize;
                 if (polygonPoints[shifter].x < 0) polygonPoints[shifter].x = 0;
                 if (polygonPoints[shifter].y < 0) polygonPoints[shifter].y = 0;
-                if (polygonPoints[shifter].x > spriteCenter.x) polygonPoints[shifter].x = spriteCenter.x;
-                if (polygonPoints[shifter].y > spriteCenter.y) polygonPoints[shifter].y = spriteCenter.y;
+                if (polygonPoints[shifter].x > spriteSize.x) polygonPoints[shifter].x = spriteSize.x;
+                if (polygonPoints[shifter].y > spriteSize.y) polygonPoints[shifter].y = spriteSize.y;
             }
 
             // The world position moves into the collider offset and the transform is reset,
@@ -86,7 +86,7 @@ namespace game
                 // off.
                 if (IsConvex(pointsList, currentNode))
                 {
-                    bool intriangleContaining = true;
+                    bool isEar = true;
 
 
                     for (LinkedListNode<Vector3> checkedNode = pointsList.First; checkedNode != null; checkedNode = checkedNode.Next)
@@ -95,10 +95,10 @@ namespace game
                         LinkedListNode<Vector3> nextPoint = CycleNext(pointsList, currentNode);
 
                         if (checkedNode != lastPoint && checkedNode != currentNode && checkedNode != nextPoint && IsPointInTriangle(checkedNode.Value, lastPoint.Value, currentNode.Value, nextPoint.Value))
-                            intriangleContaining = false;
+                            isEar = false;
                     }
 
-                    if (intriangleContaining)
+                    if (isEar)
                     {
                         triangles[index] = (ushort)CyclePrevious(pointsList, currentNode).Value.z;
                         index++;

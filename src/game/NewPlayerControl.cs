@@ -81,7 +81,7 @@ namespace game
       string last_player_name = ProfileManager.GetString("last_player_name", defaultValue); // По-умолчанию
       // Profile names must be loaded before this call, because SafetyLoadProfile searches
       // playersNames.
-      bool is_new_profile = SafetyLoadProfile(last_player_name);
+      bool is_load = SafetyLoadProfile(last_player_name);
 
       if (playersNames.Count > 0)
       {
@@ -90,7 +90,7 @@ namespace game
 
       // The panel closes by itself only when the saved profile loaded and this panel is still on
       // top, for example not covered by the create or message panel.
-      if (is_new_profile && self.IsCurrent)
+      if (is_load && self.IsCurrent)
       {
         self.Close();
       }

@@ -61,7 +61,7 @@ namespace game
 
       transform.localPosition = Vector3.zero;
       string last_player_name = ProfileManager.GetString("last_player_name", defaultValue); // По-умолчанию
-      bool is_new_profile = SafetyLoadProfile(last_player_name);
+      bool is_load = SafetyLoadProfile(last_player_name);
 
       if (playersNames.Count > 0)
       {
@@ -69,7 +69,7 @@ namespace game
       }
       NotChangedPlayer = true;
 
-      if (is_new_profile && self.IsCurrent)
+      if (is_load && self.IsCurrent)
       {
         self.Close();
       }

@@ -183,13 +183,13 @@ namespace game
                 // O(n log n) per expanded node.
                 opened.Sort((Point x, Point y) => { return getCell(x).fullCost - getCell(y).fullCost; });
 
-                Point i = opened[0];
+                Point current = opened[0];
                 opened.RemoveAt(0);
-                closed.Add(i);
+                closed.Add(current);
 
-                var currentCost = getCell(i).cost + 1;
+                var currentCost = getCell(current).cost + 1;
 
-                Point[] neighbourPoints = getNeighbours(i); //получить четыре соседних страны
+                Point[] neighbourPoints = getNeighbours(current); //получить четыре соседних страны
 
                 for (int j = 0; j < neighbourPoints.Length; j++)
                 {
@@ -198,22 +198,22 @@ namespace game
                     // a blocked goal can still be reached.
                     if (Point.Compare(neighbourPoint, goal)) //если мы дошли до конца возвращаем путь
                     {
-                        getCell(goal).previous = i;
+                        getCell(goal).previous = current;
                         return getPassForNode(goal);
                     }
 
                     if (isPassClose(neighbourPoint, need, block) || closed.Exists((Point node) => Point.Compare(node, neighbourPoint)))
                         continue;
 
-                    int nearOpenedPoint = opened.FindIndex((Point node) => Point.Compare(node, neighbourPoint));
+                    int openedIndex = opened.FindIndex((Point node) => Point.Compare(node, neighbourPoint));
                     var neighbourCell = getCell(neighbourPoint);
 
-                    if (nearOpenedPoint < 0) //если эта страна не в списке
+                    if (openedIndex < 0) //если эта страна не в списке
                     {
                         opened.Add(neighbourPoint); //добавляем
                         neighbourCell.cost = currentCost;
                         neighbourCell.fullCost = currentCost + heuristic(neighbourPoint, goal);
-                        neighbourCell.previous = i;
+                        neighbourCell.previous = current;
                     }
                     else if (neighbourCell.cost > currentCost) //если эта страна в списке, но более выгодна по пройденому пути
                     {
@@ -221,7 +221,7 @@ namespace game
                         // part is unchanged.
                         neighbourCell.fullCost -= (neighbourCell.cost - currentCost); //исправляем расчёт нового пути с учётом минимизации
                         neighbourCell.cost = currentCost;
-                        neighbourCell.previous = i;
+                        neighbourCell.previous = current;
                     }
                 }
             }

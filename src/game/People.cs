@@ -67,10 +67,10 @@ namespace game
 			Transform image = this.transform.Find("image");
 			AllRenderer.AddRange(image.GetComponentsInChildren<Renderer>());
 
-			Renderer component = image.GetComponent<Renderer>();
-			if (component)
+			Renderer imageRenderer = image.GetComponent<Renderer>();
+			if (imageRenderer)
 			{
-				AllRenderer.Add(component);
+				AllRenderer.Add(imageRenderer);
 			}
 		}
 
@@ -571,10 +571,10 @@ namespace game
 
 		public bool IsInHome()
 		{
-			Vector3 vector3 = transform.position - homePoint.position;
-			vector3.z = 0;
+			Vector3 fromHome = transform.position - homePoint.position;
+			fromHome.z = 0;
 			// Compares only x and y, within about 0.32 units since 0.1 is the squared distance.
-			return vector3.sqrMagnitude < 0.1f;
+			return fromHome.sqrMagnitude < 0.1f;
 		}
 
 		protected virtual void Arrived()

@@ -173,15 +173,15 @@ public class SoundManager : MonoBehaviour
             return;
 
         Instance.ambient.Stop();
-        string s = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+        string sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         // Menu music only starts when nothing is loaded yet, so coming back to the menu keeps the
         // current track.
-        if (s.Contains("MainMenu") && Instance.innerAudio.clip == null)
+        if (sceneName.Contains("MainMenu") && Instance.innerAudio.clip == null)
         {
             SetOrContinueAudioClip(Instance.innerAudio, Instance.Config.MainMenu, musicVolume);
         }
 
-        if (s.Contains("evel"))
+        if (sceneName.Contains("evel"))
         {
             // Level scenes pick a random track. An empty SettingSounds list throws here.
             AudioClip newMusic = Instance.Config.SettingSounds[Random.Range(0, Instance.Config.SettingSounds.Count)];

@@ -35,17 +35,17 @@ namespace game
             PanelAwake();
             // Buttons under "new" append after the group entries, so their indices follow the ones
             // from AddGroup.
-            var temp = transform.Find("new");
-            if (temp != null)
+            var newButtons = transform.Find("new");
+            if (newButtons != null)
             {
-                foreach (UnityEngine.UI.Button button in temp.GetComponentsInChildren<UnityEngine.UI.Button>())
+                foreach (UnityEngine.UI.Button button in newButtons.GetComponentsInChildren<UnityEngine.UI.Button>())
                 {
                     if (button)
                     {
-                        UnityEngine.UI.Image[] mas = button.GetComponentsInChildren<Image>();
+                        UnityEngine.UI.Image[] images = button.GetComponentsInChildren<Image>();
                         // Takes the first Image found on the button, which Unity returns for the
                         // button object itself before its children.
-                        Artefacts.Add(mas[0]);
+                        Artefacts.Add(images[0]);
                     }
                 }
             }

@@ -12,12 +12,12 @@ namespace game
         public void ShowSimplePanel(string scene_name)
         {
             Transform all = transform.Find("all");
-            Transform q = all.Find("simple_panel");
-            q.Find("title").GetComponent<Text>().text = TextReplaceController.GetTextByKey(scene_name + "_title");
-            q.GetComponent<Panel>().Open();
-            Button.ButtonClickedEvent but = q.Find("yes_button").GetComponent<Button>().onClick;
-            but.RemoveAllListeners();
-            but.AddListener(() => MoveToScene(scene_name));
+            Transform panel = all.Find("simple_panel");
+            panel.Find("title").GetComponent<Text>().text = TextReplaceController.GetTextByKey(scene_name + "_title");
+            panel.GetComponent<Panel>().Open();
+            Button.ButtonClickedEvent yesClick = panel.Find("yes_button").GetComponent<Button>().onClick;
+            yesClick.RemoveAllListeners();
+            yesClick.AddListener(() => MoveToScene(scene_name));
         }
 
         public void MoveToScene(string button_name)

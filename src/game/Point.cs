@@ -50,7 +50,7 @@ public class Point
 	/// <summary>
 	/// True for dead ends and isolated nodes.
 	/// </summary>
-	public bool IsListNode(  )
+	public bool IsLeafNode(  )
 	{
 		return ( neighbours.Count <= 1 );
 	}

@@ -23,7 +23,6 @@ namespace game
             el.name = FinalName;
             el.localPosition = Vector3.zero;
 
-            GetComponent<Animator>();
             // Turning the object off and on again makes components such as an Animator rebind to
             // the new child.
             gameObject.SetActive(false);

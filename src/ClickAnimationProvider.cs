@@ -6,7 +6,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 
-// Save as "ClickAnimationProvider.cs"
 public class ClickAnimationProvider : MonoBehaviour
 {
 	[SerializeField] string trigger = "Click";

@@ -96,7 +96,7 @@ namespace game
         /// int.MinValue serves as a "no road trigger set yet" value; any real hash overwrites it in
         /// SetRoadProperty.
         /// </summary>
-        private int lastPropertyHash = -2147483648;
+        private int lastPropertyHash = int.MinValue;
 
         protected Vector3 IdleDirection = Vector3.down;
 
@@ -198,7 +198,7 @@ namespace game
             }
             set
             {
-                if ((bool)starRenderer)
+                if (starRenderer)
                 {
                     starRenderer.SetActive(value);
                 }
@@ -240,10 +240,10 @@ namespace game
 
         private void Awake()
         {
-            Transform transform = base.transform.Find("star");
-            if (transform != null)
+            Transform star = transform.Find("star");
+            if (star != null)
             {
-                starRenderer = transform.gameObject;
+                starRenderer = star.gameObject;
             }
             base.Awake();
         }
@@ -257,7 +257,7 @@ namespace game
             StateMashine = GetComponentInChildren<Animator>();
             audioSorce = gameObject.AddComponent<AudioSource>();
             base.Start();
-            if ((bool)base.transform.Find("timing"))
+            if (base.transform.Find("timing"))
             {
                 timing_slider = base.transform.Find("timing").GetComponent<Slider>();
                 timing_slider.gameObject.SetActive(value: false);
@@ -275,7 +275,7 @@ namespace game
 
         private void Update()
         {
-            if ((bool)timing_slider && timing_slider.IsActive())
+            if (timing_slider && timing_slider.IsActive())
             {
                 // Fraction of the work animation done; e.g. 1.5 s into a 3 s animation gives 0.5.
                 // If workTime is 0, the division gives infinity or NaN.
@@ -310,7 +310,7 @@ namespace game
         /// </summary>
         public void AddTarget(WorkerController _target, bool isOffset = false)
         {
-            ((UnityEventBase)OnArived).RemoveAllListeners();
+            OnArived.RemoveAllListeners();
             OnArived.AddListener(ArivedAtWork);
             // With an empty bag the worker is sent into the go-to-work state; with a full bag its
             // current state is kept.
@@ -349,9 +349,9 @@ namespace game
         /// </summary>
         public void RemoveTarget(WorkerController _target)
         {
-            if (!(target != _target))
+            if (target == _target)
             {
-                if ((bool)timing_slider)
+                if (timing_slider)
                 {
                     timing_slider.gameObject.SetActive(value: false);
                 }
@@ -378,11 +378,11 @@ namespace game
                 }
                 // Staggered idle before going home: with index 0 it waits one
                 // idle_after_work_time, and each index adds half of one.
-                float second = (float)(index + 2) * idle_after_work_time / 2f;
+                float second = (index + 2) * idle_after_work_time / 2f;
                 IdleCoroutine = StartCoroutine(IdleWate(second));
                 // The worker is inactive for index × 0.2 × idle_after_work_time; with index 0 it
                 // becomes active again straight away.
-                StartCoroutine(InactiveWate((float)index * idle_after_work_time * 0.2f));
+                StartCoroutine(InactiveWate(index * idle_after_work_time * 0.2f));
                 target = null;
                 SetStateTrigger(trigerFinishWork);
             }
@@ -445,7 +445,7 @@ namespace game
         public override void SetVisible(bool b)
         {
             base.SetVisible(b);
-            if ((bool)starRenderer)
+            if (starRenderer)
             {
                 starRenderer.GetComponent<Renderer>().enabled = b;
             }
@@ -466,7 +466,7 @@ namespace game
         protected override void Arrived()
         {
             OnArived.Invoke();
-            ((UnityEventBase)OnArived).RemoveAllListeners();
+            OnArived.RemoveAllListeners();
             speed = 1E-07f;
         }
 
@@ -476,7 +476,7 @@ namespace game
         /// </summary>
         protected override void ProblemOnRoad(InteractableObject problem)
         {
-            if ((bool)target)
+            if (target)
             {
                 CUnitController.Instance.RemoveWorkerTarget(target);
             }
@@ -516,7 +516,7 @@ namespace game
             if (!isDance)
             {
                 base.GoHome();
-                ((UnityEventBase)OnArived).RemoveAllListeners();
+                OnArived.RemoveAllListeners();
                 OnArived.AddListener(ArivedAtHome);
             }
         }

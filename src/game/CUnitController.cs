@@ -20,17 +20,17 @@ struct WorkerTarget
     public E_PEOPLE_TYPE secondWorkerType;
     public bool isHardWork;
 
-    public WorkerTarget(WorkerController _t, E_PEOPLE_TYPE _w, E_PEOPLE_TYPE _sw, bool _isHardWork = false)
+    public WorkerTarget(WorkerController _target, E_PEOPLE_TYPE _firstWorkerType, E_PEOPLE_TYPE _secondWorkerType, bool _isHardWork = false)
     {
-        target = _t;
-        firstWorkerType = _w;
-        secondWorkerType = _sw;
+        target = _target;
+        firstWorkerType = _firstWorkerType;
+        secondWorkerType = _secondWorkerType;
         isHardWork = _isHardWork;
     }
 
-    public void SetSecondWorkerType(E_PEOPLE_TYPE _sw)
+    public void SetSecondWorkerType(E_PEOPLE_TYPE _secondWorkerType)
     {
-        secondWorkerType = _sw;
+        secondWorkerType = _secondWorkerType;
     }
 }
 
@@ -104,8 +104,8 @@ public class CUnitController : MonoBehaviour
         var pointPosition = transform.position;
 
         // An optional child "waypoint" moves the door away from the building's own position.
-        var Path = transform.Find("waypoint");
-        if (Path) pointPosition = Path.position;
+        var waypoint = transform.Find("waypoint");
+        if (waypoint) pointPosition = waypoint.position;
 
         DoorPosition = pointPosition;
         
@@ -201,11 +201,11 @@ public class CUnitController : MonoBehaviour
         // that moves into slot i. Jobs with no free worker stay queued for the next frame.
         for (int i = 0; i < workerTargets.Count; i++)
         {
-            var targetIndex = workerTargets[i].target.PlacePos;
-            CWorker freeWorker = GetFreeHero(workerTargets[i].firstWorkerType, targetIndex);
+            var targetPoint = workerTargets[i].target.PlacePos;
+            CWorker freeWorker = GetFreeHero(workerTargets[i].firstWorkerType, targetPoint);
             if (freeWorker == null)
             {
-                freeWorker = GetFreeHero(workerTargets[i].secondWorkerType, targetIndex);
+                freeWorker = GetFreeHero(workerTargets[i].secondWorkerType, targetPoint);
             }
             if (freeWorker != null)
             {
@@ -224,17 +224,17 @@ public class CUnitController : MonoBehaviour
             }
         }
 
-        Vector2 tmp = new Vector2();
+        Vector2 adultCounts = new Vector2();
         // x counts active adults and y counts all adults. Other hero types are left out of both.
-        tmp = workers.Aggregate(tmp, (currRes, w) => currRes + new Vector2(w.hero_type == E_PEOPLE_TYPE.E_ADULT && !w.IsInactive ? 1 : 0, w.hero_type == E_PEOPLE_TYPE.E_ADULT ? 1 : 0));
-        WorkerText.text = string.Format("{0:0}/{1:0}", tmp.x, tmp.y);		
+        adultCounts = workers.Aggregate(adultCounts, (currRes, w) => currRes + new Vector2(w.hero_type == E_PEOPLE_TYPE.E_ADULT && !w.IsInactive ? 1 : 0, w.hero_type == E_PEOPLE_TYPE.E_ADULT ? 1 : 0));
+        WorkerText.text = string.Format("{0:0}/{1:0}", adultCounts.x, adultCounts.y);		
     }
 
     /// <summary>
     /// Picks a free worker of the type that can leave now. When there is a choice, it takes the one
     /// whose last road point is closest to the target along a non-dangerous path.
     /// </summary>
-    private CWorker GetFreeHero(E_PEOPLE_TYPE type, Point targetIndex)
+    private CWorker GetFreeHero(E_PEOPLE_TYPE type, Point targetPoint)
     {
         var freeWorkers = workers.FindAll(worker =>
         {
@@ -253,7 +253,7 @@ public class CUnitController : MonoBehaviour
 
         // Rewrites every point's weight with its distance from the target, or -1 when it is
         // unreachable. This overwrites weights left by any earlier search.
-        CWaypoints.Instance.MarkAllReachablePointFrom(targetIndex);
+        CWaypoints.Instance.MarkAllReachablePointFrom(targetPoint);
 
         var minWeight = int.MaxValue;
         foreach (var freeWorker in freeWorkers)

@@ -171,10 +171,10 @@ public class CWaypoints : MonoBehaviour
 
 			foreach (Point next in current.neighbours)
 			{
-				var newWeight = next.Danger * 1000 + 1;
-				if (next.weight > ( current.weight + newWeight))
+				var stepWeight = next.Danger * 1000 + 1;
+				if (next.weight > ( current.weight + stepWeight))
 				{
-					next.weight = current.weight + newWeight;
+					next.weight = current.weight + stepWeight;
 					next.search_parent = current;
 					AddToList(Queue, next);
 				}
@@ -306,13 +306,13 @@ public class CWaypoints : MonoBehaviour
     {
         if (points.Count == 0) return null;
         Point res = null;
-        var distanceSqrt = float.MaxValue;
+        var minSqrDistance = float.MaxValue;
         for (var i = 0; i < points.Count; i++)
         {
             var d = ((Vector2) (points[i].position - vec)).SqrMagnitude();
-            if (distanceSqrt <= d) continue;
+            if (minSqrDistance <= d) continue;
             res = points[i];
-            distanceSqrt = d;
+            minSqrDistance = d;
         }
 
         return res;

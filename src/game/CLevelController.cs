@@ -73,9 +73,9 @@ namespace game
             HeroesList = new Dictionary<E_PEOPLE_TYPE, List<InteractableObject>>();
             // Fills a list for every hero type from E_WORKER through E_UNKNOWN_SAMURAI, so
             // HeroesList[type] never throws for a type in that range.
-            for (E_PEOPLE_TYPE p_t = E_PEOPLE_TYPE.E_WORKER; p_t <= E_PEOPLE_TYPE.E_UNKNOWN_SAMURAI; ++p_t)
+            for (E_PEOPLE_TYPE type = E_PEOPLE_TYPE.E_WORKER; type <= E_PEOPLE_TYPE.E_UNKNOWN_SAMURAI; ++type)
             {
-                HeroesList.Add(p_t, new List<InteractableObject>());
+                HeroesList.Add(type, new List<InteractableObject>());
             }
             Instance = this;
             bonus_income_resource = new ResourceList();
@@ -156,9 +156,9 @@ namespace game
             {
                 s += "+" + bonus.ToString();
             }
-            var aNew = Instantiate(IncomeTextPrefrab);
-            aNew.transform.SetParent(incomParent);
-            StartCoroutine(aNew.show(s, resSprite, pos, isDoorPosition));
+            var incomeText = Instantiate(IncomeTextPrefrab);
+            incomeText.transform.SetParent(incomParent);
+            StartCoroutine(incomeText.show(s, resSprite, pos, isDoorPosition));
 
         }
         /// <summary>
@@ -358,8 +358,7 @@ namespace game
         {
             // Matches by reference, so a Point that is equal but a different instance is not
             // found.
-            var res = LevelObjectsList.Find(item => ReferenceEquals(item.PlacePos, place_pos));
-            return res;
+            return LevelObjectsList.Find(item => ReferenceEquals(item.PlacePos, place_pos));
         }
 
         public int GetInventoryObjectCount(Sprite _sprite)

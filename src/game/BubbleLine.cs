@@ -65,9 +65,9 @@ namespace game
             {
                 // Slots past the last shown resource are hidden, not destroyed, so they are reused
                 // next fill.
-                bool enough = i < count;
-                images[i].gameObject.SetActive(enough);
-                texts[i].gameObject.SetActive(enough);
+                bool isShown = i < count;
+                images[i].gameObject.SetActive(isShown);
+                texts[i].gameObject.SetActive(isShown);
             }
             // Every shown amount but the last ends in " /", e.g. "5 /" "3".
             for (int i = 0; i < count - 1; i++)

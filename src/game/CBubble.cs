@@ -111,7 +111,7 @@ namespace game
                 .FillBubbleLine(_bubbleInfo.buildingIncom, _bubbleInfo.afterText, false, false, 0);
             (_bubbleInfo.buildingIncom ? AfterRowText : AfterRow).HideBubbleLine();
             // LeftRow is hidden unless its fill left it active and there are uses left.
-            LeftRow.FillBubbleLine((Sprite)null, bubbleInfo.timesLeft+"", false, false, 0);
+            LeftRow.FillBubbleLine(null, bubbleInfo.timesLeft+"", false, false, 0);
             LeftRow.gameObject.SetActive(LeftRow.gameObject.activeSelf && bubbleInfo.timesLeft > 0);
             ProgressBar.transform.parent.parent.gameObject.SetActive(bubbleInfo.getLoad != null);
             NeedRowDeficit.gameObject.SetActive(false);

@@ -66,18 +66,18 @@ namespace game
             }
 
             // Only as many pairs as both lists hold can be used before cloning starts.
-            int dictSize = Math.Min(Images.Count, Texts.Count);
+            int pairCount = Math.Min(Images.Count, Texts.Count);
 
             var i = 0;
             foreach (var it in res)
             {
                 // When the resource list outgrows the row, the last pair is cloned under the same
                 // parent, so a row with no pairs would throw here.
-                if (i >= dictSize)
+                if (i >= pairCount)
                 {
-                    Images.Add(Instantiate(Images[dictSize - 1], Images[dictSize - 1].transform.parent));
-                    Texts.Add(Instantiate(Texts[dictSize - 1], Texts[dictSize - 1].transform.parent));
-                    dictSize++;
+                    Images.Add(Instantiate(Images[pairCount - 1], Images[pairCount - 1].transform.parent));
+                    Texts.Add(Instantiate(Texts[pairCount - 1], Texts[pairCount - 1].transform.parent));
+                    pairCount++;
                 }
                 // Zero amounts and hidden resource types take no slot, so i counts only shown
                 // entries.
@@ -105,7 +105,7 @@ namespace game
 
             // Slots past the last filled one stay hidden, including clones from an earlier, longer
             // call.
-            for (int j = 0; j < dictSize; j++)
+            for (int j = 0; j < pairCount; j++)
             {
                 var isActive = j < i;
                 Images[j].gameObject.SetActive(isActive);
@@ -120,7 +120,7 @@ namespace game
                 }
             }
             // Nothing shown hides the line and returns false.
-            gameObject.SetActive(i == 0 ? false : true);
+            gameObject.SetActive(i != 0);
             return gameObject.activeSelf;
 
         }

@@ -81,15 +81,15 @@ namespace game
                 var trigger = button.GetComponent<EventTrigger>();
                 // Each button needs an EventTrigger with PointerEnter and PointerExit entries, or
                 // Find returns null and this throws.
-                EventTrigger.Entry t1 = trigger.triggers.Find(t => t.eventID == EventTriggerType.PointerEnter);
-                t1.callback.RemoveAllListeners();
-                t1.callback.AddListener((BaseEventData data) =>
+                EventTrigger.Entry enterEntry = trigger.triggers.Find(t => t.eventID == EventTriggerType.PointerEnter);
+                enterEntry.callback.RemoveAllListeners();
+                enterEntry.callback.AddListener((BaseEventData data) =>
                 {
                     CLevelController.Instance.Bubble.ShowBubble(bubbleInfos[id], gameObject);
                 });
-                EventTrigger.Entry t2 = trigger.triggers.Find(t => t.eventID == EventTriggerType.PointerExit);
-                t2.callback.RemoveAllListeners();
-                t2.callback.AddListener((BaseEventData data) =>
+                EventTrigger.Entry exitEntry = trigger.triggers.Find(t => t.eventID == EventTriggerType.PointerExit);
+                exitEntry.callback.RemoveAllListeners();
+                exitEntry.callback.AddListener((BaseEventData data) =>
                 {
                     CLevelController.Instance.Bubble.HideBubble(gameObject);
                 });

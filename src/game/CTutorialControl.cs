@@ -46,8 +46,8 @@ namespace game
         {
             
             // Panel tutorials test the base panel. Other tutorials test any UI panel.
-            bool isB = isPanelTutorial ? !CLevelController.Instance.IsBaseUIPanelVisible() : CLevelController.Instance.IsUIPanelVisible();
-            _canvas.sortingOrder = isB ? 19 : 21;
+            bool isBehind = isPanelTutorial ? !CLevelController.Instance.IsBaseUIPanelVisible() : CLevelController.Instance.IsUIPanelVisible();
+            _canvas.sortingOrder = isBehind ? 19 : 21;
         }
     }
 }

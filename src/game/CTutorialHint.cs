@@ -24,7 +24,7 @@ namespace game
 
         private bool isTimeActiv;  // есть ли таймер
         private int ActivateArowCount;
-        private int isChainStart;    // есть ли цепочка 
+        private int pendingPredecessors;    // есть ли цепочка 
         private bool isChainEnd;
         private bool isStartWate;
 
@@ -35,7 +35,7 @@ namespace game
             // Counts how many hints lead into this one. Runs in Awake so the count is set before
             // any Start reads it.
             if(nextHint)
-                nextHint.isChainStart++;
+                nextHint.pendingPredecessors++;
         }
 
         void Start()
@@ -53,7 +53,7 @@ namespace game
             isStartWate = true;
 
             //can't start before chainStart
-            if (isChainStart <= 0)
+            if (pendingPredecessors <= 0)
             {
                 isChainEnd = ProfileManager.GetCommonProperty("isShowHint") == 0;
                 if (isChainEnd)
@@ -70,8 +70,8 @@ namespace game
         {
             // Each predecessor reaching this point lowers the count. The hint starts only once all
             // of them have.
-            isChainStart--;
-            if (isChainStart > 0)
+            pendingPredecessors--;
+            if (pendingPredecessors > 0)
                 return;
 
             if (!CLevelController.Instance.EnoughResources(needToStart))
@@ -164,7 +164,7 @@ namespace game
             }
                 
             gameObject.SetActive(false);
-            if (isChainStart <= 0)
+            if (pendingPredecessors <= 0)
             {
                 if (nextHint)
                 {

@@ -23,7 +23,7 @@ namespace game
 
         #endregion
         #region API
-        private bool isIntance;
+        private bool isResolutionSet;
         void Awake()
         {
             if (Instance == null)
@@ -46,8 +46,8 @@ namespace game
         void Start()
         {
             WarningPanelPrefab = Resources.Load<GameObject>("ErrorScreenSizeMessagePanel");
-            var FS = ProfileManager.GetString(fullScreenKey, "1") == "1";
-            StartCoroutine(CheckWindowHeght(FS));
+            var isFullScreen = ProfileManager.GetString(fullScreenKey, "1") == "1";
+            StartCoroutine(CheckWindowHeght(isFullScreen));
         }
 
         void SetFullScreen()
@@ -93,7 +93,7 @@ namespace game
         /// Screen.currentResolution reports something wider than 320. The largest width seen is
         /// used as the fullscreen size.
         /// </summary>
-        IEnumerator CheckWindowHeght(bool FS)
+        IEnumerator CheckWindowHeght(bool isFullScreen)
         {
             PlayerPrefs.SetInt("UnitySelectMonitor", 0);
             fullScreenResolution = new Resolution { width = 320, height = 240 };
@@ -132,15 +132,15 @@ namespace game
             }
             // Produces a 16:9 window that fits within 18/16 of the screen width and 12/9 of its
             // height. For 1920x1080 the unit is min(90, 106) = 90, which gives a 1440x810 window.
-            var newWindowHeight = Mathf.Min(Screen.currentResolution.height / 12, Screen.currentResolution.width / 18);
-            lowResolution = new Resolution { height = newWindowHeight * 9, width = newWindowHeight * 16 };
+            var windowUnit = Mathf.Min(Screen.currentResolution.height / 12, Screen.currentResolution.width / 18);
+            lowResolution = new Resolution { height = windowUnit * 9, width = windowUnit * 16 };
             if (lowResolution.height < 500)
             {
                 Debug.Log("Small monitor for windowed:" + lowResolution.width.ToString() + "X" + lowResolution.height.ToString());
                 isFailWindowed = true;
             }
 
-            if (FS)
+            if (isFullScreen)
             {
                 SetFullScreen();
             }
@@ -149,7 +149,7 @@ namespace game
                 SetWindowMode();
             }
             // LateUpdate ignores fullscreen toggles until the initial resolution has been applied.
-            isIntance = true;
+            isResolutionSet = true;
         }
         IEnumerator PlayerPrefsSetFullscreenToFalse()
         {
@@ -158,7 +158,7 @@ namespace game
         }
         void LateUpdate()
         {
-            if (!isIntance)
+            if (!isResolutionSet)
             {
                 return;
             }

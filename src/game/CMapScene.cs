@@ -95,10 +95,10 @@ namespace game
             if (!_button.interactable)
                 return;
             bubble.SetActive(true);
-            Transform transform = bubble.transform;
+            Transform bubbleTransform = bubble.transform;
             Text bubble_text = bubble.GetComponentInChildren<Text>();
             Transform image_transform = bubble.GetComponentInChildren<Image>().transform;
-            transform.position = _button.GetComponent<Transform>().position;
+            bubbleTransform.position = _button.GetComponent<Transform>().position;
             
             // Splits a name like "key_value" at the last underscore into a text key and its
             // parameter.
@@ -124,10 +124,10 @@ namespace game
             if (_button.interactable)
                 return;
             bubble.SetActive(true);
-            Transform transform = bubble.transform;
+            Transform bubbleTransform = bubble.transform;
             Text bubble_text = bubble.GetComponentInChildren<Text>();
             Transform image_transform = bubble.GetComponentInChildren<Image>().transform;
-            transform.position = _button.GetComponent<Transform>().position;
+            bubbleTransform.position = _button.GetComponent<Transform>().position;
             bubble_text.text = TextReplaceController.GetTextWithParameter("AfterLevel", TextReplaceController.GetShortLevelName(openLevel));
             
             bubble.transform.localScale = new Vector3(1, 1, 1);

@@ -83,12 +83,12 @@ namespace game
                 SoundManager.StartSound(this, audioSource, WriteClip);
             current_string++;
 
-            var str = strings_key + current_string.ToString();
-            var text = str;
+            var key = strings_key + current_string.ToString();
+            var text = key;
             if (TextReplaceController.IsInstance)
-                text = TextReplaceController.GetTextByKey(str);
+                text = TextReplaceController.GetTextByKey(key);
             // The first key without a translation ends the dialogue.
-            if (text == str)
+            if (text == key)
             {
                 HidePanel();
                 return;

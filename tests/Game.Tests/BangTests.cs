@@ -20,13 +20,15 @@ namespace Game.Tests
         static bool IsFree(Play play, Target target) =>
             ((bool[])Kit.Get(play.Find("/Gallery").GetComponent<TargetController>(), "isFreePosition"))[(int)Kit.Get(target, "PlaceIndex")];
 
-        static Target Shooter(Play play)
+        /// <summary>Waits until the named target is out of its start pause and can be hit.</summary>
+        static Target Out(Play play, string name)
         {
-            // Waits until the shooter is out of its start pause and can be hit.
-            for (int i = 0; i < 100 && play.Find("/Gallery/Targets").transform.Find("Shooter(Clone)")?.GetComponent<Collider2D>().enabled != true; i++)
+            for (int i = 0; i < 100 && play.Find("/Gallery/Targets").transform.Find(name)?.GetComponent<Collider2D>().enabled != true; i++)
                 play.Do("frames 1");
-            return play.Find(Targets + "Shooter(Clone)").GetComponent<Target>();
+            return play.Find(Targets + name).GetComponent<Target>();
         }
+
+        static Target Shooter(Play play) => Out(play, "Shooter(Clone)");
 
         [Fact]
         public void TargetsComeInWavesAreShotAndTheRoundEndsWithTheTime()
@@ -86,9 +88,7 @@ namespace Game.Tests
             using var play = Start();
             // The wave at 6 s is a Bomb, then an Armored and a Target in their start pause.
             play.Do("wait 5.5");
-            Transform bomb;
-            while ((bomb = play.Find("/Gallery/Targets").transform.Find("Bomb(Clone)")) == null || !bomb.GetComponent<Collider2D>().enabled)
-                play.Do("frames 1");
+            Out(play, "Bomb(Clone)");
             var queued = play.Find("/Gallery/Targets").transform.Cast<Transform>().Last().GetComponent<Target>();
             play.Do("click " + Targets + "Bomb(Clone)", "wait 1");
             Assert.False(queued.transform.Find("Hit").gameObject.activeSelf);
